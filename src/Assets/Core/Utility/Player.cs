@@ -1,0 +1,7 @@
+namespace Jalriren.Core
+{
+    public class PlayerID: SavableSingleton<PlayerID>
+    {
+        public int playerID = default(int);
+    }
+}

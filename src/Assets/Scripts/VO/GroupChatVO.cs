@@ -1,0 +1,14 @@
+using UnityEngine;
+using LitJson;
+
+namespace Jalriren.VO
+{
+	public class GroupChatVO
+	{
+		public int id;
+		public string name;
+		public string owner_name;
+		public int members_count;
+		public int my_status;
+	}
+}

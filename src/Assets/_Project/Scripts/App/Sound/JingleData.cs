@@ -1,0 +1,6 @@
+using Jalriren.Sound;
+using UnityEngine;
+
+namespace Jalriren.Sound {
+    public class JingleData : SEData { }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Jalriren.Core
+{
+    public class DispDropItemNum : SavableSingleton<DispDropItemNum>
+    {
+        public bool is_disp = true;
+
+        public DispDropItemNum()
+        {
+        }
+
+    }
+}

@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+namespace Jalriren.VO {
+	public class ShopVO {
+		public List<ItemVO> itemVOs = new List<ItemVO>();
+	}
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Jalriren.Extension;
+
+namespace Jalriren.Battle.UI
+{
+	public class Loading : MonoBehaviour
+	{
+		public void Show()
+		{
+			gameObject.SetActive(true);
+		}
+
+		public void Hide()
+		{
+			gameObject.SetActive(false);
+		}
+
+		public void SetAlphaColor(float alpha)
+		{
+			GetComponent<RawImage>().color = new Color(0f,0f,0f,alpha);
+		}
+	}
+}

@@ -1,0 +1,5 @@
+public enum GoSmoothingType
+{
+	Lerp,
+	Slerp
+}

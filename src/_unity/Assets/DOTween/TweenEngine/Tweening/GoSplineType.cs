@@ -1,0 +1,7 @@
+public enum GoSplineType
+{
+	StraightLine,
+	QuadraticBezier,
+	CubicBezier,
+	CatmullRom
+}

@@ -1,0 +1,7 @@
+public enum GoTweenState
+{
+	Running,
+	Paused,
+	Complete,
+	Destroyed
+}

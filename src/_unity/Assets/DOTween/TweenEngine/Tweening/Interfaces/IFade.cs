@@ -1,0 +1,11 @@
+using System;
+
+
+public interface IFade
+{
+	float Range
+	{
+		get;
+		set;
+	}
+}

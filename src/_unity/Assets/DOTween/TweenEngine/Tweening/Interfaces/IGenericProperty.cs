@@ -1,0 +1,7 @@
+public interface IGenericProperty
+{       
+	string propertyName
+	{
+		get;
+	}       
+}

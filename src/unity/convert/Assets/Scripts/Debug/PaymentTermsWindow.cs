@@ -1,0 +1,19 @@
+using Jalriren.SceneController;
+using UnityEngine;
+
+namespace Scenes.Shared
+{
+    public class PaymentTermsWindow : WindowBase
+    {
+        public void OnClickCancelButton()
+        {
+            this.AnimationClose();
+        }
+
+        protected override void Dispose()
+		{
+			base.Dispose();
+            Destroy(this.gameObject);
+		}
+    }
+}
