@@ -54,13 +54,13 @@ namespace Scenes.WorldMap {
             switch (_wallMasterVO.kind)
             {
             case 1: // 体力ソート
-                SavableSingleton<SortStatus>.Instance.unit_sort_type =(int) UnitSortWindow.Kinds.Hp;
+                SavableSingleton<SortStatus>.Instance.unit_sort_type =(int) UnitSortWindow.TYPE.HP;
                 break;
             case 2: // 力ソート
-                SavableSingleton<SortStatus>.Instance.unit_sort_type =(int) UnitSortWindow.Kinds.PhysicalAttack;
+                SavableSingleton<SortStatus>.Instance.unit_sort_type =(int) UnitSortWindow.TYPE.ATK;
                 break;
             case 3: // 知恵ソート
-                SavableSingleton<SortStatus>.Instance.unit_sort_type =(int) UnitSortWindow.Kinds.MagicAttack;
+                SavableSingleton<SortStatus>.Instance.unit_sort_type =(int) UnitSortWindow.TYPE.MAG_ATK;
                 break;
             default:
                 break;

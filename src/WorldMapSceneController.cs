@@ -59,7 +59,7 @@ namespace Jalriren.SceneController {
                 regionMasterVO = App.core.regionMasterDic[regionCode];
             }
 
-			var allRegionMasterVOList = App.core.regionMasterDic.Values.Where(vo => vo.kind == RegionMasterVO.Kinds.Main).ToList();
+			var allRegionMasterVOList = App.core.regionMasterDic.Values.Where(vo => vo.kind == RegionMasterVO.CATEGORY_MAIN).ToList();
             var mapInfoActive = openAreaPoint == null;
 			App.sceneLoader.LoadSceneAsync("WorldMap", (SceneControllerBase controller) => {
 				App.sceneLoader.loadAssetBundleNameList.Add(regionMasterVO.bg_image_path);

@@ -133,13 +133,12 @@ namespace Jalriren.Core
                     var confirm = YesNoWindow.Build(
                             title: "確認",
                             message: "新しい機能の説明です。\n説明をスキップしますか？",
-                            yesAction: () => 
+                            onYes: () => 
                             {
                                 SkipAction();
                             },
-                            yesButtonText: "はい",
-                            noButtonText: "いいえ",
-                            confirmActionEnabled: true
+                            yesText: "はい",
+                            noText: "いいえ"
                         );
                     WindowManager.OpenWithModal(confirm);
                 }

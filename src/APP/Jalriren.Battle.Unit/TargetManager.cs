@@ -1,6 +1,5 @@
 using Jalriren.Core;
 using Jalriren.SceneController;
-using Jalriren.UI.Window;
 using Jalriren.Util;
 using Jalriren.VO;
 using System;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using LitJson;
-using RSG.Utils;
+using RSG;
 using Jalriren.Core;
 using Jalriren.Proxy.Faye;
 using Jalriren.VO;

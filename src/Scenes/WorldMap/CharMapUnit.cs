@@ -3,7 +3,6 @@ using System.Linq;
 using Jalriren.Core;
 using Jalriren.VO;
 using Scenes.Shared;
-using UIEffectNS;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;

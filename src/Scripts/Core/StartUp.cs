@@ -1,8 +1,6 @@
-using P31RestKit;
 using UnityEngine;
 using LitJson;
 using Jalriren.Proxy;
-using GamaniaUnityPlugin.UserInfo;
 using Jalriren.VO;
 using Jalriren.Core;
 

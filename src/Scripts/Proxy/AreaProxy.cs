@@ -3,11 +3,9 @@ using Jalriren.Battle;
 using System.Collections.Generic;
 using LitJson;
 using Jalriren.Core;
-using Jalriren.Selectors;
 using Jalriren.VO;
 using System.Linq;
 using Jalriren.Util;
-using Jalriren.MasterData;
 
 namespace Jalriren.Proxy
 {

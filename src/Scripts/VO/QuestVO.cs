@@ -1,4 +1,3 @@
-using QuarevanLib;
 using Jalriren.Core;
 
 namespace Jalriren.VO {

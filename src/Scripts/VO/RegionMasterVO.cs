@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Jalriren.Core;
-using QuarevanLib;
 
 namespace Jalriren.VO {
     [Serializable]
@@ -11,6 +10,9 @@ namespace Jalriren.VO {
             CHAR = 2,
             TOWER = 3
         }
+        public const int CATEGORY_MAIN = (int)KIND.MAIN;
+        public const int CATEGORY_CHARACTER = (int)KIND.CHAR;
+        public const int CATEGORY_TOWER = (int)KIND.TOWER;
         public int code;
         public string name;
 		public int kind;

@@ -2,7 +2,6 @@ using Jalriren.Core.AssetBundle;
 using Jalriren.Core;
 using System.Collections.Generic;
 using UniLinq;
-using QuarevanLib;
 
 namespace Jalriren.VO {
     public class SceneVO {
@@ -69,6 +68,9 @@ namespace Jalriren.VO {
         public const int SERIF_PANEL_TYPE_DEFAULT = 0;
         public const int SERIF_PANEL_SURPRISE = 1;
         public const int SERIF_PANEL_NARRATION = 2;
+        public static class SPEAKER_KIND_TYPE { public const int NONE = 0; }     // 話者なし(ナレーション)
+        public static class POSITION_KIND_TYPE { public const int NONE = 0; }    // 立ち位置なし
+        public static class EFFECT_TYPE { public const int NONE = 0; public const int VERTICAL_SHAKE = EFFECT_TYPE_SHAKE; }
 
         /// <summary>
         /// 背景画像のアセットバンドルパスを返却

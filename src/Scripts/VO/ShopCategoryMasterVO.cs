@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Jalriren.Core;
 using UniLinq;
-using QuarevanLib;
 
 namespace Jalriren.VO {
 	[Serializable]

@@ -8,6 +8,11 @@ namespace Jalriren.VO {
 			Default = 0,	// ふつうのTips
 			Shikihime = 1,	// ユニットTips
 		}
+		/// <summary>kind の値（Tips：文字のTips＝GameDefine.TIPS_TYPE.TEXT、DailyTopics：画像だけのお知らせ）</summary>
+		public static class Kind {
+			public const int Tips = 0;
+			public const int DailyTopics = 1;
+		}
         public int id;
 		public int code;
 		public int kind;

@@ -8,7 +8,6 @@ using Jalriren.Util;
 using Jalriren.Proxy;
 using Jalriren.Core;
 using Jalriren.VO;
-using Jalriren.Data;
 using Unity.IO.Compression;
 using Scenes.Shared;
 using UniLinq;

@@ -1,4 +1,3 @@
-using Jalriren.Tween;
 using Jalriren.Core;
 using Jalriren.Proxy;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using LitJson;
 using Jalriren.VO;
-using P31RestKit;
 using Jalriren.Proxy;
 using System.Text;
 using System.Security.Cryptography;

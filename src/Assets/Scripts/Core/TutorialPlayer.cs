@@ -120,7 +120,7 @@ namespace Jalriren.Core
 				}
 				StoryManager.Instance.storyPlay (stepVO.storyVO, () => {
 					StartCoroutine(PlayNextStep());
-				}, playAtOnce: false);
+				});
 				break;
 			case 2:
 				var target = _modalList.Find (x => x.name.Equals (stepVO.modal_name));

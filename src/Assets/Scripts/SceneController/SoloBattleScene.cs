@@ -3,16 +3,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using GameAPI;
 
 using Jalriren.Core;
-using Jalriren.KeepingAPI;
 using Jalriren.Sound;
 using Jalriren.VO;
 
 using Jalriren.Battle.UI;
 using Jalriren.Battle.Unit;
-using Jalriren.Battle.Stage;
 using Jalriren.Battle;
 
 namespace Jalriren.SceneController
@@ -170,7 +167,7 @@ namespace Jalriren.SceneController
 			var regionMaster = App.core.regionMasterDic[areaMasterVO.region_code];
 			switch (regionMaster.kind)
 			{
-				case (int)RegionMasterVO.Kind.WORLD_MAP:
+				case (int)RegionMasterVO.KIND.MAIN:
 					WorldMapSceneController.Load(regionMaster.code, () =>
 					{
 						SceneLoader.Instance.blackOutInLayer.BlackIn();
@@ -178,7 +175,7 @@ namespace Jalriren.SceneController
 					}, null, newPlayerFirstAreaMasterVO);
 					break;
 
-				case (int)RegionMasterVO.Kind.AREA_MAP_WITH_CHARACTER:
+				case (int)RegionMasterVO.KIND.CHAR:
 					CharMapSceneController.Load(regionMaster.required_shikihime_code, () =>
 					{
 						SceneLoader.Instance.blackOutInLayer.BlackIn();
@@ -186,7 +183,7 @@ namespace Jalriren.SceneController
 					});
 					break;
 
-				case (int)RegionMasterVO.Kind.TOWER:
+				case (int)RegionMasterVO.KIND.TOWER:
 					// NOTE:ひとまず気力の塔バトル後はダンジョンマップへ
 					TowerMasterVO towerMasterVO = null;
 					TowerMapSceneController.Load(towerMasterVO, () =>
@@ -217,8 +214,8 @@ namespace Jalriren.SceneController
 			int gClearAreaCode = App.core.currentBattleVO.area_code;
 			var areaMaster = App.core.areaMasterDic[gClearAreaCode];
 			var regionMaster = App.core.regionMasterDic[areaMaster.region_code];
-			var isInstance = areaMaster.kind == (int)AreaMasterVO.Kind.INSTANCE;
-			VoiceMasterVO.LoadVoice((int)VoiceMasterVO.Type.BATTLE_WIN, 0, 0, (voice) =>
+			var isInstance = areaMaster.kind == (int)AreaMasterVO.KIND.INSTANT_BATTLE;
+			VoiceMasterVO.LoadVoice((int)VoiceMasterVO.KIND_ENUM.WIN_BATTLE, 0, 0, (voice) =>
 			{
 				SoundManager.Instance.PlayVoice(voice.voice_path);
 				resultWindow.Initialize(battleResultVO, partyVOs, regionMaster.name + " " + areaMaster.name, false, ReturnMapScene, isInstance);
@@ -324,7 +321,7 @@ namespace Jalriren.SceneController
 		public void Surrender()
 		{
 			App.core.currentSoloBattle.Surrender();
-			VoiceMasterVO.LoadVoice((int)VoiceMasterVO.Type.BATTLE_LOSE, 0, 0, (voice) =>
+			VoiceMasterVO.LoadVoice((int)VoiceMasterVO.KIND_ENUM.LOSE_BATTLE, 0, 0, (voice) =>
 			{
 				SoundManager.Instance.PlayVoice(voice.voice_path);
 				StartCoroutine(ReturnMapSceneAfterWait());

@@ -1,5 +1,4 @@
 using Jalriren.Core;
-using Jalriren.Debugging;
 using Jalriren.SceneController;
 using UnityEngine;
 using UnityEngine.UI;

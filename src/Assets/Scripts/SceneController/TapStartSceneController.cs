@@ -8,7 +8,6 @@ using LitJson;
 using UnityEngine.Experimental.Director;
 using Facebook.Unity;
 using System;
-using P31RestKit;
 using UniRx;
 using TwitterKit.Unity;
 using Scenes.Development;
@@ -45,15 +44,13 @@ namespace Jalriren.SceneController
 			SceneLoader.Instance.blackOutInLayer.BlackOut(() => {
 				App.sceneLoader.ClearCachedScenes();
 				App.sceneLoader.LoadSceneAsync(
-					sceneName: "TapStart",
-					completed: null,
-					duration: (c) => {
+					newSceneName: "TapStart",
+					assetBundleLoadCallback: null,
+					beforeEnterCallback: (c) => {
 						Time.timeScale = 1;
 						App.core.isCancelLoadAssetBundle = false;
 						SceneLoader.Instance.blackOutInLayer.BlackIn();
-					},
-					playAtOnce: false,
-					forceDownloadNewScene: false
+					}
 				);
 			});
 		}
@@ -209,9 +206,7 @@ namespace Jalriren.SceneController
 				},
 	
 				yesText: "はい",
-				noText: "いいえ",
-
-				canCancel: true);
+				noText: "いいえ");
 
 			WindowManager.OpenWithModal(yesno);
 
@@ -318,8 +313,8 @@ namespace Jalriren.SceneController
 			initializeReqUrl = initializeReqUrl.TrimEnd('&');
 
 			App.webView.Show(
-				path: initializeReqUrl,
-				title: "お問い合わせ"
+				initializeReqUrl,
+				"お問い合わせ"
 			);
 		}
 

@@ -6,7 +6,6 @@ using Jalriren.Core;
 using Jalriren.SceneController;
 using Jalriren.VO;
 using LitJson;
-using Jalriren.Debugging;
 
 namespace Scenes.Shared
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Jalriren.Core;
 using Jalriren.SceneController;
-using Jalriren.Debugging;
 
 namespace Scenes.Shared
 {

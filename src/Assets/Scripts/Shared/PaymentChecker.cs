@@ -3,7 +3,6 @@ using UnityEngine;
 using Prime31;
 using Jalriren.SceneController;
 using Jalriren.Core;
-using Jalriren.Debugging;
 using Jalriren.VO;
 using LitJson;
 using Scenes.Shared;

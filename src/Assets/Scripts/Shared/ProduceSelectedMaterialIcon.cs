@@ -28,7 +28,7 @@ namespace Scenes.Shared {
 			}
 			else {
 				if (_keyRingIcon == null) {
-					_keyRingIcon = _createKeyRing.CreateKeyRingItem(null);
+					_keyRingIcon = _createKeyRing.CreateKeyRingItem();
 				}
 				_keyRingIcon.gameObject.SetActive(true);
 				_keyRingIcon.Initialize(_keyRingVO, true);

@@ -1,8 +1,5 @@
 using Jalriren.Core;
-using Jalriren.Core.ControllerCommander;
 using Jalriren.LocalDebug;
-using Common.Auth;
-using Common.Http;
 using System;
 using System.Linq;
 using System.Collections;
@@ -12,9 +9,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Jalriren.VO;
 using System.Threading;
-using Jalriren.CommonVo;
-using Pno.Code;
-using Code.UI.Online;
 
 namespace Jalriren.Util
 {
@@ -27,7 +21,7 @@ namespace Jalriren.Util
 		/// 〇詰めにする。
 		/// 例：ZeroPadding(1,3), ZeroPadding(12,3) --> "001","012"
 		/// </summary>
-		public static string ZeroPadding(int number, uint size)
+		public static string ZeroPadding(this int number, uint size)
 		{
 			var str = number.ToString("D");
 			while (str.Length < size) str = "0" + str;
@@ -112,7 +106,7 @@ namespace Jalriren.Util
 			WARN,
 			ERROR,
 		}
-		public static void Log(object msg, LogLevel level = LogLevel.INFO, bool doNotShowOnPanel = false)
+		public static void Log(this object msg, LogLevel level = LogLevel.INFO, bool doNotShowOnPanel = false)
 		{
             switch (level)
 			{
@@ -163,7 +157,7 @@ namespace Jalriren.Util
 		/// </summary>
 		/// <param name="number">数値</param>
 		/// <returns>カンマ付き文字列</returns>
-		public static string ConvertIntegerToCommaString(int number)
+		public static string ConvertIntegerToCommaString(this int number)
 		{
 			var digit = 0;
 			var ret = string.Empty;
@@ -334,7 +328,7 @@ namespace Jalriren.Util
 		/// <summary>
 		/// Rount to multi numbers.
 		/// </summary>
-		public static int RoundToMultiNumber(float source, int n)
+		public static int RoundToMultiNumber(this float source, int n)
 		{
 			return Mathf.RoundToInt(source / n) * n;
 		}

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using LitJson;
 using Jalriren.Core;
-using Jalriren.Extension;
 using Jalriren.Util;
 
 namespace Jalriren.VO

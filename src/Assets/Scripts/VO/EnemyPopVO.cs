@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Jalriren.Core;
-using Jalriren.Extension;
 
 namespace Jalriren.VO
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using LitJson;
-using Jalriren.Extension;
 using Jalriren.Util;
 using Jalriren.Core;
 using Jalriren.Core.AssetBundle;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Jalriren.Extension;
 
 namespace Jalriren.VO
 {

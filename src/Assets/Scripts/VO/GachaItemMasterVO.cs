@@ -22,7 +22,7 @@ namespace Jalriren.VO
 		{
 			get
 			{
-				if (item_master != null && item_master.kind == (int)ItemMasterVO.KIND.shikihime)
+				if (item_master != null && item_master.kind == (int)ItemMasterVO.ITEM_KIND.KATAGAMI)
 				{
 					if (App.core.shikihimeMasters.ContainsKey(item_master.kind_code))
 					{
@@ -37,7 +37,7 @@ namespace Jalriren.VO
 		{
 			get
 			{
-				if (item_master != null && item_master.kind != (int)ItemMasterVO.KIND.shikihime)
+				if (item_master != null && item_master.kind != (int)ItemMasterVO.ITEM_KIND.KATAGAMI)
 				{
 					if (App.core.keyRingMasterDic.ContainsKey(item_master.kind_code))
 					{

@@ -31,7 +31,7 @@ namespace Jalriren.VO
                 if (keyRingVO != null) return keyRingVO.master.rarity;
                 if (itemVO != null)
                 {
-                    if (itemVO.master.kind == (int)ItemMasterVO.KIND.shikihime)
+                    if (itemVO.master.kind == (int)ItemMasterVO.ITEM_KIND.KATAGAMI)
                     {
                         return Jalriren.Core.App.core.shikihimeMasters[itemVO.master.kind_code].first_rarity;
                     }

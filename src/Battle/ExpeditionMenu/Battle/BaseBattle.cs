@@ -4,33 +4,22 @@ using System.Collections.Generic;
 using LitJson;
 
 using Jalriren.Proxy;
-using Jalriren.ExpeditionMenu;
 using Jalriren.SceneController;
 using Jalriren.Core;
 using Jalriren.UI;
 using Jalriren.UI.Com;
-using Jalriren.ExpeditionMenu.UI;
-using Jalriren.StateMachine;
 using Jalriren.Effect;
 using Jalriren.Battle.Unit;
 using Jalriren.Battle.UI;
-using Jalriren.Battle.Effect;
-using Jalriren.Battle.Abilitys;
 using Jalriren.Sound;
-using Jalriren.Facebook;
 using Jalriren.VO;
 using Jalriren.Util;
-using Jalriren.GoogleAnalytics;
-using Jalriren.GameData;
 
 using Jalriren.Battle;
 using Jalriren.Battle.Unit;
 using Scenes.ExpeditionMenu.Battle;
-using Jalriren.Battle.Utility;
-using Jalriren.EventSystems;
 using System.Linq;
 
-using Jalriren.Battle.Casters;
 using Jalriren.Battle.BattleInfo;
 
 namespace Jalriren.Battle
@@ -108,6 +97,7 @@ namespace Jalriren.Battle
 
         public enum ReturnStatus {
             STAY,
+            NOTING = STAY,
             CANNOT_PAUSE,
             WON,
             LOSE
@@ -812,7 +802,7 @@ namespace Jalriren.Battle
 						});
 
                         // 破れた音声
-						VoiceMasterVO.LoadVoice(VoiceMasterVO.VoiceType.BATTLE_SCENE, 0, 0, (voice)=>{
+						VoiceMasterVO.LoadVoice((int)VoiceMasterVO.KIND_ENUM.LOSE_BATTLE, 0, 0, (voice)=>{
 							SoundManager.Instance.PlayVoice(voice.voice_path);
 						});
                     }
@@ -970,6 +960,11 @@ namespace Jalriren.Battle
             }
 
             return ReturnStatus.STAY;
+        }
+
+        // サブクラスが毎フレームの処理を足すためのフック(フレームは OnEnterFrame が進める)
+        public virtual void UpdateBattle()
+        {
         }
 
         protected virtual bool NoResponse()

@@ -6,7 +6,6 @@ using Jalriren.VO;
 using Scenes.Shared;
 using UniRx;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 namespace Scenes.Shop

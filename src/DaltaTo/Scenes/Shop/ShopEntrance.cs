@@ -4,7 +4,6 @@ using Jalriren.SceneController;
 using Jalriren.VO;
 using Scenes.Matching;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 namespace Scenes.Shop

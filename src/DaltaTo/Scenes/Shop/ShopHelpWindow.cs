@@ -30,21 +30,21 @@ namespace Scenes.Shop
 
             if (currencyItemsNum.Count >= App.core.shopMasterDic.Count)
             {
-                var keyRingPointNum = App.core.itemMasters.Values.FirstOrDefault(a => a.kind == (int) Item.KIND_CODE.KEYRING_POINT);
+                var keyRingPointNum = App.core.itemMasters.Values.FirstOrDefault(a => a.kind == (int) ItemMasterVO.ITEM_KIND.KEYRING_SOUL);
                 if (keyRingPointNum != null)
                 {
                     SceneLoader.Instance.LoadAssetBundleAsync(keyRingPointNum.asset_bundle_icon_path,
                         texture => { _keyRingPointNumImage.texture = (Texture) texture; });
                 }
 
-                var yomiPointNum = App.core.itemMasters.Values.FirstOrDefault(a => a.kind == (int) Item.KIND_CODE.YOMI_POINT);
+                var yomiPointNum = App.core.itemMasters.Values.FirstOrDefault(a => a.kind == (int) ItemMasterVO.ITEM_KIND.YOMI_SOUL);
                 if (yomiPointNum != null)
                 {
                     SceneLoader.Instance.LoadAssetBundleAsync(yomiPointNum.asset_bundle_icon_path,
                         texture => { _yomiPointNumImage.texture = (Texture) texture; });
                 }
 
-                var shikihimePointNum = App.core.itemMasters.Values.FirstOrDefault(a => a.kind == (int) Item.KIND_CODE.SHIKIHIME_POINT);
+                var shikihimePointNum = App.core.itemMasters.Values.FirstOrDefault(a => a.kind == (int) ItemMasterVO.ITEM_KIND.SHIKIHIME_SOUL);
                 if (shikihimePointNum != null)
                 {
                     SceneLoader.Instance.LoadAssetBundleAsync(shikihimePointNum.asset_bundle_icon_path,

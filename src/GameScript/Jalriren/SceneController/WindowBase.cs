@@ -236,7 +236,7 @@ namespace Jalriren.SceneController
 		/// <summary>
 		/// Raises the animation open event.
 		/// </summary>
-		public virtual void AnimationOpen (float animationSec)
+		public virtual void AnimationOpen (float animationSec = WindowManager.DEFAULT_ANIMATION_SEC)
 		{
 		    gameObject.SetActive(true);
 

@@ -236,10 +236,10 @@ namespace Jalriren.SceneController
         /// <param name="yesButtonLabel">Yes button label.</param>
         /// <param name="noButtonLabel">No button label.</param>
         /// <param name="animation">If set to <c>true</c> animation.</param>
-		public static YesNoWindow Build(string titleStr, string mainStr, Action onYesClick, Action onNoClick = null, string yesButtonLabel = "はい", string noButtonLabel = "いいえ", bool animation = true)
+		public static YesNoWindow Build(string title, string message, Action onYes, Action onNo = null, string yesText = "はい", string noText = "いいえ", bool animation = true)
         {
 			var window = Instantiate(WindowManager.yesNoWindowPrefab).GetComponent<YesNoWindow>();
-			window.Initialize(titleStr, mainStr, onYesClick, onNoClick, yesButtonLabel, noButtonLabel, animation);
+			window.Initialize(title, message, onYes, onNo, yesText, noText, animation);
             return window;
         }
 

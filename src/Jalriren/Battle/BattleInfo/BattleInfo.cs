@@ -1,3 +1,4 @@
+global using BattleInfo = Jalriren.Battle.BattleInfo;
 using System.Collections.Generic;
 
 namespace Jalriren.Battle.BattleInfo

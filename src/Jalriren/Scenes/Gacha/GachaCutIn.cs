@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalriren.Sound;
-using Jalriren.UIComponent;
 using Jalriren.VO;
 using Jalriren.Core;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using Jalriren.Core;
 using Jalriren.SceneController;
 using Jalriren.VO;
-using P31RestKit;
 using Scenes.Shared;
 using UnityEngine;
 using UnityEngine.UI;
@@ -46,7 +45,7 @@ namespace Scenes.Shop
 
             _haveSmallGoldNum.text = smallCoinMaster.have_num.ToString();
 
-            var moneyMaster = App.core.itemMasters.FirstOrDefault(a => a.Value.kind == (int) Item.KIND_CODE.MONEY).Value;
+            var moneyMaster = App.core.itemMasters.FirstOrDefault(a => a.Value.kind == (int) ItemMasterVO.ITEM_KIND.MONEY).Value;
             _moneyIcon.SetItemIcon(moneyMaster);
 
             var largeCoinMoneyNum = largeCoinMaster.have_num * largeCoinMaster.kind_code;

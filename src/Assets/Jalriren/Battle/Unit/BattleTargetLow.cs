@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalriren.Core;
-using Jalriren.Localize;
 using Jalriren.Util;
 using Jalriren.VO;
 using Jalriren.Battle.UI;

@@ -1,9 +1,7 @@
 using Jalriren.Battle.UI;
 using Jalriren.Core;
-using Jalriren.Master;
 using Jalriren.Util;
 using Jalriren.VO;
-using Jalriren.Localize;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -27,6 +27,7 @@ namespace Jalriren.VO
 		public int story_code;
 
 		public const int MAX_MISSION_NUM = 3;
+		public const int SCENE = (int)KIND.STORY;	// ストーリーを再生するエリア
 
 		public int region_kind {
 			get {

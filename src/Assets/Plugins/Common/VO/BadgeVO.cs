@@ -7,7 +7,7 @@ using Jalriren.Util;
 using Jalriren.Battle;
 using Jalriren.Core;
 using UniRx;
-using Jalriren.Scenes.Shared;
+using Scenes.Shared;
 
 namespace Jalriren.VO
 {

@@ -37,7 +37,7 @@ namespace Jalriren.Proxy
 		public void UseSpeedTicket(List<int> partyIndexes, int areaCode, int useNum, Action<List<BattleRewardVO>> callback)
 		{
 			JsonData jsonData = new JsonData();
-			jsonData["party_indexes"] = partyIndexes.ToJsonData<int>();
+			jsonData["party_indexes"] = partyIndexes.ToJsonData();
 			jsonData["area_code"] = areaCode;
 			jsonData["num"] = useNum;
 			base.loader.PostJSON("/api/battles/use_speed_ticket.json", jsonData, delegate(JsonData json)

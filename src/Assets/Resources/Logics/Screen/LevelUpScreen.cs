@@ -4,12 +4,8 @@ using UniRx;
 using System;
 using Jalriren.Util;
 using Jalriren.Core;
-using Jalriren.Json.Parse.Master;
 using Jalriren.VO;
 using Jalriren.Sound;
-using Jalriren.Http;
-using Jalriren.Api;
-using Jalriren.Sound.BGM;
 using Jalriren.UI;
 
 namespace Jalriren.SceneController

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using UniRx;
-using Jalriren.Json.Parse.Master;
 using Jalriren.Util;
 
 namespace Jalriren.SceneController

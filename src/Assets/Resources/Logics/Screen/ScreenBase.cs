@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalriren.Util;
-using Jalriren.Json.Parse.Master;
 
 namespace Jalriren.SceneController
 {

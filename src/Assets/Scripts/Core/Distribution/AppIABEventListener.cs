@@ -65,6 +65,8 @@ namespace Prime31
 			SceneLoader.Instance.HideHTTPConnectionModal();
 		}
 
+		void queryInventorySucceededEvent(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus) { Debug.logger.Log("queryInventorySucceededEvent: " + purchases.Count); }
+
 		void queryInventoryFailedEvent(string error)
 		{
 			Debug.logger.Log("queryInventoryFailedEvent: " + error);

@@ -24,7 +24,7 @@ namespace Jalriren.Proxy {
                 if (callback != null) {
                     callback();
                 }
-            }, showLoadingTips: showTips);
+            }, showTips: showTips);
         }
 
 
@@ -102,7 +102,7 @@ namespace Jalriren.Proxy {
         }
 
         // マッチングにスタンプを送信する
-        public void Stamp(string stampName, System.Action callback)
+        public void Stamp(string stampName, System.Action callback = null)
         {
             JsonData json = new JsonData();
             json["stamp_name"] = stampName;
@@ -110,7 +110,7 @@ namespace Jalriren.Proxy {
                 if (callback != null) {
                     callback();
                 }
-            }, showNetworkLoading: false);
+            }, isShowModal: false);
         }
 
         // マッチングをpollする
@@ -125,7 +125,7 @@ namespace Jalriren.Proxy {
                 if (callback != null) {
                     callback();
                 }
-            }, error_callback, showNetworkLoading: false);
+            }, error_callback, isShowModal: false);
         }
 
         private ReactiveCollection<MatchingVO> BuildMatchingVOs(JsonData json, ReactiveCollection<MatchingVO> vos)

@@ -18,7 +18,7 @@ namespace Scenes.Produce {
 			_keyRingNumText.text = App.core.itemMasters.FirstOrDefault(x => x.Value.kind == 12).Value.have_num.ToString(); 
 		}
 
-		public void SetData(int num, int value) {
+		public void SetData(int num = 0, int value = 0) {
 			_sellNumText.text = num.ToString();
 			_getSoulText.text = value.ToString();
 		}

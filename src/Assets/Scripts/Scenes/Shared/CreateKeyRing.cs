@@ -22,7 +22,7 @@ namespace Scenes.Shared
 			Keyring.gameObject.SetActive(true);
 			if (keyRingVO != null)
 			{
-				Keyring.GetComponent<KeyRingIcon>().Initialize(keyRingVO, showDialogOnTap: false);
+				Keyring.GetComponent<KeyRingIcon>().Initialize(keyRingVO);
 			}
 			Destroy(this.gameObject);
 			return Keyring.GetComponent<KeyRingIcon>();

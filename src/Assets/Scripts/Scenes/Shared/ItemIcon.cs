@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Jalriren.Core;
 using Jalriren.VO;
 using System;
-using DG.Tweening;
 
 namespace Scenes.Shared
 {

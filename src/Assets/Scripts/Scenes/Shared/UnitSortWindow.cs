@@ -5,10 +5,8 @@ using UnityEngine;
 using UniRx;
 using UnityEngine.UI;
 using Jalriren.VO;
-using Jalriren.Service;
 using Jalriren.Util;
 using Jalriren.Core;
-using SmartLocalization;
 
 namespace Scenes.Shared
 {

@@ -49,7 +49,7 @@ namespace Scenes.WorldMap
         {
             get
             {
-                return _towerVO == null ? PartyVO.KINDS.PARTY : PartyVO.KINDS.RAID;
+                return _towerVO == null ? PartyVO.KINDS.MAIN : PartyVO.KINDS.TOWER;
             }
         }
 

@@ -1,15 +1,11 @@
 namespace Jalriren.Battle {
     using Jalriren.Core;
-    using Jalriren.Network;
     using Jalriren.SceneController;
     using Jalriren.Util;
     using Jalriren.VO;
-    using Jalriren.VO.Define;
-    using SgLib;
     using System;
     using System.Runtime.CompilerServices;
     using UniRx;
-    using Urasandesu.NAnonym.Linq;
     using UnityEngine;
 
     public class RaidBattle : BaseBattle {

@@ -3,12 +3,9 @@ namespace Jalriren.Battle {
     using Jalriren.SceneController;
     using Jalriren.Util;
     using Jalriren.VO;
-    using Jalriren.VO.Define;
-    using SgLib;
     using System;
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;
-    using Urasandesu.NAnonym.Linq;
     using UnityEngine;
 
     public class SoloBattle : BaseBattle {

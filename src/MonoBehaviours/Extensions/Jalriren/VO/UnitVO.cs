@@ -15,6 +15,7 @@ namespace Jalriren.VO
     }
 
     public const int MAX_RARITY = 5;  // 式姫の最大レアリティ(星の数)
+    public static class UnitType { public const int PLAYER = BattleVO.UNIT_TYPE_PLAYER; public const int ENEMY = BattleVO.UNIT_TYPE_ENEMY; }  // バトル中のユニット種別
 
     public readonly static string[] STATUS_LIST = new string[] {  // 全式姫共通のステータス
       STATUS_HP,

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Jalriren.Core;
-using Jalriren.Item;
 using Jalriren.UI;
 using Jalriren.VO;
 using UnityEngine;

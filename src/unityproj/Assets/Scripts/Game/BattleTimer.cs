@@ -1,6 +1,5 @@
 using System.Linq;
 using Jalriren.Core;
-using Jalriren.Item;
 using Jalriren.UI;
 using Jalriren.Util;
 using Jalriren.VO;

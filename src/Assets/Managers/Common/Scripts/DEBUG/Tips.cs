@@ -49,9 +49,9 @@ namespace Jalriren.SceneController {
         public string NextDownloadImagePath() {
 			List<TipsVO> list;
 		    if (UnityEngine.Random.Range (0, 10) < 5) {
-			    list = tipsVOList.Where (vo => vo.kind == TipsVO.Kind.DailyTopics).ToList();
+			    list = tipsVOList.Where (vo => vo.kind == (int)TipsVO.TipsKind.Shikihime).ToList();
 		    } else {
-			    list = tipsVOList.Where (vo => vo.kind == TipsVO.Kind.Tips).ToList();
+			    list = tipsVOList.Where (vo => vo.kind == (int)TipsVO.TipsKind.Default).ToList();
 		    }
 
 		    // 存在するのか

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Jalriren.Core;
-using Jalriren.Json.Parse.Master;
 using Jalriren.SceneController;
 using Jalriren.Util;
 using Jalriren.Sound;

@@ -8,9 +8,7 @@ using Jalriren.SceneController;
 using Jalriren.UI;
 using Jalriren.VO;
 using Jalriren.Core;
-using Jalriren.Utils;
 using Scenes.Shared;
-using Jalriren.GameData.Script;
 using Jalriren;
 
 namespace Scenes.WorldMap
@@ -46,7 +44,7 @@ namespace Scenes.WorldMap
 
 		private PartyVO.KINDS partyKind {
 			get {
-				return _towerVO == null ? PartyVO.KINDS.NORMAL : PartyVO.KINDS.TOWER;
+				return _towerVO == null ? PartyVO.KINDS.MAIN : PartyVO.KINDS.TOWER;
 			}
 		}
 

@@ -1,4 +1,3 @@
-using Jalriren.Common;
 using Jalriren.Core;
 using Jalriren.Util;
 using Jalriren.VO;

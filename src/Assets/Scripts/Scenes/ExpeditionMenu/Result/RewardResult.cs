@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using Jalriren.Core;
 using Jalriren.VO;
-using Scenes.Common;
 using System.Linq;
 using Jalriren.Sound;
 using Jalriren.SceneController;
@@ -137,7 +136,7 @@ namespace Scenes.ExpeditionMenu.Result
 					find.num += itemVO.num;
 				}
 			}
-			aggregatedItemVOs = aggregatedItemVOs.OrderByDescending(a => a.master.kind == (int)ItemVO.Kind.KATAGAMI).ToList();
+			aggregatedItemVOs = aggregatedItemVOs.OrderByDescending(a => a.master.kind == (int)ItemMasterVO.ITEM_KIND.KATAGAMI).ToList();
 			battleRewardVO.itemVOs = aggregatedItemVOs;
 
 			#endregion
@@ -247,7 +246,7 @@ namespace Scenes.ExpeditionMenu.Result
 		{
 			if (_rewardKatagamiAnimation != null)
 			{
-				if (_createdItemListItems.Find(a => a._itemVO.master.kind == (int)ItemVO.Kind.KATAGAMI) != null)
+				if (_createdItemListItems.Find(a => a._itemVO.master.kind == (int)ItemMasterVO.ITEM_KIND.KATAGAMI) != null)
 				{
 					var animator = Instantiate(_rewardKatagamiAnimation).GetComponent<RewardKatagamiAnimation>();
 					animator.transform.SetParent(Jalriren.SceneController.MovieManager.instance.transform, false);

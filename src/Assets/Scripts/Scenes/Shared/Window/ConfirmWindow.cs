@@ -59,12 +59,12 @@ namespace Jalriren.SceneController
       });
     }
 
-    public static ConfirmWindow Build(string titleStr, string mainStr, System.Action onConfirmClick = null)
+    public static ConfirmWindow Build(string title, string message, System.Action onConfirm = null)
     {
       GameObject obj = GameObject.Instantiate(WindowManager.confirmWindowPrefab);
       ConfirmWindow confirmWindowScript = obj.GetComponent<ConfirmWindow>();
 
-      confirmWindowScript.Initialize(titleStr, mainStr, onConfirmClick);
+      confirmWindowScript.Initialize(title, message, onConfirm);
 
       return confirmWindowScript;
     }

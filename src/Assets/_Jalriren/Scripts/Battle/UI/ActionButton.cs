@@ -5,9 +5,6 @@ using UnityEngine.EventSystems;
 using Jalriren.Core;
 using Jalriren.VO;
 using Jalriren.Util;
-using Jalriren.Utils;
-using Jalriren.VO.Define;
-using Jalriren.Network;
 using Jalriren.SceneController;
 using Jalriren.Battle.Unit;
 

@@ -3,6 +3,7 @@ using Jalriren.Core;
 using Jalriren.VO;
 using Scenes.UnitMenu;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Jalriren.SceneController
 {

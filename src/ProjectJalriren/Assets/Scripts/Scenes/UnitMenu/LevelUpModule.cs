@@ -3,13 +3,11 @@ using Jalriren.SceneController;
 using Jalriren.VO;
 using UniRx;
 using UniRx.Triggers;
-using UniRx.Toolkit;
 using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using Jalriren.UI;
-using UnityEngine.UI.Extensions;
 using UnityEngine.UI;
 using System.Linq;
 

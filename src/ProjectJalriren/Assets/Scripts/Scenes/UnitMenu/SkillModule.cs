@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Jalriren.Core;
-using Scenes.Mileage;
 
 namespace Scenes.UnitMenu
 {

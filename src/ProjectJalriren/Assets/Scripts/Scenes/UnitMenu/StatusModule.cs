@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Jalriren.Core;
 using Scenes.Shared;
-using P31RestKit;
 using UniRx;
 using LitJson;
 using Jalriren.UI;

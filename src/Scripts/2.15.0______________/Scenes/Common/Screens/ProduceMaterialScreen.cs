@@ -108,7 +108,7 @@ namespace Jalriren.SceneController
             List<KeyRingVO> sortedKeyringList = keyringList.OrderByDescending(a => a.id).ToList();
             screen.Initialize(_keyRingVO, sortedKeyringList, _selectedMaterialVOList, GetComponent<ProduceMaterialScreen>());
 
-            ScreenManager.Open(screen, false, forPush: true);
+            ScreenManager.Open(screen, false);
         }
 
         public void OnClickDecideButton()

@@ -1,7 +1,6 @@
 using Jalriren.Core;
 using Jalriren.Core.AssetBundle;
 using Jalriren.Sound;
-using Jalriren.UI.EventTrigger;
 using Jalriren.VO;
 using Scenes.ExpeditionMenu.Battle;
 using System.Collections.Generic;
@@ -9,7 +8,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-using TM = Jalriren.Battle.Unit.BattleTargetLow.TargetMark;
 using Jalriren.Battle.Unit;
 
 namespace Jalriren.Battle.UI

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Jalriren.Extension;
 
 namespace Jalriren.Battle.UI
 {

@@ -1,5 +1,4 @@
 using Jalriren.Battle.Unit;
-using Jalriren.Common;
 using Jalriren.Core.AssetBundle;
 using Jalriren.VO;
 using System;

@@ -5,7 +5,6 @@ using Jalriren.VO;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TM = Jalriren.Battle.Unit.BattleTargetLow.TargetMark;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -1,10 +1,8 @@
 using Jalriren.Battle.BattleInfo;
-using Jalriren.Common;
 using Jalriren.Core.AssetBundle;
 using Jalriren.UI;
 using Jalriren.Util;
 using Jalriren.VO;
-using JetBeansLib.Utility;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using Jalriren.UI;
 using Jalriren.VO;
-using HoloToolkit.Unity;
 using Scenes.ExpeditionMenu.Battle;
 using UnityEngine;
 using UnityEngine.UI;

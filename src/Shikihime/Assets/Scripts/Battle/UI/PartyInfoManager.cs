@@ -1,5 +1,4 @@
 using Jalriren.VO;
-using DataModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,8 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Jalriren.VO;
 using Jalriren.Core;
-using Jalriren.Core.Proxy;
-using Jalriren.Protos;
 using Jalriren.SceneController;
 using Jalriren.Util;
 using Jalriren.Sound;

@@ -24,12 +24,12 @@ namespace Scenes.WorldMap
         public void OnClickDecisionButton()
         {
             this._useSpeedTicket();
-            this.AnimationClose((System.Action)null);
+            this.AnimationClose();
         }
 
         public void OnclickCancelButton()
         {
-            this.AnimationClose((System.Action)null);
+            this.AnimationClose();
         }
 
         protected override void Dispose()

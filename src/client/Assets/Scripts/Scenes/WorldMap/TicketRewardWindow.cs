@@ -85,7 +85,7 @@ namespace Scenes.WorldMap
             App.proxy.unitProxy.LoadSelfUnits((System.Action)(() => { this._callBack();}));
             RewardResult component = this._rewardResultGO.GetComponent<RewardResult>();
             component.Reset();
-            this.AnimationClose((System.Action)null);
+            this.AnimationClose();
         }
     }
 }

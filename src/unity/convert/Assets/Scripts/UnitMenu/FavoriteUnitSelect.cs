@@ -1,5 +1,4 @@
 using Jalriren.Core;
-using Scenes.Mypage;
 using Scenes.Shared;
 using Scenes.UnitMenu.UnitsList;
 using System;

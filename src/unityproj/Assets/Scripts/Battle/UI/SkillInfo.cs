@@ -1,4 +1,3 @@
-using Jalriren.Resource;
 using Jalriren.VO;
 using Scenes.ExpeditionMenu.Battle;
 using UnityEngine;

@@ -26,8 +26,7 @@ namespace Jalriren.Battle.UI
                 onYes:      () => App.proxy.battleProxy.Surrender(null),
                 onNo:       null,
                 yesText:    "はい",
-                noText:     "いいえ",
-                isCloseOverlayLayerOnTouchEnding : true
+                noText:     "いいえ"
             );
 
 			WindowManager.OpenWithModal( yesNoWindow );

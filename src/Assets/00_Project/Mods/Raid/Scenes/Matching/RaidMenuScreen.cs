@@ -112,7 +112,7 @@ namespace Scenes.Matching
 
             _nextUpdateSec.Value = Utils.GetNextDaySec();
 
-            _eventButton.SetActive(enemyPopVOList.FindAll(a => a.kind == EnemyPopVO.KINDS.EVENT_BOSS).Count() != 0);
+            _eventButton.SetActive(enemyPopVOList.FindAll(a => a.kind == (int)EnemyPopVO.KIND.EVENT).Count() != 0);
         }
 
         public void UpdateTodayRaid()
@@ -154,7 +154,7 @@ namespace Scenes.Matching
                     _roomList.gameObject.SetActive(false);
                     _bossList.gameObject.SetActive(true);
                     _todayBossButtonImage.sprite = _selectedFrame;
-                    var todayEnemyPopVOList = _enemyPopVOList.Where(vo => vo.kind == EnemyPopVO.KINDS.TODAY_BOSS).ToList();
+                    var todayEnemyPopVOList = _enemyPopVOList.Where(vo => vo.kind == (int)EnemyPopVO.KIND.TODAY).ToList();
                     _roomList.ClearRoomList();
                     _bossList.Initialize(todayEnemyPopVOList, OnClickDifficultyCallBack, false);
                     break;
@@ -162,7 +162,7 @@ namespace Scenes.Matching
                     _roomList.gameObject.SetActive(false);
                     _bossList.gameObject.SetActive(true);
                     _normalBossButtonImage.sprite = _selectedFrame;
-                    var normalEnemyPopVOList = _enemyPopVOList.Where(vo => vo.kind == EnemyPopVO.KINDS.NORMAL_BOSS).ToList();
+                    var normalEnemyPopVOList = _enemyPopVOList.Where(vo => vo.kind == (int)EnemyPopVO.KIND.NORMAL).ToList();
                     _roomList.ClearRoomList();
                     _bossList.Initialize(normalEnemyPopVOList, OnClickDifficultyCallBack, false);
                     break;
@@ -177,7 +177,7 @@ namespace Scenes.Matching
                     _bossList.gameObject.SetActive(true);
                     _EventBossButtonImage.sprite = _eventSelectedFrame;
                     var eventEnemyPopVOList =
-                        _enemyPopVOList.Where(vo => vo.kind == EnemyPopVO.KINDS.EVENT_BOSS).ToList();
+                        _enemyPopVOList.Where(vo => vo.kind == (int)EnemyPopVO.KIND.EVENT).ToList();
                     _roomList.ClearRoomList();
                     _bossList.Initialize(eventEnemyPopVOList, OnClickDifficultyCallBack, true);
                     break;

@@ -32,7 +32,7 @@ namespace Scenes.Matching
             ClearList();
 
             // パーティの設定数分作成する
-            var userParties = App.core.partyVOs.Where(a => a.kind == PartyVO.KINDS.MAIN).OrderBy(vo => vo.index);
+            var userParties = App.core.partyVOs.Where(a => a.kind == (int)PartyVO.KINDS.MAIN).OrderBy(vo => vo.index);
             for (int i = 0; i < 5; i++)
             {
                 var partyVO = userParties.FirstOrDefault(a => a.index == i) ?? new PartyVO { index = i };

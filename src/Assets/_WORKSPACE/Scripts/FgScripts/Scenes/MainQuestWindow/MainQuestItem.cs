@@ -31,7 +31,7 @@ namespace Jalriren.SceneController
 		[SerializeField]
 		private Button _mainButton;
 		[SerializeField]
-		private Jalriren.Scenes.Shared.ItemIcon _itemIcon;
+		private Scenes.Shared.ItemIcon _itemIcon;
 		[SerializeField]
 		private GameObject _rewardGauge;
 		[SerializeField]

@@ -1,4 +1,3 @@
-using Jalriren.Settings;
 using Jalriren.Core;
 using Jalriren.VO;
 using Scenes.Shared;

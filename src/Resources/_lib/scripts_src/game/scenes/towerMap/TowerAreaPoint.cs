@@ -1,12 +1,10 @@
 using Jalriren.SceneController;
-using Jalriren.Utils;
 using Jalriren.VO;
 using Jalriren.Core;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Linq;
-using DG.Tweening;
 using Jalriren.UI;
 
 namespace Scenes.WorldMap

@@ -1,5 +1,4 @@
 using Jalriren.SceneController;
-using Jalriren.Utils;
 using Jalriren.VO;
 using Jalriren.Core;
 using UnityEngine;
@@ -7,7 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
 using Jalriren.UI;
 
 namespace Scenes.WorldMap
@@ -226,7 +224,7 @@ namespace Scenes.WorldMap
 					_mapInfo.SetActive(true);
 				}
 			});
-			ScreenManager.Open(areaInfoScreen, addBackIcon: false, showBackKeyButton: true, showHomeButton: true);
+			ScreenManager.Open(areaInfoScreen);
 		}
 
 		/// <summary>
@@ -243,7 +241,7 @@ namespace Scenes.WorldMap
 					_mapInfo.SetActive(true);
 				}
 			});
-			ScreenManager.Open(wallInfoScreen, addBackIcon: false, showBackKeyButton: true, showHomeButton: true);
+			ScreenManager.Open(wallInfoScreen);
 		}
 
 		#endregion
@@ -253,7 +251,7 @@ namespace Scenes.WorldMap
 		{
 			var charMapSelectScreen = Object.Instantiate<GameObject>(_charMapSelectScreenPrefab).GetComponent<CharMapSelectScreen>();
 			charMapSelectScreen.Initialize(OnClickCharMapListItem);
-			ScreenManager.Open(charMapSelectScreen, showBackKeyButton: true, showHomeButton: true);
+			ScreenManager.Open(charMapSelectScreen);
 		}
 		public void OnClickMainAreaButton()
 		{
@@ -287,7 +285,7 @@ namespace Scenes.WorldMap
 				UpdateData();
 			});
 
-			ScreenManager.Open(selectReviveUnitScreen, showBackKeyButton: true, showHomeButton: true);
+			ScreenManager.Open(selectReviveUnitScreen);
 
 		}
 		private int GetCurrentRegionIndex()
@@ -394,11 +392,11 @@ namespace Scenes.WorldMap
 				Jalriren.SceneController.WindowManager.OpenWithModal(Jalriren.SceneController.ConfirmWindow.Build(
 				title: "確認",
 				message: "残り時間が尽きたため、ホーム画面に戻ります。",
-				onSelected: () =>
+				onConfirm: () =>
 				{
 					WindowManager.CloseAllWindow();
 					ScreenManager.CloseAllScreen();
-					Jalriren.SceneController.GardenSceneController.Load(isSkipOnGarden: false);
+					Jalriren.SceneController.GardenSceneController.Load(false);
 				}));
 
 			}

@@ -88,7 +88,7 @@ namespace Scenes.ExpeditionMenu.Result
         {
             if (this._onClickClose != null)
                 this._onClickClose();
-            this.AnimationClose((System.Action)null);
+            this.AnimationClose();
         }
     }
 }

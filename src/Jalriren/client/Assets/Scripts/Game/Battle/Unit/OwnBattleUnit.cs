@@ -1,7 +1,6 @@
 using UnityEngine;
 using Jalriren.Battle.BattleInfo;
 using Jalriren.VO;
-using Jalriren.Server;
 
 namespace Jalriren.Battle.Unit {
 	public class OwnBattleUnit : PlayerBattleUnit {

@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using Jalriren.VO;
+using UnityEngine;
+
+namespace Scenes.UnitMenu.UnitsList
+{
+	/// <summary>
+	/// ユニット一覧 (UnitsListItem を並べるスクロールリスト)
+	/// </summary>
+	public class UnitsListScrollView : TableViewController<UnitsListItemVO>
+	{
+		[SerializeField] float _cellWidthAtIndex = 128;
+		[SerializeField] float _cellHeightAtIndex = 128;
+
+		// 表示したことのあるセル (UnitsListItem が自分で登録する)
+		public List<UnitsListItem> _unitsItemList = new List<UnitsListItem>();
+
+		public void Init(List<UnitsListItemVO> vos, bool fixPos = true)
+		{
+			tableData = vos;
+			UpdateContents(fixPos);
+		}
+
+		// 同じユニットのデータを新しい UnitVO に差し替える
+		public void UpdateTableData(UnitVO unitVO)
+		{
+			foreach (var vo in tableData)
+			{
+				if (vo.unitVO.id == unitVO.id)
+				{
+					vo.unitVO = unitVO;
+				}
+			}
+		}
+
+		// unitVO のセルだけを選択中にする
+		public void UpdateTableDataIsSelected(UnitVO unitVO)
+		{
+			foreach (var vo in tableData)
+			{
+				vo.isSelected = vo.unitVO == unitVO;
+			}
+		}
+
+		protected override float CellWidthAtIndex(int index)
+		{
+			return _cellWidthAtIndex;
+		}
+
+		protected override float CellHeightAtIndex(int index)
+		{
+			return _cellHeightAtIndex;
+		}
+	}
+}

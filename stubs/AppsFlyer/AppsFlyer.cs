@@ -1,0 +1,18 @@
+// Stand-in for the AppsFlyer Unity plugin (AppsFlyer): sends nothing, records each call in Calls for tests.
+using System.Collections.Generic;
+
+public class AppsFlyer
+{
+	// one entry per call: method name, then its arguments
+	public static readonly List<object[]> Calls = new List<object[]>();
+
+	public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
+	{
+		Calls.Add(new object[] { "trackRichEvent", eventName, eventValues });
+	}
+
+	public static void setCustomerUserID(string customerUserID)
+	{
+		Calls.Add(new object[] { "setCustomerUserID", customerUserID });
+	}
+}

@@ -1,0 +1,73 @@
+// Stand-in for the Unity engine: Animator (Unity 5: a DirectorPlayer), AnimatorStateInfo, ParticleSystem.
+// No clips or particle data exist here: a state lasts one second, a particle system plays once for Unity's default 5 s.
+// Both run on Time (scaled game time), counted from the first time the code touches them.
+using System;
+
+namespace UnityEngine.Experimental.Director
+{
+	public class DirectorPlayer : Behaviour
+	{
+		internal bool stopped;
+		public void Stop() { stopped = true; }
+	}
+}
+
+namespace UnityEngine
+{
+	public struct AnimatorStateInfo
+	{
+		public float normalizedTime { get; internal set; }
+	}
+
+	public class Animator : Experimental.Director.DirectorPlayer
+	{
+		float stateTime, last = -1, spd = 1f;
+		void Advance()
+		{
+			float now = Time.time;
+			if (last >= 0 && !stopped) stateTime += (now - last) * spd;
+			last = now;
+		}
+		public float speed { get { return spd; } set { Advance(); spd = value; } }
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Restart(normalizedTime); }
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { Restart(normalizedTime); }
+		void Restart(float normalizedTime)
+		{
+			Advance();
+			stopped = false;
+			stateTime = float.IsNegativeInfinity(normalizedTime) ? 0 : normalizedTime;
+		}
+		public void SetTime(double time) { Advance(); stateTime = (float)time; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			Advance();
+			return new AnimatorStateInfo { normalizedTime = stateTime };
+		}
+	}
+
+	public sealed class ParticleSystem : Component
+	{
+		const float Duration = 5f;
+		bool playing = true, paused;
+		float t, last = -1;
+		void Advance()
+		{
+			float now = Time.time;
+			if (last >= 0 && playing && !paused) t = Math.Min(Duration, t + now - last);
+			last = now;
+			if (t >= Duration) playing = false;
+		}
+		public bool isPlaying { get { Advance(); return playing && !paused; } }
+		public bool isPaused { get { Advance(); return paused; } }
+		public bool isStopped { get { Advance(); return !playing && !paused; } }
+		public float time { get { Advance(); return t; } }
+		public void Play()
+		{
+			Advance();
+			if (!paused && !playing) t = 0;
+			playing = true; paused = false;
+		}
+		public void Stop() { Advance(); playing = paused = false; t = 0; }
+		public void Pause() { Advance(); if (playing) paused = true; }
+	}
+}

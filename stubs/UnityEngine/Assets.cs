@@ -1,0 +1,78 @@
+// Stand-in for the Unity engine: assets (Resources, ScriptableObject, TextAsset, AssetBundleManifest, Caching, JsonUtility).
+// Assets the machine does not have come back as blank placeholders of the asked type.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json;
+using System.Text.Json.Serialization.Metadata;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+		public static Object Load(string path, Type type)
+		{
+			if (type == typeof(GameObject)) { var go = new GameObject(path) { isAsset = true, keepOnLoad = true }; EngineHost.MarkPlaceholder(go); return go; }
+			var o = (Object)Placeholders.Blank(type);
+			o.name = path;
+			return o;
+		}
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
+	}
+
+	public class AssetBundle : Object
+	{
+		public T LoadAsset<T>(string name) where T : Object { return Resources.Load<T>(name); }
+		public AssetBundleRequest LoadAssetAsync(string name) { return new AssetBundleRequest { isDone = true }; }
+		public void Unload(bool unloadAllLoadedObjects) { }
+	}
+
+	// The asset's type is not known here: asset is null, callers ask LoadAsset<T> for a blank of their type.
+	public class AssetBundleRequest : AsyncOperation
+	{
+		public Object asset { get { return null; } }
+	}
+
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject { return (T)Activator.CreateInstance(typeof(T), true); }
+	}
+
+	public class TextAsset : Object
+	{
+		public string text { get; internal set; } = "";
+	}
+
+	public struct Hash128
+	{
+		public override string ToString() { return "00000000000000000000000000000000"; }
+	}
+
+	public class AssetBundleManifest : Object
+	{
+		public Hash128 GetAssetBundleHash(string assetBundleName) { return new Hash128(); }
+	}
+
+	// Nothing is cached on this machine.
+	public static class Caching
+	{
+		public static long maximumAvailableDiskSpace { get; set; } = long.MaxValue;
+		public static bool IsVersionCached(string url, Hash128 hash) { return false; }
+		public static bool CleanCache() { return true; }
+	}
+
+	// Public fields only, as Unity's JsonUtility.
+	public static class JsonUtility
+	{
+		static readonly JsonSerializerOptions options = new JsonSerializerOptions
+		{
+			IncludeFields = true,
+			TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { ti => {
+				foreach (var p in ti.Properties.Where(p => p.AttributeProvider is PropertyInfo).ToList()) ti.Properties.Remove(p);
+			} } }
+		};
+		public static T FromJson<T>(string json) { return string.IsNullOrWhiteSpace(json) ? Activator.CreateInstance<T>() : JsonSerializer.Deserialize<T>(json, options); }
+		public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
+	}
+}
