@@ -42,6 +42,9 @@ namespace UnityEngine
 			return done();
 		}
 
+		// true while an HTTP request or a scene load is under way (the host waits for the frames to settle)
+		public static bool Busy { get { return WWW.inFlight > 0 || SceneManager.loading; } }
+
 		public static void MapHost(string hostPattern, string baseUrl) { WWW.hostMap[hostPattern] = baseUrl; }
 
 		// Destroys every object, clears scenes, coroutines, timers and the PlayerPrefs cache (tests).

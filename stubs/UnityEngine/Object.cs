@@ -50,7 +50,12 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Object
 		{
-			return GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().FirstOrDefault();
+			return FindObjectsOfType<T>().FirstOrDefault();
+		}
+
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			return GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
 		}
 	}
 }

@@ -17,6 +17,7 @@ namespace UnityEngine.SceneManagement
 		static Scene active = new Scene { name = "" };
 		static readonly List<Tuple<string, AsyncOperation, int>> pending = new List<Tuple<string, AsyncOperation, int>>();
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
+		internal static bool loading { get { return pending.Count > 0; } }
 
 		public static Scene GetActiveScene() { return active; }
 

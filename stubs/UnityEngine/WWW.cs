@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: WWW, real HTTP requests (HttpClient); the host map sends example hosts to local servers.
 using System;
+using System.Threading;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -17,6 +18,7 @@ namespace UnityEngine
 		static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false });
 
 		volatile bool done;
+		internal static int inFlight;
 		byte[] data = new byte[0];
 		string err;
 		public string url { get; private set; }
@@ -31,6 +33,7 @@ namespace UnityEngine
 			if (headers != null)
 				foreach (var h in headers)
 					if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value)) request.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
+			Interlocked.Increment(ref inFlight);
 			Task.Run(async () =>
 			{
 				try
@@ -46,6 +49,7 @@ namespace UnityEngine
 				}
 				catch (Exception e) { err = e.InnerException?.Message ?? e.Message; }
 				done = true;
+				Interlocked.Decrement(ref inFlight);
 			});
 		}
 

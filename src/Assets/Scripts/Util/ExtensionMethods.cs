@@ -9,13 +9,14 @@ using UnityEngine.EventSystems;
 /// </summary>
 public static class ExtensionMethods
 {
-	/// <summary>子孫（自身を含む）から名前で探す。isActiveIgnore が true なら非アクティブも対象</summary>
+	/// <summary>子孫（自身を含む）から名前で探す。isActiveIgnore が true なら非アクティブも対象。なければ Transform.Find（直下の子）</summary>
 	public static GameObject FindDeep(this GameObject self, string name, bool isActiveIgnore = false)
 	{
 		foreach (var t in self.GetComponentsInChildren<Transform>(isActiveIgnore)) {
 			if (t.name == name) return t.gameObject;
 		}
-		return null;
+		var child = self.transform.Find(name);
+		return child == null ? null : child.gameObject;
 	}
 
 	public static GameObject FindDeep(this Component self, string name, bool isActiveIgnore = false)

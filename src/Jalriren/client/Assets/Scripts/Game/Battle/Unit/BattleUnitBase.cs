@@ -322,14 +322,15 @@ namespace Jalriren.Battle.Unit {
 		// 数値・エフェクト表示
 		//================================================================
 		public void SetDamageNums(string a_effectName, string a_name, BattleTargetVO a_target, bool a_player, bool a_self) {
+			ReflectHp();
 			if (gameObject.activeInHierarchy) {
 				StartCoroutine(_popNumEmitter.PopDamage(a_target.hp_value, a_target.critical, a_target.double_flag, a_target.counter_flag, a_player, a_self));
 			}
-			ReflectHp();
 		}
 
 		public void SetDamageNum(int a_num, string a_effectName, string a_name, int a_ability_kind, bool a_player,
 			int a_count, int a_index, bool a_critical, bool a_double, bool a_counter, bool a_self, bool a_poison = false) {
+			if (a_index == a_count - 1) ReflectHp();
 			if (gameObject.activeInHierarchy) {
 				if (a_poison) {
 					_popNumEmitter.PopPoison(a_num, a_player);
@@ -338,12 +339,11 @@ namespace Jalriren.Battle.Unit {
 					StartCoroutine(_popNumEmitter.PopDamage(new List<int> { a_num }, critical, a_double && a_index == 0, a_counter && a_index == 0, a_player, a_self));
 				}
 			}
-			if (a_index == a_count - 1) ReflectHp();
 		}
 
 		public void SetRecoveryHpNum(int a_num, string a_effectName, string a_name, int a_ability_kind, bool a_player) {
-			if (gameObject.activeInHierarchy) _popNumEmitter.PopRecoveryHP(a_num, a_player);
 			ReflectHp();
+			if (gameObject.activeInHierarchy) _popNumEmitter.PopRecoveryHP(a_num, a_player);
 		}
 
 		public void SetRecoveryMpNum(int a_num, string a_effectName, string a_name, int a_ability_kind, bool a_player) {

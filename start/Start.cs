@@ -1,0 +1,221 @@
+// The start: does the engine's part for the game. It builds the root objects that the first scene
+// ("Initialize") holds, with the game's own components, answers scene loads with the generic scene rule,
+// points the client at the local servers and runs frames.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Jalriren.Core;
+using Jalriren.GameServer;
+using Jalriren.SceneController;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Jalriren.Start
+{
+	public static class GameStart
+	{
+		static readonly Assembly game = typeof(App).Assembly;
+
+		// The first scene's objects that the code finds by name, each with the components it carries (JOBS.md 1.3).
+		// Every object that carries components is a blank placeholder: the scene's data is not on this machine.
+		static readonly string[][] firstScene = {
+			new[] { "App", "Jalriren.Core.App" },
+			new[] { "App/SceneLoader", "Jalriren.Core.SceneLoader" },
+			new[] { "App/SceneLoader/MenuCamera", "UnityEngine.Camera" },
+			new[] { "App/SceneLoader/MainCamera", "UnityEngine.Camera" },
+			new[] { "App/SceneLoader/HTTPConnectionModal", "Jalriren.SceneController.HTTPConnectionModal" },
+			new[] { "App/SceneLoader/CachedScenes" },
+			new[] { "App/SceneLoader/MainCanvas", "UnityEngine.Canvas" },
+			new[] { "App/SceneLoader/MainCanvas/MainContent" },
+			new[] { "App/SceneLoader/MainCanvas/MainOverlay", "Jalriren.SceneController.MainOverlayController" },
+			new[] { "App/SceneLoader/MainCanvas/MainOverlay/ChatWindow", "Jalriren.SceneController.ChatWindow" },
+			new[] { "App/SceneLoader/MainCanvas/MainOverlay/Header" },
+			new[] { "App/SceneLoader/MainCanvas/MainOverlay/Footer" },
+			new[] { "App/SceneLoader/FullscreenCanvas", "UnityEngine.Canvas" },
+			new[] { "App/SceneLoader/FullscreenCanvas/BackgroundImage" },
+			new[] { "App/SceneLoader/FullscreenCanvas/FullscreenContent" },
+			new[] { "App/SceneLoader/BlackOutInLayer", "Jalriren.SceneController.BlackOutInLayer", "UnityEngine.CanvasGroup" },
+			new[] { "App/SceneLoader/CutInLayer" },
+			new[] { "App/SoundManager", "Jalriren.Sound.SoundManager" },
+			new[] { "App/SoundManager/BGM", "Jalriren.Sound.BGMPlayer" },
+			new[] { "App/SoundManager/SE", "Jalriren.Sound.SEPlayer" },
+			new[] { "App/SoundManager/Jingle", "Jalriren.Sound.JinglePlayer" },
+			new[] { "App/SoundManager/Voice", "Jalriren.Sound.VoicePlayer" },
+			new[] { "App/CanvasModal", "Jalriren.SceneController.CanvasModal", "UnityEngine.UI.Image" },
+			new[] { "App/TutorialManager", "Jalriren.SceneController.TutorialPlayer" },
+			new[] { "App/StoryManager", "Jalriren.SceneController.StoryManager" },
+			new[] { "App/BadgeManager", "Scenes.Shared.BadgeManager" },
+			new[] { "App/ButtonGroupManager", "Jalriren.UI.ButtonGroupManager" },
+			new[] { "App/InAppBilling", "Prime31.AppIABEventListener", "Shared.PaymentChecker", "Jalriren.SceneController.VersionChecker" },
+			new[] { "App/WindowManager", "Jalriren.SceneController.WindowManager" },
+			new[] { "App/ScreenManager", "Jalriren.SceneController.ScreenManager" },
+			new[] { "App/ScreenManager/Modal" },
+			new[] { "App/EffectManager", "Jalriren.Effect.EffectManager" },
+			new[] { "App/MovieManager", "Jalriren.SceneController.MovieManager" },
+			new[] { "App/WebViewManager", "Shared.WebViewManager" },
+			new[] { "EventSystem", "UnityEngine.EventSystems.EventSystem" },
+		};
+
+		public static Type GameType(string name)
+		{
+			Type t = game.GetType(name) ?? typeof(GameObject).Assembly.GetType(name);
+			if (t == null) t = game.GetTypes().Concat(typeof(GameObject).Assembly.GetTypes()).FirstOrDefault(x => x.Name == name.Split('.').Last());
+			if (t == null) throw new ArgumentException("no class " + name);
+			return t;
+		}
+
+		// Builds the first scene's objects (inactive), adds their components, then activates them as a scene load does.
+		public static GameObject BuildFirstScene()
+		{
+			var made = new Dictionary<string, GameObject>();
+			var roots = new List<GameObject>();
+			foreach (string[] entry in firstScene) {
+				string path = entry[0];
+				int slash = path.LastIndexOf('/');
+				var go = new GameObject(path.Substring(slash + 1));
+				if (slash < 0) { go.SetActive(false); roots.Add(go); }
+				else go.transform.SetParent(made[path.Substring(0, slash)].transform, false);
+				if (entry.Length > 1) EngineHost.MarkPlaceholder(go);
+				foreach (string component in entry.Skip(1)) go.AddComponent(GameType(component));
+				made[path] = go;
+			}
+			made["App/SceneLoader/MainCamera"].tag = "MainCamera";
+			foreach (var root in roots) { UnityEngine.Object.DontDestroyOnLoad(root); root.SetActive(true); }
+			return made["App"];
+		}
+
+		// The generic scene rule: scene N holds a root object N carrying the SceneControllerBase subclass whose sceneName is N.
+		public static GameObject BuildScene(string sceneName)
+		{
+			Type controller = SceneControllers().FirstOrDefault(t => SceneNameOf(t) == sceneName);
+			if (controller == null) return null;
+			var root = new GameObject(sceneName);
+			root.SetActive(false);
+			EngineHost.MarkPlaceholder(root);
+			root.AddComponent(controller);
+			root.SetActive(true);
+			return root;
+		}
+
+		static IEnumerable<Type> SceneControllers()
+		{
+			return game.GetTypes().Where(t => t.IsSubclassOf(typeof(SceneControllerBase)) && !t.IsAbstract);
+		}
+
+		static string SceneNameOf(Type t)
+		{
+			try { return (string)t.GetProperty("sceneName").GetValue(RuntimeHelpers.GetUninitializedObject(t)); }
+			catch (Exception) { return null; }
+		}
+
+		// What a tap on a button wired in a scene's prefab does: calls that public method on the live component
+		// (or, for a Button field whose listener the code adds, clicks that button).
+		public static void Tap(string classDotMethod)
+		{
+			int dot = classDotMethod.LastIndexOf('.');
+			Type type = GameType(classDotMethod.Substring(0, dot));
+			// the newest live one: a window opened from a prefab is newer than the blank prefab reference
+			var find = typeof(UnityEngine.Object).GetMethod("FindObjectsOfType");
+			var target = ((object[])find.MakeGenericMethod(type).Invoke(null, null)).LastOrDefault();
+			if (target == null) throw new InvalidOperationException("no live " + type.Name + " for --tap " + classDotMethod);
+			Console.WriteLine("[start] tap " + classDotMethod);
+			string member = classDotMethod.Substring(dot + 1);
+			try {
+				// a Button whose listener the code adds: click it; else the public method the prefab's button calls
+				var field = type.GetField(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+				if (field != null) ((UnityEngine.UI.Button)field.GetValue(target)).onClick.Invoke();
+				else type.GetMethod(member, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(target, null);
+			} catch (TargetInvocationException e) {
+				UnityEngine.Debug.LogException(e.InnerException);
+			}
+		}
+
+		// Points the client at this machine: the example hosts go to the game-server stand-in.
+		public static void PointAtLocalServers(int gameServerPort)
+		{
+			EngineHost.MapHost("*.game.example", "http://127.0.0.1:" + gameServerPort);
+			EngineHost.MapHost("cdn.example", "http://127.0.0.1:" + gameServerPort);
+			EngineHost.SceneBuilder = BuildScene;
+		}
+
+		// Starts the game: the first scene is built and its InitializeSceneController takes over.
+		public static void Boot()
+		{
+			BuildFirstScene();
+			BuildScene("Initialize");
+		}
+
+		// Starts the Faye server (node stubs/faye/server.js) unless one answers already.
+		public static Process StartFayeServer(string repoRoot)
+		{
+			string dir = Path.Combine(repoRoot, "stubs", "faye");
+			var info = new ProcessStartInfo("node", "server.js") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true };
+			var process = Process.Start(info);
+			process.StandardOutput.ReadLine();
+			return process;
+		}
+
+		public static string RepoRoot()
+		{
+			foreach (string start in new[] { Environment.CurrentDirectory, AppContext.BaseDirectory }) {
+				string dir = start;
+				while (dir != null && !File.Exists(Path.Combine(dir, "Jalriren.sln"))) dir = Path.GetDirectoryName(dir);
+				if (dir != null) return dir;
+			}
+			throw new DirectoryNotFoundException("run from within the repository");
+		}
+
+		public static int Main(string[] args)
+		{
+			int frames = 1800;
+			var taps = new List<string>();
+			for (int i = 0; i + 1 < args.Length; i++) {
+				if (args[i] == "--frames") frames = int.Parse(args[++i]);
+				else if (args[i] == "--tap") taps.Add(args[++i]);
+			}
+			using var server = new GameServerStandIn().Start(GameServerStandIn.PortFromSetting());
+			Process faye = StartFayeServer(RepoRoot());
+			try {
+				PointAtLocalServers(server.port);
+				Boot();
+				int frame = 0;
+				foreach (string tap in taps) {
+					frame += Settle(frames - frame);
+					if (frame >= frames) break;
+					PrintScreen();
+					Tap(tap);
+				}
+				while (frame++ < frames) EngineHost.Step();
+				PrintScreen();
+			} finally {
+				faye.Kill();
+			}
+			return 0;
+		}
+
+		// What a user would see: the active scene's controller and the texts of the labels shown (the start's "screenshot").
+		public static void PrintScreen()
+		{
+			var scene = UnityEngine.Object.FindObjectsOfType<SceneControllerBase>().Select(c => c.GetType().Name);
+			Console.WriteLine("[start] frame " + Time.frameCount + ", scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " (" + string.Join(", ", scene) + ")");
+			foreach (var text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+				Console.WriteLine("[start]   " + text.name + ": " + text.text.Replace("\n", " "));
+		}
+
+		// Runs frames until no scene load, HTTP request or tween is pending for a while (at most 'limit' frames).
+		public static int Settle(int limit)
+		{
+			int quiet = 0, n = 0;
+			while (n < limit && quiet < 90) {
+				EngineHost.Step();
+				n++;
+				quiet = EngineHost.Busy ? 0 : quiet + 1;
+			}
+			return n;
+		}
+	}
+}
