@@ -84,6 +84,9 @@ namespace Jalriren.Start
 				made[path] = go;
 			}
 			made["App/SceneLoader/MainCamera"].tag = "MainCamera";
+			// a reference between the first scene's objects: the tutorial player waits while the connection modal shows
+			typeof(TutorialPlayer).GetField("_httpConnectionModal", BindingFlags.NonPublic | BindingFlags.Instance)
+				.SetValue(made["App/TutorialManager"].GetComponent<TutorialPlayer>(), made["App/SceneLoader/HTTPConnectionModal"]);
 			foreach (var root in roots) { UnityEngine.Object.DontDestroyOnLoad(root); root.SetActive(true); }
 			return made["App"];
 		}
@@ -112,23 +115,59 @@ namespace Jalriren.Start
 			catch (Exception) { return null; }
 		}
 
+		// true when the component a tap needs ("Class[i].Member") is live
+		static bool IsLive(string tap)
+		{
+			string[] cls = tap.Split('=')[0].Substring(0, tap.Split('=')[0].LastIndexOf('.')).TrimEnd(']').Split('[');
+			var live = (object[])typeof(UnityEngine.Object).GetMethod("FindObjectsOfType").MakeGenericMethod(GameType(cls[0])).Invoke(null, null);
+			return live.Length > (cls.Length > 1 ? int.Parse(cls[1]) : 0);
+		}
+
 		// What a tap on a button wired in a scene's prefab does: calls that public method on the live component
 		// (or, for a Button field whose listener the code adds, clicks that button).
+		// "Class.field=text" types text into an InputField field and ends the edit, as the user's keyboard does.
 		public static void Tap(string classDotMethod)
 		{
+			int eq = classDotMethod.IndexOf('=');
+			string typed = eq < 0 ? null : classDotMethod.Substring(eq + 1);
+			if (eq >= 0) classDotMethod = classDotMethod.Substring(0, eq);
 			int dot = classDotMethod.LastIndexOf('.');
-			Type type = GameType(classDotMethod.Substring(0, dot));
+			string[] cls = classDotMethod.Substring(0, dot).TrimEnd(']').Split('[');   // "Class[i].Method": the i-th live one (list items)
+			Type type = GameType(cls[0]);
 			// the newest live one: a window opened from a prefab is newer than the blank prefab reference
 			var find = typeof(UnityEngine.Object).GetMethod("FindObjectsOfType");
-			var target = ((object[])find.MakeGenericMethod(type).Invoke(null, null)).LastOrDefault();
+			var live = (object[])find.MakeGenericMethod(type).Invoke(null, null);
+			var target = cls.Length > 1 ? live.ElementAtOrDefault(int.Parse(cls[1])) : live.LastOrDefault();
 			if (target == null) throw new InvalidOperationException("no live " + type.Name + " for --tap " + classDotMethod);
 			Console.WriteLine("[start] tap " + classDotMethod);
 			string member = classDotMethod.Substring(dot + 1);
+			string[] callArgs = null;   // "Method(a,b)": a button's persistent call with arguments set in the prefab
+			if (member.EndsWith(")") && type.GetMethods().Any(m => m.Name == member.Substring(0, member.IndexOf('(')))) { callArgs = member.Substring(member.IndexOf('(') + 1).TrimEnd(')').Split(','); member = member.Substring(0, member.IndexOf('(')); }
+			int index = member.EndsWith("]") ? int.Parse(member.Substring(member.IndexOf('[') + 1).TrimEnd(']')) : -1;   // "_list[i]": element i
+			if (index >= 0) member = member.Substring(0, member.IndexOf('['));
 			try {
 				// a Button whose listener the code adds: click it; else the public method the prefab's button calls
-				var field = type.GetField(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-				if (field != null) ((UnityEngine.UI.Button)field.GetValue(target)).onClick.Invoke();
-				else type.GetMethod(member, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(target, null);
+				// a tap on the component itself (IPointerClickHandler); a Button on a child object of that name
+				// (a field of a base class too; Unity's persistent calls reach private methods as well)
+				FieldInfo field = null;
+				for (var t = type; field == null && t != null; t = t.BaseType) field = t.GetField(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+				var method = type.GetMethod(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null);
+				if (callArgs != null) {
+					var call = type.GetMethods(BindingFlags.Public | BindingFlags.Instance).First(m => m.Name == member && m.GetParameters().Length == callArgs.Length);
+					call.Invoke(target, call.GetParameters().Select((p, i) => Convert.ChangeType(callArgs[i], p.ParameterType)).ToArray());
+				}
+				else if (typed != null) {
+					var input = (UnityEngine.UI.InputField)field.GetValue(target);
+					input.text = typed;
+					input.onEndEdit.Invoke(typed);
+				}
+				else if (field != null) {
+					object v = index < 0 ? field.GetValue(target) : ((System.Collections.IList)field.GetValue(target))[index];
+					((v as UnityEngine.UI.Button) ?? (v as GameObject ?? ((Component)v).gameObject).GetComponent<UnityEngine.UI.Button>()).onClick.Invoke();   // an object, a cell: its Button
+				}
+				else if (method != null) method.Invoke(target, null);
+				else if (target is IPointerClickHandler handler && member == "OnPointerClick") handler.OnPointerClick(new PointerEventData());
+				else ((Component)target).GetComponentsInChildren<Transform>(true).First(t => t.name == member).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 			} catch (TargetInvocationException e) {
 				UnityEngine.Debug.LogException(e.InnerException);
 			}
@@ -149,11 +188,12 @@ namespace Jalriren.Start
 			BuildScene("Initialize");
 		}
 
-		// Starts the Faye server (node stubs/faye/server.js) unless one answers already.
-		public static Process StartFayeServer(string repoRoot)
+		// Starts the Faye server (node stubs/faye/server.js) on FAYE_PORT (or 'port'); data files name its URL as ${FAYE_URL}.
+		public static Process StartFayeServer(string repoRoot, int port = 0)
 		{
 			string dir = Path.Combine(repoRoot, "stubs", "faye");
 			var info = new ProcessStartInfo("node", "server.js") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true };
+			if (port > 0) info.Environment["FAYE_PORT"] = port.ToString();
 			var process = Process.Start(info);
 			process.StandardOutput.ReadLine();
 			return process;
@@ -169,6 +209,23 @@ namespace Jalriren.Start
 			throw new DirectoryNotFoundException("run from within the repository");
 		}
 
+		// --publish /channel={json}: a message the game's server would publish, sent on the local Faye server by a second client.
+		static int Publish(string channelAndJson)
+		{
+			int eq = channelAndJson.IndexOf('=');
+			var data = LitJson.JsonMapper.ToObject(channelAndJson.Substring(eq + 1));
+			var message = new Faye.Message();
+			foreach (string key in data.Keys) message[key] = data[key];
+			var client = new Faye.Client("http://127.0.0.1:" + (Environment.GetEnvironmentVariable("FAYE_PORT") ?? "8301") + "/faye", null);
+			bool done = false;
+			client.Publish(channelAndJson.Substring(0, eq), message).Done(_ => done = true);
+			int n = 0;
+			for (; !done && n < 600; n++) { client.HandleMessage(); EngineHost.Step(); }
+			client.Disconnect();
+			Console.WriteLine("[start] published " + channelAndJson);
+			return n;
+		}
+
 		public static int Main(string[] args)
 		{
 			int frames = 1800;
@@ -176,6 +233,9 @@ namespace Jalriren.Start
 			for (int i = 0; i + 1 < args.Length; i++) {
 				if (args[i] == "--frames") frames = int.Parse(args[++i]);
 				else if (args[i] == "--tap") taps.Add(args[++i]);
+				else if (args[i] == "--add") taps.Add("+" + args[++i]);
+				else if (args[i] == "--wait") taps.Add("~" + args[++i]);   // --wait N: the user waits N frames (a movie plays) before the next tap
+				else if (args[i] == "--publish") taps.Add("!" + args[++i]);   // --publish /channel={json}: what the game's server publishes
 			}
 			using var server = new GameServerStandIn().Start(GameServerStandIn.PortFromSetting());
 			Process faye = StartFayeServer(RepoRoot());
@@ -185,9 +245,12 @@ namespace Jalriren.Start
 				int frame = 0;
 				foreach (string tap in taps) {
 					frame += Settle(frames - frame);
+					if (tap.StartsWith("!")) { frame += Publish(tap.Substring(1)); continue; }
+					if (tap.StartsWith("~")) { for (int n = int.Parse(tap.Substring(1)); n > 0 && frame < frames; n--, frame++) EngineHost.Step(); continue; }
+					while (frame < frames && !tap.StartsWith("+") && !IsLive(tap)) { EngineHost.Step(); frame++; }   // the button shows up
 					if (frame >= frames) break;
 					PrintScreen();
-					Tap(tap);
+					if (tap.StartsWith("+")) Add(tap.Substring(1)); else Tap(tap);
 				}
 				while (frame++ < frames) EngineHost.Step();
 				PrintScreen();
@@ -204,6 +267,19 @@ namespace Jalriren.Start
 			Console.WriteLine("[start] frame " + Time.frameCount + ", scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " (" + string.Join(", ", scene) + ")");
 			foreach (var text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => !string.IsNullOrEmpty(t.text)))
 				Console.WriteLine("[start]   " + text.name + ": " + text.text.Replace("\n", " "));
+			// what a user would hear: each audio source that holds a clip, with its volume
+			foreach (var source in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.clip != null))
+				Console.WriteLine("[start]   audio " + source.name + ": " + source.clip.name + " (volume " + source.volume.ToString("0.##") + ")");
+		}
+
+		// --add Class: a debug tool that a scene of the debug build holds and no code creates (log viewer, FPS meter,
+		// save clear): a blank placeholder object carrying that component.
+		public static Component Add(string className)
+		{
+			Console.WriteLine("[start] add " + className);
+			var go = new GameObject(className.Substring(className.LastIndexOf('.') + 1));
+			EngineHost.MarkPlaceholder(go);
+			return go.AddComponent(GameType(className));
 		}
 
 		// Runs frames until no scene load, HTTP request or tween is pending for a while (at most 'limit' frames).

@@ -125,7 +125,9 @@ namespace Faye
 			m ["clientId"] = _clientId;
 			if (_ext != null)
 				m ["ext"] = _ext;
-			_ws.Send ("[" + m.ToJson () + "]");
+			// a socket that is closing drops it: Closed then fails what waits for a reply
+			if (_ws.ReadyState == WebSocketState.Open)
+				try { _ws.Send ("[" + m.ToJson () + "]"); } catch (InvalidOperationException) { }
 		}
 
 		// under _lock

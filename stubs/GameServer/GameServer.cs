@@ -1,5 +1,7 @@
 // Stand-in for the game's REST server: answers each endpoint with the game's envelope
 // {"response":{"head":{"status":0},"body":...}} and a body read from a data file named after the path.
+// Any other path (not under /api/ or /debug/) is the asset host: a blank asset bundle, whose body names the engine type
+// of its asset for the path's folder (data/assets.json), or is empty.
 // It holds no game rules. Bound to 127.0.0.1 on the port given by GAME_SERVER_PORT (default 8300).
 using System;
 using System.Collections.Generic;
@@ -61,11 +63,13 @@ namespace Jalriren.GameServer
 			string file = Find(path, method);
 			string text;
 			int code = 200;
-			if (file == null) {
+			if (!path.StartsWith("api/") && !path.StartsWith("debug/")) {
+				text = AssetType(path);
+			} else if (file == null) {
 				code = 404;
 				text = "{\"response\":{\"head\":{\"status\":2,\"message\":\"not found: /" + path + "\"},\"body\":{}}}";
 			} else {
-				text = File.ReadAllText(file, Encoding.UTF8).Trim();
+				text = Expand(File.ReadAllText(file, Encoding.UTF8).Trim());
 				if (!text.StartsWith("{\"response\"")) text = "{\"response\":{\"head\":{\"status\":0},\"body\":" + text + "}}";
 			}
 			byte[] bytes = Encoding.UTF8.GetBytes(text);
@@ -74,6 +78,31 @@ namespace Jalriren.GameServer
 			ctx.Response.ContentLength64 = bytes.Length;
 			ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			ctx.Response.Close();
+		}
+
+		// a data file may name a setting as ${NAME}: from 'settings', else the environment (FAYE_URL defaults to the local Faye server)
+		public readonly Dictionary<string, string> settings = new Dictionary<string, string>();
+		string Expand(string text)
+		{
+			return System.Text.RegularExpressions.Regex.Replace(text, @"\$\{(\w+)\}", m => {
+				string name = m.Groups[1].Value, value;
+				if (settings.TryGetValue(name, out value)) return value;
+				value = Environment.GetEnvironmentVariable(name);
+				if (value == null && name == "FAYE_URL") value = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("FAYE_PORT") ?? "8301") + "/faye";
+				return value ?? "";
+			});
+		}
+
+		// a blank asset bundle's body: the engine type of its asset, named for the path's folder in data/assets.json (else empty)
+		string AssetType(string path)
+		{
+			foreach (string dir in dataDirs) {
+				string file = Path.Combine(dir, "assets.json");
+				if (!File.Exists(file)) continue;
+				using var doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(file));
+				if (doc.RootElement.TryGetProperty(path.Split('/')[0], out var type)) return type.GetString();
+			}
+			return "";
 		}
 
 		// "api/players.json" -> data/api/players.post.json (for POST), else data/api/players.json

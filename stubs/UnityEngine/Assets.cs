@@ -21,9 +21,25 @@ namespace UnityEngine
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 	}
 
+	// A blank bundle: its bytes may name its asset's engine type ("Texture2D") and, for a prefab, the components that it
+	// carries ("GameObject Namespace.Component"); else the asset is a blank of the asked type.
 	public class AssetBundle : Object
 	{
-		public T LoadAsset<T>(string name) where T : Object { return Resources.Load<T>(name); }
+		internal Type assetType;
+		internal Type[] components = new Type[0];
+		internal AssetBundle(string url, string description)
+		{
+			name = url;
+			var words = description.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			assetType = words.Length > 0 ? typeof(Object).Assembly.GetType("UnityEngine." + words[0]) : null;
+			components = words.Skip(1).Select(n => AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(n)).FirstOrDefault(t => t != null)).Where(t => t != null).ToArray();
+		}
+		public T LoadAsset<T>(string name) where T : Object
+		{
+			var asset = Resources.Load(name, assetType != null && typeof(T).IsAssignableFrom(assetType) ? assetType : typeof(T));
+			if (asset is GameObject go) foreach (var c in components) go.AddComponent(c);
+			return (T)asset;
+		}
 		public AssetBundleRequest LoadAssetAsync(string name) { return new AssetBundleRequest { isDone = true }; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
@@ -62,7 +78,7 @@ namespace UnityEngine
 		public static bool CleanCache() { return true; }
 	}
 
-	// Public fields only, as Unity's JsonUtility.
+	// Public fields only, as Unity's JsonUtility; it leaves no [Serializable] class, array, list or string null.
 	public static class JsonUtility
 	{
 		static readonly JsonSerializerOptions options = new JsonSerializerOptions
@@ -72,7 +88,12 @@ namespace UnityEngine
 				foreach (var p in ti.Properties.Where(p => p.AttributeProvider is PropertyInfo).ToList()) ti.Properties.Remove(p);
 			} } }
 		};
-		public static T FromJson<T>(string json) { return string.IsNullOrWhiteSpace(json) ? Activator.CreateInstance<T>() : JsonSerializer.Deserialize<T>(json, options); }
+		public static T FromJson<T>(string json)
+		{
+			var o = string.IsNullOrWhiteSpace(json) ? Activator.CreateInstance<T>() : JsonSerializer.Deserialize<T>(json, options);
+			if (o != null && !typeof(T).IsValueType) Placeholders.Fill(o, null, 0);
+			return o;
+		}
 		public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
 	}
 }

@@ -51,7 +51,7 @@ namespace UnityEngine
 		public static event LogCallback logMessageReceivedThreaded;
 		internal static void Raise(string condition, string stackTrace, LogType type) { logMessageReceivedThreaded?.Invoke(condition, stackTrace, type); }
 
-		static string dataPath;
+		internal static string dataPath;
 		// Setting UNITY_PERSISTENT_DATA_PATH (default: <temp>/Jalriren).
 		public static string persistentDataPath
 		{

@@ -15,13 +15,14 @@ namespace UnityEngine
 		public static double FrameSeconds = 1.0 / 60;                 // Step sleeps so a frame lasts at least this (0 = no sleep)
 		public static Func<string, GameObject> SceneBuilder;          // what scene N holds: returns its root (or null = empty scene)
 
-		// One frame: pending Start(), Update(), Invoke timers, coroutines, LateUpdate, scene loads, destroys.
+		// One frame: pending Start(), FixedUpdate() (once a frame), Update(), Invoke timers, coroutines, LateUpdate, scene loads, destroys.
 		public static void Step()
 		{
 			var begin = Time.realtimeSinceStartup;
 			Time.Advance();
 			var list = Frame.behaviours.ToArray();
 			foreach (var b in list) if (!b.started && Frame.Runs(b)) { b.started = true; Frame.Call(b, "Start"); }
+			foreach (var b in list) if (b.started && Frame.Runs(b)) Frame.Call(b, "FixedUpdate");
 			foreach (var b in list) if (b.started && Frame.Runs(b)) Frame.Call(b, "Update");
 			foreach (var i in Frame.invokes.Where(i => i.Item3 <= Time.time).ToList())
 				if (Frame.invokes.Remove(i) && i.Item1 != null) Frame.Call(i.Item1, i.Item2);
@@ -47,14 +48,15 @@ namespace UnityEngine
 
 		public static void MapHost(string hostPattern, string baseUrl) { WWW.hostMap[hostPattern] = baseUrl; }
 
-		// Destroys every object, clears scenes, coroutines, timers and the PlayerPrefs cache (tests).
+		// Destroys every object, clears scenes, coroutines, timers and the PlayerPrefs cache; the data path setting is read again (tests).
 		public static void Reset()
 		{
 			foreach (var g in GameObject.all.Where(g => g.transform.parent == null).ToList()) Frame.DestroyNow(g);
 			GameObject.all.Clear();
-			Frame.behaviours.Clear(); Frame.coroutines.Clear(); Frame.invokes.Clear(); Frame.destroyQueue.Clear();
+			Frame.behaviours.Clear(); Frame.coroutines.Clear(); Frame.invokes.Clear(); Frame.destroyQueue.Clear(); Frame.repeats.Clear(); Placeholders.fieldBlanks.Clear();
 			SceneManager.Reset();
 			PlayerPrefs.cache = null;
+			Application.dataPath = null;
 			Time.Reset();
 		}
 
@@ -119,10 +121,16 @@ namespace UnityEngine
 				var r = m.Invoke(b, null);
 				if (name == "Start" && r is IEnumerator e) b.StartCoroutine(e);
 			}
-			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+			catch (TargetInvocationException e)
+			{
+				// an exception that a behaviour's Update throws again each frame is logged once (the console's Collapse)
+				var at = e.InnerException.GetType() + e.InnerException.StackTrace?.Split('\n')[0];
+				if (repeats.Add(Tuple.Create(b, name, at))) Debug.LogException(e.InnerException);
+			}
 		}
+		internal static readonly HashSet<Tuple<MonoBehaviour, string, string>> repeats = new HashSet<Tuple<MonoBehaviour, string, string>>();
 
-		static void Wake(MonoBehaviour b)
+		internal static void Wake(MonoBehaviour b)
 		{
 			if (!b.awoken) { b.awoken = true; Call(b, "Awake"); }
 			if (b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Call(b, "OnEnable");

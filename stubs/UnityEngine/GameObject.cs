@@ -51,7 +51,9 @@ namespace UnityEngine
 		internal Component GetComponent(Type type)
 		{
 			var found = components.FirstOrDefault(type.IsInstanceOfType);
-			if (found == null && placeholderDepth >= 0 && !destroyed && !type.IsAbstract && typeof(Component).IsAssignableFrom(type)) found = AddComponent(type);
+			// an abstract engine kind (Graphic, MaskableGraphic ...): the first concrete engine component of that kind
+			var add = type.IsAbstract && type.Assembly == typeof(GameObject).Assembly ? type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract) : type;
+			if (found == null && placeholderDepth >= 0 && !destroyed && add != null && !add.IsAbstract && typeof(Component).IsAssignableFrom(add)) found = Placeholders.Joined(this, add) ?? (Placeholders.IsFrame(this) && add.Assembly != typeof(GameObject).Assembly ? null : AddComponent(add));
 			return found;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
@@ -68,7 +70,13 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>()
 		{
 			var found = Subtree(false).SelectMany(g => g.components).OfType<T>().FirstOrDefault();
-			return found == null && placeholderDepth >= 0 ? GetComponent<T>() : found;
+			if (found != null || placeholderDepth < 0 || destroyed) return found;
+			if (typeof(T).IsAbstract || !typeof(Component).IsAssignableFrom(typeof(T))) return GetComponent<T>();
+			// a placeholder answers from a new child object: the missing prefab held it below (deactivating it keeps this active)
+			var child = new GameObject(typeof(T).Name);
+			EngineHost.MarkPlaceholder(child, placeholderDepth + 1);
+			child.transform.SetParent(transform, false);
+			return child.GetComponent<T>();
 		}
 
 		// By name, or by path ("/Canvas" = a root named Canvas, "a/b" = child b of an object a); active objects only.

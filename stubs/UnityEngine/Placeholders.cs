@@ -10,10 +10,32 @@ namespace UnityEngine
 {
 	internal static class Placeholders
 	{
-		const int MaxDepth = 3;
+		const int MaxDepth = 5;
+		const int Table = 8;
 		internal static readonly Assembly engine = typeof(Object).Assembly;
 		static readonly Type[] core = { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(RectTransform), typeof(GameObject) };
 		static readonly object Keep = new object();
+
+		// a field's blank frame (and its copies) is no prefab part: it answers for engine components only
+		internal static bool IsFrame(GameObject go) { return go.transform.children.Count == 1 && go.name == go.transform.children[0].name + "Frame"; }
+
+		// blanks made for serialized fields of a game component type
+		internal static readonly List<Component> fieldBlanks = new List<Component>();
+
+		// A field's blank that asks for a game component it lacks while another field's blank of that type sits in the same
+		// scene root: in the prefab both are one object (a component that finds its partner by GetComponent), so that blank joins it.
+		internal static Component Joined(GameObject go, Type t)
+		{
+			if (t.Assembly == engine || go.transform.Root.gameObject.keepOnLoad || !fieldBlanks.Any(b => b.gameObject == go)) return null;
+			var c = fieldBlanks.FirstOrDefault(b => !b.destroyed && t.IsInstanceOfType(b) && b.gameObject != go && b.transform.Root == go.transform.Root);
+			if (c == null) return null;
+			fieldBlanks.Remove(c);
+			c.go.components.Remove(c);
+			c.go = go;
+			go.components.Add(c);
+			if (c is MonoBehaviour m && !m.awoken && go.activeInHierarchy) Frame.Wake(m);
+			return c;
+		}
 
 		static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
@@ -53,32 +75,72 @@ namespace UnityEngine
 		}
 
 		// Each null serialized field gets a blank: an engine type a blank instance, a component a new child object carrying it,
-		// a [Serializable] class a new instance, an array or list an empty one, a string "" (a few levels deep at most).
+		// a [Serializable] class a new instance, an array of objects a table of blanks, another array or a list
+		// an empty one, a string "" (a few levels deep at most); a number below its [Range] the range's minimum.
+		// With no host (a plain object read by JsonUtility) only classes, arrays, lists and strings: Unity leaves none null.
 		internal static void Fill(object target, GameObject host, int depth)
 		{
 			foreach (var f in Fields(target.GetType()).Where(IsSerialized))
 			{
+				// a number with a [Range] lies within it in the prefab: below the range it gets the minimum
+				if (f.GetCustomAttribute(typeof(RangeAttribute)) is RangeAttribute r && Convert.ToSingle(f.GetValue(target)) < r.min)
+					f.SetValue(target, Convert.ChangeType(r.min, f.FieldType));
+				// an array the class sizes itself (new GameObject[5]): each empty slot held an object in the prefab
+				if (f.GetValue(target) is Array slots && host != null && (slots.GetType().GetElementType() == typeof(GameObject) || typeof(Component).IsAssignableFrom(slots.GetType().GetElementType())))
+					for (int i = 0; i < slots.Length; i++) if (slots.GetValue(i) == null) slots.SetValue(BlankFor(slots.GetType().GetElementType(), f.Name, host, depth), i);
 				if (f.GetValue(target) != null) continue;
 				var v = BlankFor(f.FieldType, f.Name, host, depth);
 				if (v != null) f.SetValue(target, v);
 			}
 		}
 
-		static object BlankFor(Type t, string name, GameObject host, int depth)
+		static object BlankFor(Type t, string name, GameObject host, int depth, bool element = false)
 		{
 			if (t == typeof(string)) return "";
-			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
-			if (IsList(t)) return Activator.CreateInstance(t);
-			if (t.IsAbstract) return null;
+			if (t.IsArray)
+			{
+				// an array of objects (GameObjects, components, art) is a table the code indexes by small numbers (slots, days,
+				// ranks): Table blanks (objects that carry components while the depth allows)
+				var e = t.GetElementType();
+				var scene = e == typeof(GameObject) || typeof(Component).IsAssignableFrom(e);
+				var table = host != null && typeof(Object).IsAssignableFrom(e) && !e.IsAbstract && (!scene || depth < MaxDepth);
+				var a = Array.CreateInstance(e, table ? Table : 0);
+				for (int i = 0; i < a.Length; i++) a.SetValue(BlankFor(e, name, host, depth, true), i);
+				return a;
+			}
+			if (IsList(t))
+			{
+				// a serialized list holds what an array of its elements would
+				var list = (IList)Activator.CreateInstance(t);
+				foreach (var e in (Array)BlankFor(t.GetGenericArguments()[0].MakeArrayType(), name, host, depth)) list.Add(e);
+				return list;
+			}
+			if (t.IsAbstract || host == null && typeof(Object).IsAssignableFrom(t)) return null;
 			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
 			{
+				// one scene's components refer to each other: a field of a game component type takes the blank of that type
+				// already in the same scene root (not in the objects kept across loads)
+				var root = host.transform.Root.gameObject;
+				if (t != typeof(GameObject) && t.Assembly != engine && !root.keepOnLoad && !element)
+				{
+					var same = root.Subtree(true).Where(g => g.placeholderDepth >= 0).SelectMany(g => g.components).FirstOrDefault(t.IsInstanceOfType);
+					if (same != null) return same;
+				}
 				if (depth >= MaxDepth) return null;
+				// in a plain frame of its own: a prefab's element sits in a frame, so code that toggles an element's parent
+				// (a label's lock frame) toggles that frame, not the host; the frame carries nothing
+				var frame = new GameObject(name + "Frame");
+				frame.transform.SetParent(host.transform, false);
 				var child = new GameObject(name);
 				EngineHost.MarkPlaceholder(child, depth + 1);
-				child.transform.SetParent(host.transform, false);
-				return t == typeof(GameObject) ? child : (object)child.GetComponent(t);
+				child.transform.SetParent(frame.transform, false);
+				if (t == typeof(GameObject)) return child;
+				var blank = child.GetComponent(t);
+				fieldBlanks.Add(blank);
+				return blank;
 			}
-			if (typeof(Object).IsAssignableFrom(t)) { var o = (Object)Blank(t); o.name = name; return o; }
+			// a loaded asset's media (its clip, sprite, texture) bear the asset's name
+			if (typeof(Object).IsAssignableFrom(t)) { var o = (Object)Blank(t); o.name = host.isAsset ? host.name : name; return o; }
 			if (depth >= MaxDepth || t.IsValueType) return null;
 			var instance = Blank(t);
 			Fill(instance, host, depth + 1);
@@ -96,8 +158,15 @@ namespace UnityEngine
 				clone.name = original.name + "(Clone)";
 				return clone;
 			}
+			// a blank placeholder that the code instantiates is a prefab: it leaves the scene (an asset), so that clearing
+			// its host's children (a list the copies go into) keeps it
+			if (source.placeholderDepth >= 0 && !source.isAsset && source.transform.parent != null)
+				Frame.ChangeActivity(source, () => { source.transform.SetParent(null, false); source.isAsset = source.keepOnLoad = true; });
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			var copy = CopyTree(source, map);
+			// a copy of a blank prefab is a prefab of its own: its placeholders' depth counts from it
+			var depth0 = copy.placeholderDepth;
+			if (depth0 > 0) foreach (var g in copy.Subtree(true)) if (g.placeholderDepth >= depth0) g.placeholderDepth -= depth0;
 			foreach (var pair in map.ToList()) if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map, 0);
 			copy.name = source.name + "(Clone)";
 			var t = copy.transform;

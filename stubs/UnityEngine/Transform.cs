@@ -36,6 +36,7 @@ namespace UnityEngine
 		public void SetParent(Transform parent, bool worldPositionStays)
 		{
 			if (parent == _parent) return;
+			for (var p = parent; p != null; p = p._parent) if (p == this) return; // as Unity: never a child of itself or its descendants
 			var world = position;
 			Frame.ChangeActivity(gameObject, () =>
 			{
@@ -54,7 +55,8 @@ namespace UnityEngine
 			_parent.children.Insert(Math.Clamp(index, 0, _parent.children.Count), this);
 		}
 
-		// Path "a/b" below this transform, inactive children included. A placeholder answers for a missing child by making it.
+		// Path "a/b" below this transform, inactive children included. A placeholder answers for a missing child by making it,
+		// with one blank element inside (a named part of a prefab holds its content: code walks a part's children, e.g. sub windows).
 		public Transform Find(string name) { return FindPath(name, true); }
 		public Transform FindChild(string name) { return FindPath(name, true); }
 		internal Transform FindPath(string name, bool placeholders)
@@ -63,11 +65,18 @@ namespace UnityEngine
 			foreach (var part in name.Split('/'))
 			{
 				var next = t.children.FirstOrDefault(c => c.name == part);
+				// a part named after a game component's class is the blank below that carries it (prefab objects bear their class's name)
+				if (next == null && placeholders && t.gameObject.placeholderDepth >= 0)
+					next = t.gameObject.Subtree(true).Where(g => g.placeholderDepth >= 0).SelectMany(g => g.components)
+						.FirstOrDefault(c => c.GetType().Name == part && c.GetType().Assembly != typeof(Transform).Assembly)?.transform;
 				if (next == null && placeholders && t.gameObject.placeholderDepth >= 0 && !t.gameObject.destroyed)
 				{
 					next = new GameObject(part).transform;
 					EngineHost.MarkPlaceholder(next.gameObject, t.gameObject.placeholderDepth + 1);
 					next.SetParent(t, false);
+					var content = new GameObject(part + "Content");
+					EngineHost.MarkPlaceholder(content, t.gameObject.placeholderDepth + 2);
+					content.transform.SetParent(next, false);
 				}
 				if ((t = next) == null) return null;
 			}

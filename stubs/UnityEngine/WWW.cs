@@ -71,7 +71,7 @@ namespace UnityEngine
 		public byte[] bytes { get { return data; } }
 		public string text { get { return Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); } }
 		AssetBundle bundle;
-		public AssetBundle assetBundle { get { return done && err == null ? bundle ?? (bundle = new AssetBundle { name = url }) : null; } }
+		public AssetBundle assetBundle { get { return done && err == null ? bundle ?? (bundle = new AssetBundle(url, text)) : null; } }
 		public Texture2D texture { get { return (Texture2D)Placeholders.Blank(typeof(Texture2D)); } }
 		public void Dispose() { }
 

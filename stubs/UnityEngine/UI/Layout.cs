@@ -9,7 +9,8 @@ namespace UnityEngine.UI
 	{
 		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 		float vpos;
-		public RectTransform content { get; set; }
+		[SerializeField] RectTransform m_Content;
+		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
 		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();

@@ -27,7 +27,7 @@ namespace UnityEngine.UI
 	{
 		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 		public ToggleEvent onValueChanged = new ToggleEvent();
-		bool on;
+		bool on = true;   // a toggle made in Unity's editor (DefaultControls) starts on
 		public bool isOn
 		{
 			get { return on; }
@@ -45,7 +45,9 @@ namespace UnityEngine.UI
 	{
 		[Serializable] public class SubmitEvent : UnityEvent<string> { }
 		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-		public string text { get; set; } = "";
+		// the text shows in the text component: the child "Text" of Unity's default InputField
+		string _text = "";
+		public string text { get { return _text; } set { _text = value ?? ""; var shown = transform.Find("Text")?.GetComponent<Text>(); if (shown != null) shown.text = _text; } }
 		public bool isFocused { get { return false; } }
 	}
 }

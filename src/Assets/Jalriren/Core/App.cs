@@ -88,7 +88,7 @@ namespace Jalriren.Core
 			AssetBundleDownloadSceneController.Load(() => GardenSceneController.Load(true));
 		}
 
-		// マスター → プレイヤー → ユニット → 持ち物 → Faye接続 → プレイヤーチャンネル購読
+		// マスター → プレイヤー → ユニット → 持ち物 → Faye接続 → プレイヤーチャンネル購読（募集一覧チャンネルも購読：ホームの救護要請表示を随時更新）
 		void LoadGameData(Action callback)
 		{
 			proxy.gameProxy.Masters(() =>
@@ -98,6 +98,7 @@ namespace Jalriren.Core
 				proxy.fayeProxy.CreateClient();
 				fayeProxyCreated = true;
 				proxy.fayeProxy.OpenPlayerCh().Done(() => {
+					proxy.fayeProxy.OpenMatchingListCh();
 					if (callback != null) callback();
 				});
 			}))));

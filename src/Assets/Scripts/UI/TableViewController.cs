@@ -3,20 +3,25 @@ using Jalriren.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>セルの型を決めないリスト (セルは TableViewCell&lt;T&gt;)</summary>
+public class TableViewController<T> : TableViewController<T, TableViewCell<T>>
+{
+}
+
 /// <summary>
 /// ScrollRect の Content に tableData の要素ごとのセル (cellBase の複製) を constraintCount 列で並べるリスト
 /// </summary>
 [RequireComponent(typeof(ScrollRect))]
-public class TableViewController<T> : ViewController
+public class TableViewController<T, TCell> : ViewController where TCell : TableViewCell<T>
 {
-    [SerializeField] private GameObject cellBase;       // セルの雛形 (TableViewCell<T> を持つ)
+    [SerializeField] private TCell cellBase;            // セルの雛形
     [SerializeField] protected int constraintCount = 1; // 1 行のセル数
     [SerializeField] protected int raneNum = 1;         // 一度に見える行数
 
     protected List<T> tableData = new List<T>();
 
     // 作ったセル (使い回す。データより多い分は非表示)
-    private readonly List<TableViewCell<T>> cells = new List<TableViewCell<T>>();
+    private readonly List<TCell> cells = new List<TCell>();
 
     protected virtual float CellWidthAtIndex(int index)
     {
@@ -34,14 +39,14 @@ public class TableViewController<T> : ViewController
     protected void UpdateContents(bool fixPos = true)
     {
         var scrollRect = GetComponent<ScrollRect>();
-        cellBase.SetActive(false);
+        cellBase.gameObject.SetActive(false);
 
         float top = 0.0f, left = 0.0f, rowHeight = 0.0f;
         for (int i = 0; i < tableData.Count; i++)
         {
             if (i == cells.Count)
             {
-                cells.Add(Instantiate(cellBase, scrollRect.content, false).GetComponent<TableViewCell<T>>());
+                cells.Add(Instantiate(cellBase, scrollRect.content, false));
             }
             if (i % constraintCount == 0)
             {

@@ -127,8 +127,8 @@ public class MatchingEventHandler {
 						BaseProxy.json2vo (unitVO, unitsJson [ i ] );
 						playerVO.partyUnitVOs.Add (unitVO);
 	                }
-						matchingVO.raidPlayers.Add (playerVO);
 						matchingVO.member_count++;
+						matchingVO.raidPlayers.Add (playerVO);
 				}
 				break;
 			}
@@ -137,10 +137,10 @@ public class MatchingEventHandler {
 				if (matchingVO != null) {
 					int leaved_player_id = ( int ) data[ "player_id" ];
 						RaidPlayerVO removeVO = matchingVO.raidPlayers.FirstOrDefault(vo => vo.playerVO.id == leaved_player_id );
+						matchingVO.member_count--;
 					if (removeVO != null) {
 							matchingVO.raidPlayers.Remove(removeVO);
 					}
-						matchingVO.member_count--;
 				}
 				break;
 			}
@@ -160,10 +160,10 @@ public class MatchingEventHandler {
 							matchingVO.status.Value = (int)MatchingStatus.Kick;
 					} else {
 							RaidPlayerVO removeVO = matchingVO.raidPlayers.FirstOrDefault(vo => vo.playerVO.id == player_id);
+							matchingVO.member_count--;
 						if (removeVO != null) {
 								matchingVO.raidPlayers.Remove(removeVO);
 						}
-							matchingVO.member_count--;
 					}
 				}
 				break;

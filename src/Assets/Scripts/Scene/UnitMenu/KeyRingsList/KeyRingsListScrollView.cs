@@ -9,7 +9,7 @@ namespace Scenes.UnitMenu.KeyRingsList
 	/// <summary>
 	/// 人形一覧 (KeyRingsListItem を並べるスクロールリスト)。選ばれた人形の id を _selectedList に持つ
 	/// </summary>
-	public class KeyRingsListScrollView : TableViewController<KeyRingVO>
+	public class KeyRingsListScrollView : TableViewController<KeyRingVO, KeyRingsListItem>
 	{
 		/// <summary>
 		/// SetCursors で選ばれていない人形の影をどうするか (none: そのまま / remove: 消す / set: 付ける)

@@ -1,24 +1,27 @@
 using System.Collections.Generic;
+using System.Linq;
 using Jalriren.VO;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Scenes.UnitMenu.UnitsList
 {
 	/// <summary>
 	/// ユニット一覧 (UnitsListItem を並べるスクロールリスト)
 	/// </summary>
-	public class UnitsListScrollView : TableViewController<UnitsListItemVO>
+	public class UnitsListScrollView : TableViewController<UnitsListItemVO, UnitsListItem>
 	{
 		[SerializeField] float _cellWidthAtIndex = 128;
 		[SerializeField] float _cellHeightAtIndex = 128;
 
-		// 表示したことのあるセル (UnitsListItem が自分で登録する)
+		// 表示中のセル (データの順)
 		public List<UnitsListItem> _unitsItemList = new List<UnitsListItem>();
 
 		public void Init(List<UnitsListItemVO> vos, bool fixPos = true)
 		{
 			tableData = vos;
 			UpdateContents(fixPos);
+			_unitsItemList = GetComponent<ScrollRect>().content.GetComponentsInChildren<UnitsListItem>().ToList();
 		}
 
 		// 同じユニットのデータを新しい UnitVO に差し替える

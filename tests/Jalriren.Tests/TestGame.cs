@@ -1,0 +1,147 @@
+// The game for a test, started the way the start (start/Start.cs) starts it: the game-server stand-in in-process on a
+// free port (a test's own data folder searched first), the Faye server by node on a free port, a fresh data folder.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Jalriren.Core;
+using Jalriren.GameServer;
+using Jalriren.SceneController;
+using Jalriren.Start;
+using Jalriren.VO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Jalriren.Tests
+{
+	public sealed class TestGame : IDisposable
+	{
+		// the player's uuid in stubs/GameServer/data/api/users/login.json
+		public const string Uuid = "00000000-0000-4000-8000-000000000001";
+		public readonly GameServerStandIn server = new GameServerStandIn();
+		public readonly List<string> log = new List<string>();
+		readonly Process faye;
+
+		public TestGame(string dataDir = null)
+		{
+			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "jalriren-test-" + Guid.NewGuid()));
+			EngineHost.Reset();
+			EngineHost.FrameSeconds = 1.0 / 240;
+			FreshProcess();
+			Application.logMessageReceivedThreaded += OnLog;
+			if (dataDir != null) server.dataDirs.Add(dataDir);
+			server.dataDirs.Add(GameServerStandIn.DefaultDataDir());
+			int fayePort = FreePort();
+			server.settings["FAYE_URL"] = "http://127.0.0.1:" + fayePort + "/faye";
+			server.Start(FreePort());
+			faye = GameStart.StartFayeServer(RepoRoot(), fayePort);
+			GameStart.PointAtLocalServers(server.port);
+		}
+
+		// A login saved on this device by an earlier login (LoginID in PlayerPrefs).
+		public void SaveLogin()
+		{
+			var loginID = SavableSingleton<LoginID>.Instance;
+			loginID.uuid = Uuid;
+			loginID.Save();
+		}
+
+		// The first scene, then the title (J01).
+		public void BootToTitle()
+		{
+			GameStart.Boot();
+			Assert.True(RunUntil(() => Text("clientVersion") != null), "the title did not start");
+		}
+
+		// A saved login, a tap on the title, the asset download step tapped through, the Garden entered (J02, J03, J10).
+		public void BootToHome()
+		{
+			SaveLogin();
+			BootToTitle();
+			Tap("TapStartSceneController.OnClick");
+			Assert.True(RunUntil(() => Live<AssetBundleDownloadSceneController>() is var c && c != null
+				&& Field<int>(c, "_loadedCount") == Field<int>(c, "_maxCount")), "the asset download step did not finish");
+			Tap("AssetBundleDownloadSceneController._tapScreen");
+			// entered: the loader has made it the current scene (its root faded out) and its enter transition faded it in
+			Assert.True(RunUntil(() => SceneLoader.Instance.currentSceneName == "Garden" && Live<GardenSceneController>().rootCanvasGroup.alpha >= 1),
+				"the Garden was not entered");
+		}
+
+		public void Tap(string classDotMember) { GameStart.Tap(classDotMember); }
+
+		// Runs frames until done() or the time is up (the game's waits are real time).
+		public bool RunUntil(Func<bool> done, double seconds = 30)
+		{
+			var clock = Stopwatch.StartNew();
+			while (!done()) {
+				if (clock.Elapsed.TotalSeconds > seconds) return false;
+				EngineHost.Step();
+			}
+			return true;
+		}
+
+		public static T Live<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(); }
+
+		// The text of the shown label of that name (null when none shows text).
+		public static string Text(string name)
+		{
+			return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().LastOrDefault(t => t.name == name && !string.IsNullOrEmpty(t.text))?.text;
+		}
+
+		public static T Field<T>(object target, string name)
+		{
+			return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+		}
+
+		public bool Requested(string methodAndPath)
+		{
+			lock (server.requests) return server.requests.Any(r => r.StartsWith(methodAndPath));
+		}
+
+		public void Dispose()
+		{
+			App.proxy.fayeProxy.Disconnect();
+			Application.logMessageReceivedThreaded -= OnLog;
+			faye.Kill();
+			faye.WaitForExit();
+			server.Dispose();
+			EngineHost.Reset();
+		}
+
+		void OnLog(string message, string stackTrace, LogType type) { lock (log) log.Add(message); }
+
+		// The statics a new process would start without: the game's state, the server settings, the saved singletons.
+		static void FreshProcess()
+		{
+			App.core = new AppCore();
+			MasterVO.Instance = null;
+			foreach (var type in new[] { typeof(ServerConfig), typeof(AppLoader), typeof(AppProxy) })
+				type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			foreach (var type in typeof(App).Assembly.GetTypes().Where(t => t.BaseType != null && t.BaseType.IsGenericType
+				&& t.BaseType.GetGenericTypeDefinition() == typeof(SavableSingleton<>)))
+				type.BaseType.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		}
+
+		// the repository this file was compiled from (the build's output may lie outside it)
+		static string RepoRoot([CallerFilePath] string here = null)
+		{
+			return Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(here)));
+		}
+
+		static int FreePort()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+	}
+}
