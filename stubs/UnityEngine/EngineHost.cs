@@ -116,6 +116,8 @@ namespace UnityEngine
 		{
 			var m = FindMethod(b.GetType(), name);
 			if (m == null) return;
+			var outer = waking;
+			waking = name == "Awake" || name == "Start" ? b : null;
 			try
 			{
 				var r = m.Invoke(b, null);
@@ -127,7 +129,9 @@ namespace UnityEngine
 				var at = e.InnerException.GetType() + e.InnerException.StackTrace?.Split('\n')[0];
 				if (repeats.Add(Tuple.Create(b, name, at))) Debug.LogException(e.InnerException);
 			}
+			finally { waking = outer; }
 		}
+		internal static MonoBehaviour waking;   // the behaviour whose Awake or Start runs now (GameObject.Find)
 		internal static readonly HashSet<Tuple<MonoBehaviour, string, string>> repeats = new HashSet<Tuple<MonoBehaviour, string, string>>();
 
 		internal static void Wake(MonoBehaviour b)

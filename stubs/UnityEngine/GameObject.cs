@@ -90,7 +90,13 @@ namespace UnityEngine
 				var t = rest == "" ? g.transform : g.transform.FindPath(rest, false);
 				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 			}
-			return null;
+			// in the Awake/Start of a component on a placeholder: a blank child (its missing prefab would have held it)
+			var owner = Frame.waking == null || Frame.waking.destroyed ? null : Frame.waking.gameObject;
+			if (owner == null || owner.placeholderDepth < 0) return null;
+			var child = new GameObject(parts[parts.Length - 1]);
+			EngineHost.MarkPlaceholder(child, owner.placeholderDepth + 1);
+			child.transform.SetParent(owner.transform, false);
+			return child;
 		}
 
 		public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }

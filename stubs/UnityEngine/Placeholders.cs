@@ -118,6 +118,8 @@ namespace UnityEngine
 			if (t.IsAbstract || host == null && typeof(Object).IsAssignableFrom(t)) return null;
 			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
 			{
+				// Unity puts no generic class on an object: a field of a game's generic component type held its one concrete subclass
+				if (t.IsGenericType && t.Assembly != engine && t.Assembly.GetTypes().Where(s => !s.IsAbstract && !s.IsGenericType && t.IsAssignableFrom(s)).ToArray() is var subs && subs.Length == 1) t = subs[0];
 				// one scene's components refer to each other: a field of a game component type takes the blank of that type
 				// already in the same scene root (not in the objects kept across loads)
 				var root = host.transform.Root.gameObject;

@@ -39,6 +39,29 @@ namespace Jalriren.Tests
 			Assert.True(PlayerCreateSceneController.IsNewPlayer);
 		}
 
+		// J07: the debug build's login on the title (no saved uuid: only "create player" enabled): a user id typed, the
+		// staging address set, the debug login, then the same loading as the uuid login, up to the Garden.
+		[Fact]
+		public void TheDebugLoginLogsInByUserIdOnTheStagingAddress()
+		{
+			using var game = new TestGame();
+			game.BootToTitle();
+			game.Tap("TapStartSceneController.OnClickDebugLogin");
+			var debugLogin = TestGame.Live<Scenes.Development.DebugLogin>();
+			Assert.True(TestGame.Field<UnityEngine.UI.Button>(debugLogin, "_createPlayerButton").interactable);
+			Assert.False(TestGame.Field<UnityEngine.UI.Button>(debugLogin, "_uuidLoginButton").interactable);
+			game.Tap("DebugLogin._inputField=1");
+			game.Tap("DebugLogin.OnClickSetStagingAddr");
+			game.Tap("DebugLogin.OnClickUserIdLogin");
+			Assert.True(game.RunUntil(() => TestGame.Live<AssetBundleDownloadSceneController>() is var c && c != null
+				&& TestGame.Field<int>(c, "_loadedCount") == TestGame.Field<int>(c, "_maxCount")));
+			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/users/debug_login") && r.Contains("\"user_id\":\"1\""));
+			Assert.Equal("https://api.staging.game.example", ServerConfig.Instance.apiHost);
+			Assert.True(game.Requested("GET /api/inventories") && App.Instance.fayeProxyCreated);
+			game.Tap("AssetBundleDownloadSceneController._tapScreen");
+			Assert.True(game.RunUntil(() => SceneLoader.Instance.currentSceneName == "Garden"));
+		}
+
 		// the title tapped on a first start: terms agreed, "create a new player" in the backup-login window, confirmed
 		static void StartAsNewPlayer(TestGame game)
 		{

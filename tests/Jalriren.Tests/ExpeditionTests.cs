@@ -80,8 +80,12 @@ namespace Jalriren.Tests
 			TestGame.Field<UnityEngine.UI.Toggle>(filter, "_attr11Toggle").isOn = false;  // Akane's attribute
 			Assert.Equal(new[] { 11 }, filter.GetFilteredList(regions).Select(r => r.region_code));
 
-			TestGame.Live<MapModule>().OnClickCharMapListItem(regions.First(r => r.region_code == 10));
-			Assert.True(game.RunUntil(() => SceneLoader.Instance.currentSceneName == "CharMap"), "the character map did not open");
+			TestGame.Field<UnityEngine.UI.Toggle>(filter, "_attr11Toggle").isOn = true;
+			// Akane's item: her own map, its area and her pattern count
+			list._charMapItemList.First(i => i._charMapUnit._regionVO.region_code == 10).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Assert.True(game.RunUntil(() => SceneLoader.Instance.currentSceneName == "CharMap" && TestGame.Text("_regionNameText") == "Akaneの巻"), "the character map did not open");
+			Assert.Equal(new[] { "Akane's Path" }, UnityEngine.Object.FindObjectsOfType<AreaPoint>().Select(p => TestGame.Field<AreaMasterVO>(p, "_areaMasterVO").name));
+			Assert.Equal("2／10", TestGame.Text("_katagamiNumText"));
 		}
 
 		// J20: a party edited and decided is saved with its units.

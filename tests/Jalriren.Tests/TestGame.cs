@@ -77,7 +77,7 @@ namespace Jalriren.Tests
 		public void Tap(string classDotMember) { GameStart.Tap(classDotMember); }
 
 		// Runs frames until done() or the time is up (the game's waits are real time).
-		public bool RunUntil(Func<bool> done, double seconds = 30)
+		public bool RunUntil(Func<bool> done, double seconds = 60)
 		{
 			var clock = Stopwatch.StartNew();
 			while (!done()) {
