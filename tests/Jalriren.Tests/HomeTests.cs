@@ -192,7 +192,7 @@ namespace Jalriren.Tests
 			message["command"] = "update_badge";
 			message["info"] = LitJson.JsonMapper.ToObject("{\"home_present\": 3, \"nav_quest\": 0}");
 			publisher.Publish(App.core.playerVO.player_ch, message);
-			Assert.True(game.RunUntil(() => badge.home_present == 3, 10), "the badge update did not arrive");
+			Assert.True(game.RunUntil(() => { publisher.HandleMessage(); return badge.home_present == 3; }), "the badge update did not arrive");
 			Assert.Equal((true, 0, 3), (badge.nav_unit_property.Value, badge.nav_quest_property.Value, badge.home_present_property.Value));
 			publisher.Disconnect();
 		}
