@@ -17,6 +17,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
+using static Jalriren.Tests.TestGame;
+
 namespace Jalriren.Tests
 {
 	public class HomeTests
@@ -308,20 +310,6 @@ namespace Jalriren.Tests
 				string r = game.server.requests.Last(x => x.StartsWith(request + " "));
 				return JsonNode.Parse(r.Substring(request.Length + 1));
 			}
-		}
-
-		// whether 'then' was requested after the newest 'first'
-		static bool Sent(TestGame game, string first, string then)
-		{
-			lock (game.server.requests) {
-				int i = game.server.requests.FindLastIndex(r => r.StartsWith(first));
-				return i >= 0 && game.server.requests.Skip(i + 1).Any(r => r.StartsWith(then));
-			}
-		}
-
-		static JsonNode Json(string file)
-		{
-			return JsonNode.Parse(File.ReadAllText(Path.Combine(GameServerStandIn.DefaultDataDir(), "api", file)));
 		}
 
 		// a data folder of this test's own answers (searched before the stand-in's)

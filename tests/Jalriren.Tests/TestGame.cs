@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using System.Runtime.CompilerServices;
 using Jalriren.Core;
 using Jalriren.GameServer;
@@ -85,6 +86,21 @@ namespace Jalriren.Tests
 				EngineHost.Step();
 			}
 			return true;
+		}
+
+		// whether 'then' was requested after the newest 'first'
+		public static bool Sent(TestGame game, string first, string then)
+		{
+			lock (game.server.requests) {
+				int i = game.server.requests.FindLastIndex(r => r.StartsWith(first));
+				return i >= 0 && game.server.requests.Skip(i + 1).Any(r => r.StartsWith(then));
+			}
+		}
+
+		// a data file of the game-server stand-in, to change for a test's own answers
+		public static JsonNode Json(string file)
+		{
+			return JsonNode.Parse(File.ReadAllText(Path.Combine(GameServerStandIn.DefaultDataDir(), "api", file)));
 		}
 
 		public static T Live<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(); }

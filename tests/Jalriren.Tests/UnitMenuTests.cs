@@ -19,6 +19,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
+using static Jalriren.Tests.TestGame;
+
 namespace Jalriren.Tests
 {
 	public class UnitMenuTests
@@ -391,11 +393,6 @@ namespace Jalriren.Tests
 				string r = game.server.requests.Last(x => x.StartsWith(request + " "));
 				return JsonNode.Parse(r.Substring(request.Length + 1));
 			}
-		}
-
-		static JsonNode Json(string file)
-		{
-			return JsonNode.Parse(File.ReadAllText(Path.Combine(GameServerStandIn.DefaultDataDir(), "api", file)));
 		}
 
 		// a data folder of this test's own answers (searched before the stand-in's)
