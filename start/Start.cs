@@ -230,14 +230,17 @@ namespace Jalriren.Start
 		{
 			int frames = 1800;
 			var taps = new List<string>();
+			var server = new GameServerStandIn();
 			for (int i = 0; i + 1 < args.Length; i++) {
 				if (args[i] == "--frames") frames = int.Parse(args[++i]);
 				else if (args[i] == "--tap") taps.Add(args[++i]);
 				else if (args[i] == "--add") taps.Add("+" + args[++i]);
 				else if (args[i] == "--wait") taps.Add("~" + args[++i]);   // --wait N: the user waits N frames (a movie plays) before the next tap
 				else if (args[i] == "--publish") taps.Add("!" + args[++i]);   // --publish /channel={json}: what the game's server publishes
+				else if (args[i] == "--data") server.dataDirs.Add(args[++i]);   // --data DIR: the player's own answers, searched first
 			}
-			using var server = new GameServerStandIn().Start(GameServerStandIn.PortFromSetting());
+			server.dataDirs.Add(GameServerStandIn.DefaultDataDir());
+			using var started = server.Start(GameServerStandIn.PortFromSetting());
 			Process faye = StartFayeServer(RepoRoot());
 			try {
 				PointAtLocalServers(server.port);

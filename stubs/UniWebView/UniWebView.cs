@@ -22,6 +22,7 @@ public class UniWebView : MonoBehaviour
 	{
 		url = aUrl;
 		LoadedUrls.Add(aUrl);
+		Debug.Log("UniWebView load: " + aUrl);
 		_loading = true;
 	}
 

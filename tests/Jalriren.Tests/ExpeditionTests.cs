@@ -19,15 +19,6 @@ namespace Jalriren.Tests
 	// server would publish on Faye during a battle is published by the test itself on the local Faye server, from a second client.
 	public class ExpeditionTests
 	{
-		// ScreenManager (its screen stack) and BattleAssets (the loaded battle assets) keep statics, which a new process starts without
-		public ExpeditionTests()
-		{
-			var statics = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-			typeof(ScreenManager).GetField("_screenStack", statics).SetValue(null, new List<ScreenBase>());
-			typeof(ScreenManager).GetField("_currentScreen", statics).SetValue(null, null);
-			typeof(BattleAssets).GetField("_instance", statics).SetValue(null, null);
-		}
-
 		// J18: the map shows the region's areas; a battle area's info screen shows enemies, drops, missions and AP;
 		// a story area plays its story and then pays its reward.
 		[Fact]
@@ -243,15 +234,15 @@ namespace Jalriren.Tests
 
 			// J34: an action's damage comes from the server and pops over the enemy
 			var enemy = App.core.currentBattleVO.enemy_unitVOs.First(e => e.battle_index == 1);
-			Publish(game, "/battle/5001/info", "{\"info_type\":\"action\",\"info\":{\"action\":{\"action\":\"ability\",\"name\":\"Slash\",\"code\":1,\"kind\":1,\"ability_kind\":1,\"target_kind\":10},"
+			game.Publish("/battle/5001/info", "{\"info_type\":\"action\",\"info\":{\"action\":{\"action\":\"ability\",\"name\":\"Slash\",\"code\":1,\"kind\":1,\"ability_kind\":1,\"target_kind\":10},"
 				+ "\"actor\":" + Unit(1, 1, 300, 300) + ",\"targets\":[" + Unit(2, 1, 500, 800, ",\"effect_info\":{\"effect_name\":\"\",\"hp_value\":[300],\"hp_type\":2}") + "]}}");
 			Assert.True(server.Until(() => enemy.real_hp == 500), "hp " + enemy.real_hp);
 			// J32: a line from the enemy to the unit that holds its hate
-			Publish(game, "/battle/5001/info", "{\"info_type\":\"sync_hate\",\"info\":[" + Unit(2, 1, 500, 800, ",\"hate_unit_id\":2") + "]}");
+			game.Publish("/battle/5001/info", "{\"info_type\":\"sync_hate\",\"info\":[" + Unit(2, 1, 500, 800, ",\"hate_unit_id\":2") + "]}");
 			Assert.True(server.Until(() => TestGame.Live<HateLine>() != null));
 			Assert.Equal(2, TestGame.Live<HateLine>().target.unitVO.id);
 			// J33: a buff on the second unit shows its icon
-			Publish(game, "/battle/5001/info", Buff(2, 3, 3));
+			game.Publish("/battle/5001/info", Buff(2, 3, 3));
 			Assert.True(server.Until(() => Units().GetUnitPlayer(2).buffFrame.buffIconList.Count == 1));
 			// J30: the first unit's ability cast on the auto target goes to the server as a command
 			var own = App.core.currentBattleVO.p_battle_unitVOs.First(u => u.id == 1);
@@ -259,9 +250,9 @@ namespace Jalriren.Tests
 			ui.panelManager.targetSelector.CastActionToAutoTarget(new BattleTarget(ui, own.active_abilities[0], own), own);
 			Assert.True(server.Until(() => server.Sent("ability_enemy")), string.Join(",", server.commands));
 
-			Publish(game, "/battle/5001/info", "{\"info_type\":\"battle_result\",\"info\":{\"won\":true}}");
+			game.Publish("/battle/5001/info", "{\"info_type\":\"battle_result\",\"info\":{\"won\":true}}");
 			Assert.True(server.Until(() => Mode() == "FINISH_LOOP"), "mode " + Mode());
-			Publish(game, "/players/1/battle", "{\"info_type\":\"battle_finished\"}");
+			game.Publish("/players/1/battle", "{\"info_type\":\"battle_finished\"}");
 			Assert.True(server.Until(() => TestGame.Text("_areaText") == "First Region Village Gate"), "no result");
 			Assert.True(game.Requested("POST /api/battles/finish.json"));
 			Assert.True(App.core.playerVO.areas.Single(a => a.area_code == 2).first_mission_finished_now);
@@ -273,9 +264,9 @@ namespace Jalriren.Tests
 		{
 			using var game = new TestGame();
 			using var server = SetOut(game);
-			foreach (var kind in new[] { 3, 4, 5, 6 }) Publish(game, "/battle/5001/info", Buff(1, kind, 1));
-			Publish(game, "/battle/5001/info", Buff(1, 2, 1));
-			Publish(game, "/battle/5001/info", Buff(1, 2, 2));   // attack, defence, accuracy: only the top effect shows
+			foreach (var kind in new[] { 3, 4, 5, 6 }) game.Publish("/battle/5001/info", Buff(1, kind, 1));
+			game.Publish("/battle/5001/info", Buff(1, 2, 1));
+			game.Publish("/battle/5001/info", Buff(1, 2, 2));   // attack, defence, accuracy: only the top effect shows
 			var icons = Units().GetUnitPlayer(1).buffFrame.buffIconList;
 			Assert.True(server.Until(() => icons.Count == 5), "icons " + icons.Count);
 			Assert.True(server.Until(() => icons[0].gameObject.activeSelf));
@@ -284,7 +275,7 @@ namespace Jalriren.Tests
 			Assert.Equal(new[] { false, false, false, true, true }, icons.Select(i => i.gameObject.activeSelf));
 
 			// a lost battle: the units' last moves, then the lost effect (whose end, an animation event, returns to the map)
-			Publish(game, "/battle/5001/info", "{\"info_type\":\"battle_result\",\"info\":{\"won\":false}}");
+			game.Publish("/battle/5001/info", "{\"info_type\":\"battle_result\",\"info\":{\"won\":false}}");
 			Assert.True(server.Until(() => Mode() == "LOST_LOOP"), "mode " + Mode());
 			Assert.False(App.core.currentBattle.won);
 		}
@@ -357,37 +348,18 @@ namespace Jalriren.Tests
 			Assert.False(usable(AbilityTargetType.ENEMY_ONE));
 		}
 
-		// the game's server's side of a solo battle: its commands heard on the command channel
-		sealed class ServerSide : IDisposable
-		{
-			public readonly List<string> commands = new List<string>();
-			readonly Faye.Client client;
-			readonly TestGame game;
-			public ServerSide(TestGame game)
-			{
-				this.game = game;
-				client = new Faye.Client(game.server.settings["FAYE_URL"], null);
-				bool subscribed = false;
-				client.Subscribe("/battle/5001/command", json => { lock (commands) commands.Add((string)json["data"]["command_type"]); }, () => subscribed = true);
-				Assert.True(Until(() => subscribed));
-			}
-			public bool Until(Func<bool> done) { return game.RunUntil(() => { client.HandleMessage(); return done(); }); }
-			public bool Sent(string command) { lock (commands) return commands.Contains(command); }
-			public void Dispose() { client.Disconnect(); }
-		}
-
 		// home, Village Gate, party 0, set out; the server's sync_all puts the battle in its loop
 		static ServerSide SetOut(TestGame game)
 		{
 			game.BootToHome();
-			var server = new ServerSide(game);
+			var server = new ServerSide(game, "/battle/5001/command");
 			OpenArea(game, 1);
 			game.Tap("AreaInfoScreen.OnClickNextButton");
 			game.Tap("PartyListItem[0].OnClickThis");
 			game.Tap("PartySelectScreen.OnClickGoExpeditionButton");
 			Assert.True(server.Until(() => Mode() == "SYNC_ALL_WAIT"), "mode " + Mode());
 			Assert.True(server.Until(() => server.Sent("sync_all")));
-			Publish(game, "/players/1/battle", "{\"info_type\":\"sync_all\",\"info\":[{\"player_id\":1,\"party_index\":1,\"target_index\":1,\"party_type\":\"player\",\"name\":\"Tester\",\"units\":["
+			game.Publish("/players/1/battle", "{\"info_type\":\"sync_all\",\"info\":[{\"player_id\":1,\"party_index\":1,\"target_index\":1,\"party_type\":\"player\",\"name\":\"Tester\",\"units\":["
 				+ Unit(1, 1, 300, 300) + "," + Unit(1, 2, 250, 250) + "," + Unit(1, 3, 200, 200) + "]},"
 				+ "{\"player_id\":0,\"party_type\":\"enemy\",\"units\":[" + Unit(2, 1, 800, 800) + "," + Unit(2, 2, 1200, 1200) + "]}]}");
 			Assert.True(server.Until(() => Mode() == "BATTLE_LOOP"), "mode " + Mode());
@@ -454,19 +426,6 @@ namespace Jalriren.Tests
 			Assert.True(game.RunUntil(() => TestGame.Text("_regionNameText") == "First Region"), "the world map did not open");
 			TestGame.Live<MapModule>().GotoArea(App.core.areaMasterDic[areaCode]);
 			Assert.True(game.RunUntil(() => TestGame.Live<AreaInfoScreen>() != null));
-		}
-
-		// what the game's server publishes: a second client on the local Faye server
-		static void Publish(TestGame game, string channel, string json)
-		{
-			var other = new Faye.Client(game.server.settings["FAYE_URL"], null);
-			var data = JsonMapper.ToObject(json);
-			var message = new Faye.Message();
-			foreach (string key in data.Keys) message[key] = data[key];
-			bool done = false;
-			other.Publish(channel, message).Done(_ => done = true);
-			Assert.True(game.RunUntil(() => { other.HandleMessage(); return done; }), "publish on " + channel);
-			other.Disconnect();
 		}
 	}
 }

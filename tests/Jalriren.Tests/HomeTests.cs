@@ -189,14 +189,9 @@ namespace Jalriren.Tests
 			var badge = App.core.badgeVO;
 			Assert.Equal((true, 2, 1), (badge.nav_unit_property.Value, badge.nav_quest_property.Value, badge.home_present_property.Value));
 
-			var publisher = new Faye.Client(game.server.settings["FAYE_URL"], null);
-			var message = new Faye.Message();
-			message["command"] = "update_badge";
-			message["info"] = LitJson.JsonMapper.ToObject("{\"home_present\": 3, \"nav_quest\": 0}");
-			publisher.Publish(App.core.playerVO.player_ch, message);
-			Assert.True(game.RunUntil(() => { publisher.HandleMessage(); return badge.home_present == 3; }), "the badge update did not arrive");
+			game.Publish(App.core.playerVO.player_ch, "{\"command\":\"update_badge\",\"info\":{\"home_present\": 3, \"nav_quest\": 0}}");
+			Assert.True(game.RunUntil(() => badge.home_present == 3), "the badge update did not arrive");
 			Assert.Equal((true, 0, 3), (badge.nav_unit_property.Value, badge.nav_quest_property.Value, badge.home_present_property.Value));
-			publisher.Disconnect();
 		}
 
 		// J11: in edit mode a long bench (2x1) is placed from the owned list at the pointer, flipped (1x2), long-pressed and

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using Jalriren.Battle.UI;
+using Jalriren.Battle.Unit;
 using Jalriren.Core;
 using Jalriren.Proxy;
 using Jalriren.Proxy.Faye;
@@ -35,15 +37,15 @@ namespace Jalriren.Tests
 			var player = App.core.playerVO;
 			Assert.Equal("/players/1", player.player_ch);
 
-			Publish(game, player.player_ch, "{\"command\":\"update_region\",\"info\":{\"region_code\":1,\"current_area_code\":2,\"enterable_count\":1}}");
+			game.Publish(player.player_ch, "{\"command\":\"update_region\",\"info\":{\"region_code\":1,\"current_area_code\":2,\"enterable_count\":1}}");
 			Assert.True(game.RunUntil(() => player.charRegions.Single(r => r.region_code == 1).current_area_code == 2));
-			Publish(game, player.player_ch, "{\"command\":\"update_badge\",\"info\":{\"home_present\":3}}");
+			game.Publish(player.player_ch, "{\"command\":\"update_badge\",\"info\":{\"home_present\":3}}");
 			Assert.True(game.RunUntil(() => App.core.badgeVO.home_present == 3));
-			Publish(game, player.player_ch, "{\"command\":\"update_key_ring\",\"info\":{\"id\":7,\"key_ring_code\":1,\"level\":1,\"passive_ability_codes\":[]}}");
+			game.Publish(player.player_ch, "{\"command\":\"update_key_ring\",\"info\":{\"id\":7,\"key_ring_code\":1,\"level\":1,\"passive_ability_codes\":[]}}");
 			Assert.True(game.RunUntil(() => player.keyRings.Any(k => k.id == 7)));
-			Publish(game, player.player_ch, "{\"command\":\"update_key_ring\",\"info\":{\"id\":7,\"key_ring_code\":1,\"level\":2,\"passive_ability_codes\":[]}}");
+			game.Publish(player.player_ch, "{\"command\":\"update_key_ring\",\"info\":{\"id\":7,\"key_ring_code\":1,\"level\":2,\"passive_ability_codes\":[]}}");
 			Assert.True(game.RunUntil(() => player.keyRings.Single(k => k.id == 7).level == 2));
-			Publish(game, player.player_ch, "{\"command\":\"destroy_key_ring\",\"info\":{\"id\":7}}");
+			game.Publish(player.player_ch, "{\"command\":\"destroy_key_ring\",\"info\":{\"id\":7}}");
 			Assert.True(game.RunUntil(() => player.keyRings.All(k => k.id != 7)));
 		}
 
@@ -97,14 +99,14 @@ namespace Jalriren.Tests
 			Assert.Equal(21, matching.id);
 			Assert.Equal("Gate Oni", TestGame.Text("_bossNameText"));
 
-			Publish(game, "/matching/21", Join(2, "Raider"));
+			game.Publish("/matching/21", Join(2, "Raider"));
 			Assert.True(game.RunUntil(() => TestGame.Text("_playerNameText") == "Raider"));
 			Assert.Equal(2, matching.member_count);
-			Publish(game, "/matching/21", Join(3, "Veteran"));
+			game.Publish("/matching/21", Join(3, "Veteran"));
 			Assert.True(game.RunUntil(() => matching.raidPlayers.Count == 3));
 
 			// J52: a stamp sent by a member shows its balloon; the player's own stamp goes to stamp.json
-			Publish(game, "/matching/21", "{\"command_type\":\"stamp\",\"player_id\":2,\"stamp_name\":\"stamp_hello\"}");
+			game.Publish("/matching/21", "{\"command_type\":\"stamp\",\"player_id\":2,\"stamp_name\":\"stamp_hello\"}");
 			Assert.True(game.RunUntil(() => TestGame.Live<StampBalloon>() != null));
 			var stamps = TestGame.Live<StampModule>();
 			stamps.OnClickOpenStampButton((int)StampModule.CATEGORY.MATCHING);
@@ -114,11 +116,11 @@ namespace Jalriren.Tests
 			Assert.True(game.RunUntil(() => game.Requested("POST /api/matchings/stamp.json")));
 			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/matchings/stamp.json") && r.Contains("\"stamp_name\":\"stamp_thanks\""));
 
-			Publish(game, "/matching/21", "{\"command_type\":\"leave\",\"player_id\":3}");
+			game.Publish("/matching/21", "{\"command_type\":\"leave\",\"player_id\":3}");
 			Assert.True(game.RunUntil(() => matching.raidPlayers.Count == 2 && matching.member_count == 2));
-			Publish(game, "/matching/21", "{\"command_type\":\"kick\",\"player_id\":2}");
+			game.Publish("/matching/21", "{\"command_type\":\"kick\",\"player_id\":2}");
 			Assert.True(game.RunUntil(() => matching.raidPlayers.Count == 1 && matching.member_count == 1));
-			Publish(game, "/matching/21", "{\"command_type\":\"ready\"}");
+			game.Publish("/matching/21", "{\"command_type\":\"ready\"}");
 			Assert.True(game.RunUntil(() => matching.status.Value == MatchingVO.STATUS_READY));
 
 			game.Tap("RecruitRoomScreen.OnClickCancelButton");
@@ -135,9 +137,9 @@ namespace Jalriren.Tests
 			game.BootToHome();
 			OpenRoom(game);
 			var matching = App.core.currentMatchingVO;
-			Publish(game, "/matching/21", "{\"command_type\":\"kick\",\"player_id\":1}");
+			game.Publish("/matching/21", "{\"command_type\":\"kick\",\"player_id\":1}");
 			Assert.True(game.RunUntil(() => matching.status.Value == MatchingVO.STATUS_KICKED));
-			Publish(game, "/matching/21", "{\"command_type\":\"quit\"}");
+			game.Publish("/matching/21", "{\"command_type\":\"quit\"}");
 			Assert.True(game.RunUntil(() => Shows("募集が中断されました")));
 			Assert.True(game.Requested("POST /api/matchings/quit.json"));
 			Assert.Null(App.core.currentMatchingVO);
@@ -155,18 +157,18 @@ namespace Jalriren.Tests
 			var list = App.core.currentMatchingList;
 			Assert.Equal(new[] { 11 }, list.Select(m => m.id));
 
-			Publish(game, "/matching/list", "{\"command_type\":\"update_member\",\"matching_id\":11,\"member_count\":4,\"published_time\":100.5}");
+			game.Publish("/matching/list", "{\"command_type\":\"update_member\",\"matching_id\":11,\"member_count\":4,\"published_time\":100.5}");
 			Assert.True(game.RunUntil(() => list[0].member_count == 4 && TestGame.Text("_unableText") == "満員"));
 			// an older update is ignored
-			Publish(game, "/matching/list", "{\"command_type\":\"update_member\",\"matching_id\":11,\"member_count\":1,\"published_time\":50}");
-			Publish(game, "/matching/list", "{\"command_type\":\"update_member\",\"matching_id\":11,\"member_count\":3,\"published_time\":101}");
+			game.Publish("/matching/list", "{\"command_type\":\"update_member\",\"matching_id\":11,\"member_count\":1,\"published_time\":50}");
+			game.Publish("/matching/list", "{\"command_type\":\"update_member\",\"matching_id\":11,\"member_count\":3,\"published_time\":101}");
 			Assert.True(game.RunUntil(() => list[0].member_count == 3));
 			// a new room above the player's rank is not listed; one within it is, and a deleted one goes
-			Publish(game, "/matching/list", Room(31, 40));
-			Publish(game, "/matching/list", Room(32, 1));
+			game.Publish("/matching/list", Room(31, 40));
+			game.Publish("/matching/list", Room(32, 1));
 			Assert.True(game.RunUntil(() => list.Any(m => m.id == 32)));
 			Assert.DoesNotContain(list, m => m.id == 31);
-			Publish(game, "/matching/list", "{\"command_type\":\"delete\",\"matching_id\":32}");
+			game.Publish("/matching/list", "{\"command_type\":\"delete\",\"matching_id\":32}");
 			Assert.True(game.RunUntil(() => list.All(m => m.id != 32) && TestGame.Text("_unableText") == "解散済み"));
 
 			UnityEngine.Object.FindObjectsOfType<RoomListItem>().First(i => i.matchingVO != null && i.matchingVO.id == 11).OnClick();
@@ -183,13 +185,15 @@ namespace Jalriren.Tests
 			Assert.Null(App.core.currentMatchingVO);
 		}
 
-		// J28: the host starts the raid battle (enemy_pop.json) against the room's boss and retires (surrender.json) to the Garden.
+		// J28: the host starts the raid battle (enemy_pop.json) against the room's boss, sees another party's HP and MP, and retires
+		// (surrender.json) to the Garden.
 		[Fact]
 		public void HostStartsTheRaidBattleAndRetires()
 		{
 			using var game = new TestGame();
 			game.BootToHome();
 			OpenRoom(game);
+			using var serverSide = new ServerSide(game, "/battle/6001/command");
 			game.Tap("RecruitRoomScreen.OnClickBattleStartButton");
 			Assert.True(game.RunUntil(() => TestGame.Live<RaidBattleSceneController>() != null && App.core.currentBattleVO.enemy_unitVOs.Count == 1));
 			Assert.Equal("Gate Oni", App.core.currentBattleVO.enemy_unitVOs[0].master.name);
@@ -199,6 +203,22 @@ namespace Jalriren.Tests
 			Assert.Equal(BattleVO.BattleType.RAID, battle.battleType);
 			Assert.Equal(1000, battle.battleResultVO.reward.money);
 			Assert.True(TestGame.Field<UnityEngine.UI.Button>(TestGame.Live<RaidBattleSceneController>(), "_raidRetireButton").interactable);   // the owner may retire
+
+			// the server answers the battle's sync_all; another party joins (others.json) and the server syncs its unit: its name,
+			// rank, HP and MP show beside the player's own
+			Assert.True(serverSide.Until(() => serverSide.Sent("sync_all")));
+			game.Publish(App.core.playerVO.player_battle_ch, "{\"info_type\":\"sync_all\",\"info\":[]}");
+			Assert.True(serverSide.Until(() => serverSide.Sent("start")));
+			game.Publish("/battle/6001/info", "{\"info_type\":\"join\",\"info\":{\"player_id\":3,\"name\":\"Veteran\",\"party_index\":2,"
+				+ "\"units\":[{\"unit_type\":1,\"battle_index\":93,\"real_hp\":900,\"real_mp\":120}]}}");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<PlayerBattleUnit>().Any(u => u.unitVO.id == 93 && u.info != null)));
+			game.Publish(App.core.playerVO.player_battle_ch, "{\"info_type\":\"sync_unit\",\"info\":{\"unit_type\":1,\"battle_index\":93,"
+				+ "\"real_hp\":300,\"max_hp\":900,\"real_mp\":30,\"max_mp\":120}}");
+			Assert.True(game.RunUntil(() => TestGame.Text("NameText") == "Veteran"));
+			Assert.Equal("Rank40", TestGame.Text("RankText"));
+			var gauges = TestGame.Field<GameObject>(TestGame.Live<OtherPartyHpMpManager>(), "_otherParty1GO");
+			Assert.Equal(1 / 3f, gauges.FindDeep("HpGauge").FindDeep("Image").GetComponent<UnityEngine.UI.Image>().fillAmount, 3);
+			Assert.Equal(0.25f, gauges.FindDeep("MpGauge").FindDeep("Image").GetComponent<UnityEngine.UI.Image>().fillAmount, 3);
 
 			game.Tap("RaidBattleSceneController.OnClickRaidRetireMenu");
 			game.Tap("RaidBattleSceneController.Surrender");
@@ -222,7 +242,7 @@ namespace Jalriren.Tests
 			Assert.True(game.RunUntil(() => TestGame.Live<JoinRoomScreen>() != null && App.core.currentMatchingVO != null));
 			game.RunUntil(() => false, 0.5);
 
-			Publish(game, "/matching/11", "{\"command_type\":\"scene_load_info\",\"info\":{\"mode\":0,\"raid_flag\":true,\"other_parties\":[],"
+			game.Publish("/matching/11", "{\"command_type\":\"scene_load_info\",\"info\":{\"mode\":0,\"raid_flag\":true,\"other_parties\":[],"
 				+ "\"battle\":{\"id\":6002,\"owner_id\":2,\"mode\":0,\"status\":0,\"kind\":1,\"solo\":false,\"image_name\":\"field_1\",\"limit_time\":600,\"enemy_group_codes\":[1001]}}}");
 			Assert.True(game.RunUntil(() => TestGame.Live<RaidBattleSceneController>() != null));
 			var battle = App.core.currentBattleVO;
@@ -231,14 +251,14 @@ namespace Jalriren.Tests
 			game.RunUntil(() => false, 0.5);
 			Assert.False(game.Requested("POST /api/battles/match_join.json"));
 
-			Publish(game, "/matching/11", "{\"command_type\":\"battle_started\"}");
+			game.Publish("/matching/11", "{\"command_type\":\"battle_started\"}");
 			Assert.True(game.RunUntil(() => battle.battleResultVO.reward != null && battle.battleResultVO.reward.money == 600));
 			Assert.True(game.Requested("POST /api/battles/match_join.json"));
 			Assert.Equal(MatchingVO.STATUS_IN_BATTLE, App.core.currentMatchingVO.status.Value);
 			Assert.True(game.RunUntil(() => App.core.currentRaidBattle.isBattleJoined));
 
 			// another party joins: others.json adds it to the battle
-			Publish(game, "/battle/6002/info", "{\"info_type\":\"join\",\"info\":{\"player_id\":3,\"party_index\":3,\"units\":[]}}");
+			game.Publish("/battle/6002/info", "{\"info_type\":\"join\",\"info\":{\"player_id\":3,\"party_index\":3,\"units\":[]}}");
 			Assert.True(game.RunUntil(() => battle.GetBattlePartyVO(3) != null));
 			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/battles/others.json") && r.Contains("\"player_ids\":[3]"));
 			Assert.Equal("Aoi", battle.GetBattlePartyVO(3).unitVOs.Single().name);
@@ -375,24 +395,6 @@ namespace Jalriren.Tests
 		{
 			return "{\"command_type\":\"new\",\"id\":" + id + ",\"status\":1,\"owner_id\":9,\"owner_name\":\"Newcomer\",\"required_rank\":" + requiredRank
 				+ ",\"matching_player_max\":4,\"left_sec\":300,\"member_count\":1,\"difficulty\":1,\"kind\":1,\"code\":1,\"enemy_unit_code\":1}";
-		}
-
-		// A message the game's server would publish, sent from a second client on the local Faye server (once more if the
-		// connection of that client fails on a busy machine).
-		static void Publish(TestGame game, string channel, string json)
-		{
-			var data = JsonMapper.ToObject(json);
-			var message = new Faye.Message();
-			foreach (string key in data.Keys) message[key] = data[key];
-			bool done = false;
-			for (int attempt = 0; attempt < 3 && !done; attempt++) {
-				var other = new Faye.Client(game.server.settings["FAYE_URL"], null);
-				bool failed = false;
-				other.Publish(channel, message).Done(_ => done = true).Catch(_ => failed = true);
-				game.RunUntil(() => { other.HandleMessage(); return done || failed; }, 10);
-				other.Disconnect();
-			}
-			Assert.True(done, "publish on " + channel);
 		}
 	}
 }

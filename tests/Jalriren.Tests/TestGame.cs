@@ -77,6 +77,24 @@ namespace Jalriren.Tests
 
 		public void Tap(string classDotMember) { GameStart.Tap(classDotMember); }
 
+		// A message the game's server would publish, sent from a second client on the local Faye server (once more if the
+		// connection of that client fails on a busy machine).
+		public void Publish(string channel, string json)
+		{
+			var data = LitJson.JsonMapper.ToObject(json);
+			var message = new Faye.Message();
+			foreach (string key in data.Keys) message[key] = data[key];
+			bool done = false;
+			for (int attempt = 0; attempt < 3 && !done; attempt++) {
+				var other = new Faye.Client(server.settings["FAYE_URL"], null);
+				bool failed = false;
+				other.Publish(channel, message).Done(_ => done = true).Catch(_ => failed = true);
+				RunUntil(() => { other.HandleMessage(); return done || failed; }, 10);
+				other.Disconnect();
+			}
+			Assert.True(done, "publish on " + channel);
+		}
+
 		// Runs frames until done() or the time is up (the game's waits are real time).
 		public bool RunUntil(Func<bool> done, double seconds = 60)
 		{
@@ -133,13 +151,16 @@ namespace Jalriren.Tests
 
 		void OnLog(string message, string stackTrace, LogType type) { lock (log) log.Add(message); }
 
-		// The statics a new process would start without: the game's state, the server settings, the saved singletons.
+		// The statics a new process would start without: the game's state, the server settings, the loaded battle assets, the
+		// screen stack, the saved singletons.
 		static void FreshProcess()
 		{
 			App.core = new AppCore();
 			MasterVO.Instance = null;
-			foreach (var type in new[] { typeof(ServerConfig), typeof(AppLoader), typeof(AppProxy) })
+			foreach (var type in new[] { typeof(ServerConfig), typeof(AppLoader), typeof(AppProxy), typeof(Jalriren.Battle.BattleAssets) })
 				type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(ScreenManager).GetField("_screenStack", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new List<ScreenBase>());
+			typeof(ScreenManager).GetField("_currentScreen", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			foreach (var type in typeof(App).Assembly.GetTypes().Where(t => t.BaseType != null && t.BaseType.IsGenericType
 				&& t.BaseType.GetGenericTypeDefinition() == typeof(SavableSingleton<>)))
 				type.BaseType.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
@@ -159,5 +180,24 @@ namespace Jalriren.Tests
 			listener.Stop();
 			return port;
 		}
+	}
+
+	// the game's server's side of a battle: the client's commands heard on the battle's command channel
+	public sealed class ServerSide : IDisposable
+	{
+		public readonly List<string> commands = new List<string>();
+		readonly Faye.Client client;
+		readonly TestGame game;
+		public ServerSide(TestGame game, string commandChannel)
+		{
+			this.game = game;
+			client = new Faye.Client(game.server.settings["FAYE_URL"], null);
+			bool subscribed = false;
+			client.Subscribe(commandChannel, json => { lock (commands) commands.Add((string)json["data"]["command_type"]); }, () => subscribed = true);
+			Assert.True(Until(() => subscribed));
+		}
+		public bool Until(Func<bool> done) { return game.RunUntil(() => { client.HandleMessage(); return done(); }); }
+		public bool Sent(string command) { lock (commands) return commands.Contains(command); }
+		public void Dispose() { client.Disconnect(); }
 	}
 }
