@@ -239,7 +239,6 @@ namespace Jalriren.Start
 				else if (args[i] == "--publish") taps.Add("!" + args[++i]);   // --publish /channel={json}: what the game's server publishes
 				else if (args[i] == "--data") server.dataDirs.Add(args[++i]);   // --data DIR: the player's own answers, searched first
 			}
-			server.dataDirs.Add(GameServerStandIn.DefaultDataDir());
 			using var started = server.Start(GameServerStandIn.PortFromSetting());
 			Process faye = StartFayeServer(RepoRoot());
 			try {

@@ -36,7 +36,7 @@ namespace Jalriren.GameServer
 		public GameServerStandIn Start(int port)
 		{
 			this.port = port;
-			if (dataDirs.Count == 0) dataDirs.Add(DefaultDataDir());
+			if (!dataDirs.Contains(DefaultDataDir())) dataDirs.Add(DefaultDataDir());   // the shared answers after a run's own
 			listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();

@@ -95,7 +95,7 @@ namespace Jalriren.Tests
 		[Fact]
 		public void APlayerNeverConfirmedSendsTheUserBackToTheTitle()
 		{
-			string dir = DataDir(("api/players/check_player_created.json", "{\"client_id\": \"c\", \"player_created\": false}"));
+			string dir = TestGame.Answers(("players/check_player_created.json", "{\"client_id\": \"c\", \"player_created\": false}"));
 			using var game = new TestGame(dir);
 			StartAsNewPlayer(game);
 			Assert.True(game.RunUntil(() => TestGame.Text("_serifText") != null));
@@ -141,7 +141,7 @@ namespace Jalriren.Tests
 		public void ARefusedTransferLeavesTheDeviceUnregistered()
 		{
 			const string refusal = "機種変更コードとパスワードを入力してください。";
-			string dir = DataDir(("api/users/transfer.post.json", "{\"response\":{\"head\":{\"status\":1,\"message\":\"" + refusal + "\"},\"body\":{}}}"));
+			string dir = TestGame.Answers(("users/transfer.post.json", "{\"response\":{\"head\":{\"status\":1,\"message\":\"" + refusal + "\"},\"body\":{}}}"));
 			using var game = new TestGame(dir);
 			game.BootToTitle();
 			string first = EnterTransferCode(game, "", "");
@@ -210,7 +210,7 @@ namespace Jalriren.Tests
 		[Fact]
 		public void AnUnreachableAssetHostEndsInTheDownloadError()
 		{
-			string dir = DataDir(("api/access_points.json", "{\"status\": 0, \"api_host\": \"https://api.game.example\", \"asset_host\": \"http://127.0.0.1:9\"}"));
+			string dir = TestGame.Answers(("access_points.json", "{\"status\": 0, \"api_host\": \"https://api.game.example\", \"asset_host\": \"http://127.0.0.1:9\"}"));
 			using var game = new TestGame(dir);
 			StartAsNewPlayer(game);
 			Assert.True(game.RunUntil(() => TestGame.Text("MainText")?.StartsWith("規定回数以上のダウンロードエラー") == true));
@@ -224,7 +224,7 @@ namespace Jalriren.Tests
 		public void TheGachaMenuPlaysItsTutorialOnce()
 		{
 			string players = File.ReadAllText(Path.Combine(GameServer.GameServerStandIn.DefaultDataDir(), "api", "players.json"));
-			using var game = new TestGame(DataDir(("api/players.json", players.Replace("\"107\": true", "\"107\": false"))));
+			using var game = new TestGame(TestGame.Answers(("players.json", players.Replace("\"107\": true", "\"107\": false"))));
 			game.BootToHome();
 			int point = App.core.playerVO.point, money = App.core.playerVO.money;
 			game.Tap("MainOverlayController.OnClickGachaMenuButton");
@@ -279,17 +279,6 @@ namespace Jalriren.Tests
 			Assert.Equal(new[] { 4, 4, 1 }, AssetDownloader.DivideAssetNameList(names).Select(g => g.Count));
 			Assert.Equal(names, AssetDownloader.DivideAssetNameList(names).SelectMany(g => g));
 			Assert.Empty(AssetDownloader.DivideAssetNameList(new List<string>()));
-		}
-
-		// a test's own data folder with the given files (searched before the stand-in's data)
-		internal static string DataDir(params (string path, string text)[] files)
-		{
-			string dir = Path.Combine(Path.GetTempPath(), "jalriren-test-data-" + Guid.NewGuid());
-			foreach (var (path, text) in files) {
-				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, path)));
-				File.WriteAllText(Path.Combine(dir, path), text);
-			}
-			return dir;
 		}
 	}
 }

@@ -64,10 +64,7 @@ namespace Jalriren.Tests
 		[InlineData(500, "Please update the app.")]
 		public void TheAccessPointCanStopTheLogin(int status, string message)
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "jalriren-test-data-" + Guid.NewGuid());
-			Directory.CreateDirectory(Path.Combine(dir, "api"));
-			File.WriteAllText(Path.Combine(dir, "api", "access_points.json"), "{\"status\": " + status + ", \"message\": \"" + message + "\"}");
-			using var game = new TestGame(dir);
+			using var game = new TestGame(TestGame.Answers(("access_points.json", "{\"status\": " + status + ", \"message\": \"" + message + "\"}")));
 			game.SaveLogin();
 			game.BootToTitle();
 			game.Tap("TapStartSceneController.OnClick");

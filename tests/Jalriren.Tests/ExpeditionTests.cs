@@ -194,7 +194,7 @@ namespace Jalriren.Tests
 		[Fact]
 		public void ApPurchaseAsksFirstAndKeepsItsLimits()
 		{
-			using var game = new TestGame(DataDir("{\"response\":{\"head\":{\"status\":1,\"message\":\"神霊石が足りません\"},\"body\":{}}}"));
+			using var game = new TestGame(TestGame.Answers(("payment_shops/buy_ap.post.json", "{\"response\":{\"head\":{\"status\":1,\"message\":\"神霊石が足りません\"},\"body\":{}}}")));
 			game.BootToHome();
 			App.core.playerVO.ap = 90;
 			game.Tap("MainOverlayController.OnClickActionPointConfirmButton");
@@ -402,15 +402,6 @@ namespace Jalriren.Tests
 		{
 			Assert.True(game.RunUntil(() => TestGame.Live<YesNoWindow>()?.mode == WindowBase.Mode.Opened));
 			game.Tap("YesNoWindow.YesButton");
-		}
-
-		// a data folder searched before the stand-in's: buy_ap answers with the given envelope
-		static string DataDir(string buyAp)
-		{
-			string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jalriren-expedition-" + Guid.NewGuid(), "api", "payment_shops");
-			System.IO.Directory.CreateDirectory(dir);
-			System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "buy_ap.post.json"), buyAp);
-			return System.IO.Path.GetDirectoryName(System.IO.Path.GetDirectoryName(dir));
 		}
 
 		static string Mode()

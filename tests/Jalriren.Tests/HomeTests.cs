@@ -246,13 +246,6 @@ namespace Jalriren.Tests
 			Assert.Equal(new Vector3(2, 0, 2), call("GetAbleToSetPos", new object[] { Vo("go_1001101"), new Vector3(2, 0, 2) }));
 		}
 
-		static TestGame Home(string dataDir = null)
-		{
-			var game = new TestGame(dataDir);
-			game.BootToHome();
-			return game;
-		}
-
 		// the garden unit that carries AP (its mark shown; which one is random)
 		static GardenUnit ApUnit()
 		{
@@ -297,27 +290,6 @@ namespace Jalriren.Tests
 		static string[] Labels(Component root, params string[] names)
 		{
 			return names.Select(n => root.GetComponentsInChildren<Text>(true).First(t => t.name == n).text).ToArray();
-		}
-
-		static JsonNode Body(TestGame game, string request)
-		{
-			lock (game.server.requests) {
-				string r = game.server.requests.Last(x => x.StartsWith(request + " "));
-				return JsonNode.Parse(r.Substring(request.Length + 1));
-			}
-		}
-
-		// a data folder of this test's own answers (searched before the stand-in's)
-		static string Answers(params (string file, JsonNode json)[] files)
-		{
-			string dir = Path.Combine(Path.GetTempPath(), "jalriren-home-" + Guid.NewGuid());
-			foreach (var f in files) {
-				string path = Path.Combine(dir, "api", f.file);
-				Directory.CreateDirectory(Path.GetDirectoryName(path));
-				File.WriteAllText(path, f.json.ToJsonString());
-			}
-			Directory.CreateDirectory(dir);
-			return dir;
 		}
 	}
 }

@@ -269,10 +269,7 @@ namespace Jalriren.Tests
 		public void ARefusedJoinShowsTheServersMessage()
 		{
 			using var game = new TestGame();
-			string dir = Path.Combine(Path.GetTempPath(), "raid-" + Guid.NewGuid(), "api", "matchings", "11");
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "join.post.json"), "{\"response\":{\"head\":{\"status\":1,\"message\":\"この募集は満員です\"},\"body\":{}}}");
-			game.server.dataDirs.Insert(0, Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(dir))));
+			game.server.dataDirs.Insert(0, TestGame.Answers(("matchings/11/join.post.json", "{\"response\":{\"head\":{\"status\":1,\"message\":\"この募集は満員です\"},\"body\":{}}}")));
 			game.BootToHome();
 			OpenRaidMenu(game);
 			game.Tap("RaidMenuScreen.OnClickRoomList");

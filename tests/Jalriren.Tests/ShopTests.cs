@@ -319,13 +319,6 @@ namespace Jalriren.Tests
 			Assert.Equal("20", TestGame.Text("_freePointText"));
 		}
 
-		static TestGame Home(string dataDir = null)
-		{
-			var game = new TestGame(dataDir);
-			game.BootToHome();
-			return game;
-		}
-
 		static void OpenGacha(TestGame game)
 		{
 			game.Tap("MainOverlayController.OnClickGachaMenuButton");
@@ -376,34 +369,9 @@ namespace Jalriren.Tests
 			return root.GetComponentsInChildren<Text>(true).Where(t => names.Contains(t.name)).Select(t => t.text).ToArray();
 		}
 
-		// the body of the newest request "METHOD /path"
-		static JsonNode Body(TestGame game, string request)
-		{
-			lock (game.server.requests) {
-				string r = game.server.requests.Last(x => x.StartsWith(request + " "));
-				return JsonNode.Parse(r.Substring(request.Length + 1));
-			}
-		}
-
 		static int Count(TestGame game, string request)
 		{
 			lock (game.server.requests) return game.server.requests.Count(r => r.StartsWith(request));
-		}
-
-		// a data folder of this test's own answers (searched before the stand-in's)
-		static string Answers(params (string file, JsonNode json)[] files)
-		{
-			string dir = Path.Combine(Path.GetTempPath(), "jalriren-shop-" + Guid.NewGuid());
-			foreach (var f in files) Write(dir, f.file, f.json.ToJsonString());
-			Directory.CreateDirectory(dir);
-			return dir;
-		}
-
-		static void Write(string dir, string file, string json)
-		{
-			string path = Path.Combine(dir, "api", file);
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			File.WriteAllText(path, json);
 		}
 	}
 }

@@ -325,15 +325,13 @@ namespace Jalriren.Tests
 		[Fact]
 		public void AStalledAssetLoadPostsADebugLog()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "jalriren-test-data-" + Guid.NewGuid());
-			Directory.CreateDirectory(Path.Combine(dir, "api"));
 			var slow = new TcpListener(IPAddress.Loopback, 0);
 			slow.Start();
 			var held = new List<TcpClient>();
 			var assets = new System.Threading.Thread(() => SlowAssetHost(slow, held)) { IsBackground = true };
 			assets.Start();
 			string accessPoint = File.ReadAllText(Path.Combine(GameServerStandIn.DefaultDataDir(), "api", "access_points.json"));
-			File.WriteAllText(Path.Combine(dir, "api", "access_points.json"), accessPoint.Replace("https://asset.game.example", "http://127.0.0.1:" + ((IPEndPoint)slow.LocalEndpoint).Port));
+			string dir = TestGame.Answers(("access_points.json", accessPoint.Replace("https://asset.game.example", "http://127.0.0.1:" + ((IPEndPoint)slow.LocalEndpoint).Port)));
 			try {
 				using var game = new TestGame(dir);
 				game.SaveLogin();

@@ -38,7 +38,6 @@ namespace Jalriren.Tests
 			FreshProcess();
 			Application.logMessageReceivedThreaded += OnLog;
 			if (dataDir != null) server.dataDirs.Add(dataDir);
-			server.dataDirs.Add(GameServerStandIn.DefaultDataDir());
 			int fayePort = FreePort();
 			server.settings["FAYE_URL"] = "http://127.0.0.1:" + fayePort + "/faye";
 			server.Start(FreePort());
@@ -73,6 +72,14 @@ namespace Jalriren.Tests
 			// entered: the loader has made it the current scene (its root faded out) and its enter transition faded it in
 			Assert.True(RunUntil(() => SceneLoader.Instance.currentSceneName == "Garden" && Live<GardenSceneController>().rootCanvasGroup.alpha >= 1),
 				"the Garden was not entered");
+		}
+
+		// a game booted to the Garden, with a test's own answers searched first
+		public static TestGame Home(string dataDir = null)
+		{
+			var game = new TestGame(dataDir);
+			game.BootToHome();
+			return game;
 		}
 
 		public void Tap(string classDotMember) { GameStart.Tap(classDotMember); }
@@ -119,6 +126,31 @@ namespace Jalriren.Tests
 		public static JsonNode Json(string file)
 		{
 			return JsonNode.Parse(File.ReadAllText(Path.Combine(GameServerStandIn.DefaultDataDir(), "api", file)));
+		}
+
+		// the body of the newest request "METHOD /path"
+		public static JsonNode Body(TestGame game, string request)
+		{
+			lock (game.server.requests) {
+				string r = game.server.requests.Last(x => x.StartsWith(request + " "));
+				return JsonNode.Parse(r.Substring(request.Length + 1));
+			}
+		}
+
+		// a data folder of a test's own answers (searched before the stand-in's): each file under api/, a JsonNode or JSON text
+		public static string Answers(params (string file, object json)[] files)
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "jalriren-answers-" + Guid.NewGuid());
+			Directory.CreateDirectory(dir);
+			foreach (var f in files) Write(dir, f.file, f.json.ToString());
+			return dir;
+		}
+
+		public static void Write(string dir, string file, string json)
+		{
+			string path = Path.Combine(dir, "api", file);
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.WriteAllText(path, json);
 		}
 
 		public static T Live<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(); }

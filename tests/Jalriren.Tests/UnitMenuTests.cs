@@ -326,13 +326,6 @@ namespace Jalriren.Tests
 			Assert.Equal("40", TestGame.Text("_keyRingNumText"));
 		}
 
-		static TestGame Home(string dataDir = null)
-		{
-			var game = new TestGame(dataDir);
-			game.BootToHome();
-			return game;
-		}
-
 		static TestGame UnitMenu(string dataDir = null)
 		{
 			var game = Home(dataDir);
@@ -384,27 +377,6 @@ namespace Jalriren.Tests
 		{
 			Assert.True(game.RunUntil(() => TestGame.Live<T>()?.mode == WindowBase.Mode.Opened), "no " + typeof(T).Name + " opened");
 			return TestGame.Live<T>().GetComponentsInChildren<Text>(true).First(t => t.name == "MainText").text;
-		}
-
-		// the body of the newest request "METHOD /path"
-		static JsonNode Body(TestGame game, string request)
-		{
-			lock (game.server.requests) {
-				string r = game.server.requests.Last(x => x.StartsWith(request + " "));
-				return JsonNode.Parse(r.Substring(request.Length + 1));
-			}
-		}
-
-		// a data folder of this test's own answers (searched before the stand-in's)
-		static string Answers(params (string file, JsonNode json)[] files)
-		{
-			string dir = Path.Combine(Path.GetTempPath(), "jalriren-unitmenu-" + Guid.NewGuid());
-			foreach (var f in files) {
-				string path = Path.Combine(dir, "api", f.file);
-				Directory.CreateDirectory(Path.GetDirectoryName(path));
-				File.WriteAllText(path, f.json.ToJsonString());
-			}
-			return dir;
 		}
 	}
 }
