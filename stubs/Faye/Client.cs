@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using LitJson;
 using RSG;
@@ -94,7 +95,7 @@ namespace Faye
 				_up = false;
 			}
 			if (ws != null)
-				Task.Run (() => ws.Close ());
+				Detached (ws.Close);
 		}
 
 		JsonData Meta (string channel, string subscription)
@@ -139,7 +140,7 @@ namespace Faye
 			ws.OnMessage += (s, e) => Receive (ws, e.Data);
 			ws.OnClose += (s, e) => Closed (ws);
 			_ws = ws;
-			Task.Run (() => ws.Connect ());
+			Detached (ws.Connect);
 		}
 
 		void Handshake (WebSocket ws)
@@ -263,6 +264,15 @@ namespace Faye
 					if (_ws == null && _waiting.Count > 0)
 						Open ();
 			});
+		}
+
+		// a socket's blocking call (a close waits for the server's answer) on its own thread, leaving the pool to the rest;
+		// what it throws is dropped there, as a task would (a failed connect ends in OnClose)
+		static void Detached (Action call)
+		{
+			new Thread (() => {
+				try { call (); } catch (Exception) { }
+			}) { IsBackground = true }.Start ();
 		}
 
 		void Later (int ms, Action action)
