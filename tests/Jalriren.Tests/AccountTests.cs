@@ -33,7 +33,7 @@ namespace Jalriren.Tests
 			game.Tap("StoryPlayer.DecideButton");
 			Assert.True(TapStory(game, seen, () => game.Requested("POST /api/areas/1/enter")));
 			Assert.Equal(new[] { "Taroさん、ですね。よろしくお願いします。", "Taroさん、敵が来ます！" }, seen.Skip(2));
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/players.json") && r.Contains("\"name\":\"Taro\""));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/players.json") && r.Contains("\"name\":\"Taro\""));
 			Assert.True(game.Requested("GET /api/players/check_player_created") && game.Requested("GET /api/units"));
 			Assert.Equal(TestGame.Uuid, LoginID.Instance.uuid);
 			Assert.True(PlayerCreateSceneController.IsNewPlayer);
@@ -55,7 +55,7 @@ namespace Jalriren.Tests
 			game.Tap("DebugLogin.OnClickUserIdLogin");
 			Assert.True(game.RunUntil(() => TestGame.Live<AssetBundleDownloadSceneController>() is var c && c != null
 				&& TestGame.Field<int>(c, "_loadedCount") == TestGame.Field<int>(c, "_maxCount")));
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/users/debug_login") && r.Contains("\"user_id\":\"1\""));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/users/debug_login") && r.Contains("\"user_id\":\"1\""));
 			Assert.Equal("https://api.staging.game.example", ServerConfig.Instance.apiHost);
 			Assert.True(game.Requested("GET /api/inventories") && App.Instance.fayeProxyCreated);
 			game.Tap("AssetBundleDownloadSceneController._tapScreen");
@@ -101,7 +101,7 @@ namespace Jalriren.Tests
 			Assert.True(game.RunUntil(() => TestGame.Text("_serifText") != null));
 			TestGame.Live<PlayerCreateSceneController>().PlayerCreate("Taro", () => { });
 			Assert.True(game.RunUntil(() => TestGame.Text("TitleText") == "プレイヤー作成失敗", 40));
-			Assert.Equal(10, game.server.requests.Count(r => r.StartsWith("GET /api/players/check_player_created")));
+			Assert.Equal(10, game.requests.Count(r => r.StartsWith("GET /api/players/check_player_created")));
 			Assert.Equal("", LoginID.Instance.uuid);
 			CloseConfirmWindow(game);
 			Assert.True(game.RunUntil(() => TestGame.Live<TapStartSceneController>() != null));
@@ -132,7 +132,7 @@ namespace Jalriren.Tests
 			string uuid = LoginID.Instance.uuid;
 			Assert.Contains("\"uuid\":\"" + uuid + "\"", sent);
 			CloseConfirmWindow(game);
-			Assert.True(game.RunUntil(() => game.server.requests.Any(r => r.StartsWith("POST /api/users/login") && r.Contains(uuid))));
+			Assert.True(game.RunUntil(() => game.requests.Any(r => r.StartsWith("POST /api/users/login") && r.Contains(uuid))));
 		}
 
 		// J06: empty fields are refused by the server with its message; the device stays unregistered, and the next try sends
@@ -155,14 +155,14 @@ namespace Jalriren.Tests
 
 		static string EnterTransferCode(TestGame game, string code, string pass)
 		{
-			int before = game.server.requests.Count;
+			int before = game.requests.Count;
 			game.Tap("TapStartSceneController.OnClickTransferButton");
 			Assert.True(game.RunUntil(() => TestGame.Live<InputHangOverCodeWindow>()?.mode == WindowBase.Mode.Opened));
 			game.Tap("InputHangOverCodeWindow.codeInputField=" + code);
 			game.Tap("InputHangOverCodeWindow.passInputField=" + pass);
 			game.Tap("InputHangOverCodeWindow._yesButton");
-			Assert.True(game.RunUntil(() => game.server.requests.Skip(before).Any(r => r.StartsWith("POST /api/users/transfer"))));
-			return game.server.requests.Skip(before).Last(r => r.StartsWith("POST /api/users/transfer"));
+			Assert.True(game.RunUntil(() => game.requests.Skip(before).Any(r => r.StartsWith("POST /api/users/transfer"))));
+			return game.requests.Skip(before).Last(r => r.StartsWith("POST /api/users/transfer"));
 		}
 
 		// J01, J09: at a first start, declining the terms, saying no to a new player, or the user cancelling the Facebook or
@@ -191,7 +191,7 @@ namespace Jalriren.Tests
 			}
 			Assert.Contains("Facebook Login error", game.log);
 			Assert.Contains("Twitter Login Failure: code=1 msg=User cancelled the login.", game.log);
-			Assert.Empty(game.server.requests);
+			Assert.Empty(game.requests);
 			Assert.NotNull(TestGame.Live<TapStartSceneController>());
 			Assert.Equal("", LoginID.Instance.uuid);
 		}

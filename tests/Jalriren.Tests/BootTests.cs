@@ -25,7 +25,7 @@ namespace Jalriren.Tests
 			Assert.True(game.RunUntil(() => TestGame.Live<TermsWindow>() != null));
 			game.Tap("TermsWindow.OnClickAgreeButton");
 			Assert.True(game.RunUntil(() => TestGame.Live<BackupLoginWindow>() != null));
-			Assert.Empty(game.server.requests);
+			Assert.Empty(game.requests);
 		}
 
 		// J02, J03, J10: a saved login goes through the access point and the login to the Garden, with the stand-in's data.

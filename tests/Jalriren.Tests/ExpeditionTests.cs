@@ -38,9 +38,9 @@ namespace Jalriren.Tests
 			Assert.True(game.RunUntil(() => TestGame.Text("_serifText") != null), "the story did not play");
 			Assert.True(game.Requested("GET /api/stories/3.json"));
 			Assert.True(game.RunUntil(() => { if (TestGame.Live<StoryPlayer>() != null) game.Tap("StoryPlayer.OnPointerClick"); return TestGame.Text("MainText") == "神霊石×5を受け取りました"; }));
-			int loads = game.server.requests.Count(r => r.StartsWith("GET /api/players.json"));
+			int loads = game.requests.Count(r => r.StartsWith("GET /api/players.json"));
 			Close(game);
-			Assert.True(game.RunUntil(() => game.server.requests.Count(r => r.StartsWith("GET /api/players.json")) > loads));
+			Assert.True(game.RunUntil(() => game.requests.Count(r => r.StartsWith("GET /api/players.json")) > loads));
 		}
 
 		// J19: the character map lists the shikihime regions in the sort order; filters and sorts are the windows' rules.
@@ -94,7 +94,7 @@ namespace Jalriren.Tests
 				.Invoke(TestGame.Live<PartyEditScreen>(), new object[] { App.core.unitVOs.First(u => u.id == 4) });
 			game.Tap("PartyEditScreen.OnClickDecideButton");
 			Assert.True(game.RunUntil(() => game.Requested("POST /api/parties/1.json")));
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/parties/1.json") && r.Contains("\"unit_ids\":[4]") && r.Contains("\"index\":1"));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/parties/1.json") && r.Contains("\"unit_ids\":[4]") && r.Contains("\"index\":1"));
 			Assert.True(game.RunUntil(() => App.core.partyVOs.Any(p => p.index == 1 && p.unitIds.Contains(4))));
 		}
 
@@ -144,7 +144,7 @@ namespace Jalriren.Tests
 			TestGame.Live<WallInfoScreen>().OnClickUnitsListItem(App.core.unitVOs.First(u => u.id == 3));
 			game.Tap("WallInfoScreen.OnClickDecideButton");
 			Assert.True(game.RunUntil(() => game.Requested("POST /api/towers/attack_wall.json")));
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/towers/attack_wall.json") && r.Contains("\"unit_ids\":[3]"));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/towers/attack_wall.json") && r.Contains("\"unit_ids\":[3]"));
 			Assert.True(game.RunUntil(() => App.core.playerVO.areas.Any(a => a.area_code == 202 && a.wall_hp == 380)));
 
 			// the injured unit: the tower party holding it may not set out
@@ -165,7 +165,7 @@ namespace Jalriren.Tests
 			Assert.True(game.RunUntil(() => TestGame.Live<ConfirmReviveUnitWindow>() != null));
 			game.Tap("ConfirmReviveUnitWindow.OnClickYesButton");
 			Assert.True(game.RunUntil(() => game.Requested("POST /api/towers/revive_unit.json")));
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/towers/revive_unit.json") && r.Contains("\"tower_unit_id\":71"));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/towers/revive_unit.json") && r.Contains("\"tower_unit_id\":71"));
 		}
 
 		// J21: speed tickets on a cleared area give the rewards without a battle; with too little AP the AP purchase opens.
@@ -180,7 +180,7 @@ namespace Jalriren.Tests
 			game.Tap("SpeedTicketModule.OnClickUseSpeedTicket");
 			game.Tap("SpeedTicketUseInfoWindow.OnClickDecisionButton");
 			Assert.True(game.RunUntil(() => TestGame.Live<TicketRewardWindow>() != null), "no reward window");
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/battles/use_speed_ticket.json") && r.Contains("\"party_indexes\":[0]") && r.Contains("\"num\":3"));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/battles/use_speed_ticket.json") && r.Contains("\"party_indexes\":[0]") && r.Contains("\"num\":3"));
 			Assert.Equal(70, App.core.playerVO.ap);
 			Assert.Equal("3", TestGame.Text("_useSpeedTicketNum"));
 
@@ -216,10 +216,10 @@ namespace Jalriren.Tests
 		{
 			using var game = new TestGame();
 			game.BootToHome();
-			int loads = game.server.requests.Count(r => r.StartsWith("GET /api/players.json"));
+			int loads = game.requests.Count(r => r.StartsWith("GET /api/players.json"));
 			game.Tap("MainOverlayController.OnClickActionPointConfirmButton");
 			Yes(game);
-			Assert.True(game.RunUntil(() => game.server.requests.Count(r => r.StartsWith("GET /api/players.json")) > loads));
+			Assert.True(game.RunUntil(() => game.requests.Count(r => r.StartsWith("GET /api/players.json")) > loads));
 			Assert.Contains(AppsFlyer.Calls, c => (string)c[1] == "af_spent_credits");
 		}
 
@@ -229,7 +229,7 @@ namespace Jalriren.Tests
 		{
 			using var game = new TestGame();
 			using var server = SetOut(game);
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/areas/1/enter.json") && r.Contains("\"party_indexes\":[0]"));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/areas/1/enter.json") && r.Contains("\"party_indexes\":[0]"));
 			Assert.True(server.Until(() => server.Sent("start")), string.Join(",", server.commands));
 
 			// J34: an action's damage comes from the server and pops over the enemy

@@ -96,7 +96,7 @@ namespace Jalriren.Tests
 			Assert.True(game.RunUntil(() => Live<InheritConfirmWindow>()?.mode == WindowBase.Mode.Opened));
 			game.Tap("InheritConfirmWindow.OnClickExecutionButton");
 			Assert.True(game.RunUntil(() => Live<InheritUnitSelectScreen>() == null && Live<InheritConfirmWindow>() == null));
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/players/inherit_to_hinemosu {\"inherit_code\":\"UT12345\",\"shikihime_codes\":[2],"));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/players/inherit_to_hinemosu {\"inherit_code\":\"UT12345\",\"shikihime_codes\":[2],"));
 		}
 
 		// J58: the title's cache clear, confirmed, clears and says so.

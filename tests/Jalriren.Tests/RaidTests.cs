@@ -56,7 +56,7 @@ namespace Jalriren.Tests
 			using var game = new TestGame();
 			game.BootToHome();
 			OpenRaidMenu(game);
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/matchings/open_possible_enemy_list") && r.Contains("\"drop_type\":0"));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/matchings/open_possible_enemy_list") && r.Contains("\"drop_type\":0"));
 			Assert.Equal("種族：鬼", TestGame.Text("_tribeText"));
 			Assert.Equal("10", TestGame.Text("_requireAPText"));
 
@@ -94,7 +94,7 @@ namespace Jalriren.Tests
 			using var game = new TestGame();
 			game.BootToHome();
 			var room = OpenRoom(game);
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/matchings.json") && r.Contains("\"code\":1") && r.Contains("\"party_index\":0") && r.Contains("\"difficulty\":1"));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/matchings.json") && r.Contains("\"code\":1") && r.Contains("\"party_index\":0") && r.Contains("\"difficulty\":1"));
 			var matching = App.core.currentMatchingVO;
 			Assert.Equal(21, matching.id);
 			Assert.Equal("Gate Oni", TestGame.Text("_bossNameText"));
@@ -114,7 +114,7 @@ namespace Jalriren.Tests
 			Assert.True(game.RunUntil(() => icons.GetComponentsInChildren<Scenes.Shared.StampIcon>().Length == 2));
 			TestGame.Field<UnityEngine.UI.Button>(icons.GetComponentsInChildren<Scenes.Shared.StampIcon>()[1], "_button").onClick.Invoke();
 			Assert.True(game.RunUntil(() => game.Requested("POST /api/matchings/stamp.json")));
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/matchings/stamp.json") && r.Contains("\"stamp_name\":\"stamp_thanks\""));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/matchings/stamp.json") && r.Contains("\"stamp_name\":\"stamp_thanks\""));
 
 			game.Publish("/matching/21", "{\"command_type\":\"leave\",\"player_id\":3}");
 			Assert.True(game.RunUntil(() => matching.raidPlayers.Count == 2 && matching.member_count == 2));
@@ -175,7 +175,7 @@ namespace Jalriren.Tests
 			Assert.True(game.RunUntil(() => TestGame.Live<Scenes.WorldMap.PartyListItem>() != null));
 			game.Tap("PartyListItem[0].OnClickThis");
 			Assert.True(game.RunUntil(() => TestGame.Live<JoinRoomScreen>() != null && TestGame.Text("_playerNameText") != null));
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/matchings/11/join.json") && r.Contains("\"party_index\":0"));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/matchings/11/join.json") && r.Contains("\"party_index\":0"));
 			Assert.Equal(11, App.core.currentMatchingVO.id);
 			Assert.Equal(new[] { "Raider", "Tester" }, App.core.currentMatchingVO.raidPlayers.Select(p => p.playerVO.name));
 
@@ -197,7 +197,7 @@ namespace Jalriren.Tests
 			game.Tap("RecruitRoomScreen.OnClickBattleStartButton");
 			Assert.True(game.RunUntil(() => TestGame.Live<RaidBattleSceneController>() != null && App.core.currentBattleVO.enemy_unitVOs.Count == 1));
 			Assert.Equal("Gate Oni", App.core.currentBattleVO.enemy_unitVOs[0].master.name);
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/battles/enemy_pop.json") && r.Contains("\"code\":1") && r.Contains("\"member_num\":1"));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/battles/enemy_pop.json") && r.Contains("\"code\":1") && r.Contains("\"member_num\":1"));
 			var battle = App.core.currentBattleVO;
 			Assert.Equal(6001, battle.id);
 			Assert.Equal(BattleVO.BattleType.RAID, battle.battleType);
@@ -260,7 +260,7 @@ namespace Jalriren.Tests
 			// another party joins: others.json adds it to the battle
 			game.Publish("/battle/6002/info", "{\"info_type\":\"join\",\"info\":{\"player_id\":3,\"party_index\":3,\"units\":[]}}");
 			Assert.True(game.RunUntil(() => battle.GetBattlePartyVO(3) != null));
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/battles/others.json") && r.Contains("\"player_ids\":[3]"));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/battles/others.json") && r.Contains("\"player_ids\":[3]"));
 			Assert.Equal("Aoi", battle.GetBattlePartyVO(3).unitVOs.Single().name);
 		}
 
@@ -329,7 +329,7 @@ namespace Jalriren.Tests
 			TestGame.Field<UnityEngine.UI.InputField>(chat, "_input").text = "Ready when you are";
 			chat.OnClickSendButton();
 			Assert.True(game.RunUntil(() => game.Requested("POST /api/messages.json")));
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/messages.json") && r.Contains("\"content\":\"Ready when you are\"") && r.Contains("\"kind\":1"));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/messages.json") && r.Contains("\"content\":\"Ready when you are\"") && r.Contains("\"kind\":1"));
 
 			new ChatEventHandler(JsonMapper.ToObject("{\"data\":{\"id\":3,\"content\":\"On my way\",\"player_name\":\"Raider\",\"player_id\":2}}"), App.proxy.fayeProxy.onReceiveWorldChatMessage);
 			Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<MessageListItem>().Length);
@@ -354,8 +354,8 @@ namespace Jalriren.Tests
 			Assert.Equal(GroupChatMemberVO.STATUS_APPLICATION, joined.Single().my_status);
 			Assert.Equal(new[] { "Raider", "Tester" }, members.Select(m => m.playerVO.name));
 			Assert.True(members[0].owner_flg && members[1].sub_leader_flg);
-			Assert.Contains(game.server.requests, r => r.StartsWith("POST /api/group_chats/join.json") && r.Contains("\"group_chat_id\":5"));
-			Assert.Contains(game.server.requests, r => r.StartsWith("GET /api/group_chats/members.json"));
+			Assert.Contains(game.requests, r => r.StartsWith("POST /api/group_chats/join.json") && r.Contains("\"group_chat_id\":5"));
+			Assert.Contains(game.requests, r => r.StartsWith("GET /api/group_chats/members.json"));
 		}
 
 		static bool Shows(string text)

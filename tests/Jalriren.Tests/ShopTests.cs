@@ -108,7 +108,7 @@ namespace Jalriren.Tests
 					Close<ConfirmWindow>(game, "ConfirmWindow._closeButton");
 				}
 			}
-			Assert.DoesNotContain(game.server.requests, r => r.StartsWith("POST /api/gachas"));
+			Assert.DoesNotContain(game.requests, r => r.StartsWith("POST /api/gachas"));
 		}
 
 		// J44: the catalog of the selected gacha: its steps' rates by kind (tabs) and the step arrows.

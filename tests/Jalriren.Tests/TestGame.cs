@@ -166,6 +166,9 @@ namespace Jalriren.Tests
 			return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
 		}
 
+		// what the game has requested so far (a copy: the stand-in's thread adds to the list)
+		public List<string> requests { get { lock (server.requests) return server.requests.ToList(); } }
+
 		public bool Requested(string methodAndPath)
 		{
 			lock (server.requests) return server.requests.Any(r => r.StartsWith(methodAndPath));
