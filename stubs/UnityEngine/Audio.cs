@@ -35,10 +35,12 @@ namespace UnityEngine
 		public bool playOnAwake { get; set; } = true;
 		public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
-		static double Now { get { return Time.realtimeSinceStartup; } }
+		// the frame's clock: a source ends between frames (a blank clip's the frame after it began), as the sound
+		// players' once-a-frame bookkeeping expects
+		static double Now { get { return Time.frameRealtime; } }
 		bool Running { get { return playing && !paused; } }
 		float Position { get { return Running ? offset + (float)(Now - startedAt) : offset; } }
-		void CheckEnd() { if (Running && (clip == null || Position >= clip.length)) { playing = false; offset = 0; } }
+		void CheckEnd() { if (Running && (clip == null || Position > clip.length)) { playing = false; offset = 0; } }
 
 		public bool isPlaying { get { CheckEnd(); return Running; } }
 		public float time

@@ -80,6 +80,7 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
+		internal static double frameRealtime { get { return last; } }   // the clock when this frame began: the same all through it
 
 		internal static void Advance()
 		{
