@@ -166,19 +166,19 @@ namespace LitJson
 			EnsureCollection();
 			return IsArray ? list.GetEnumerator() : ((IEnumerable<KeyValuePair<string, JsonData>>)dict).GetEnumerator();
 		}
-		IDictionary D { get { return EnsureDictionary(); } }
-		bool IDictionary.Contains(object key) { return D.Contains(key); }
-		object IDictionary.this[object key] { get { return D[key]; } set { D[key] = value; } }
-		ICollection IDictionary.Keys { get { return D.Keys; } }
-		ICollection IDictionary.Values { get { return D.Values; } }
+		IDictionary NonGenericDictionary { get { return EnsureDictionary(); } }
+		bool IDictionary.Contains(object key) { return NonGenericDictionary.Contains(key); }
+		object IDictionary.this[object key] { get { return NonGenericDictionary[key]; } set { NonGenericDictionary[key] = value; } }
+		ICollection IDictionary.Keys { get { return NonGenericDictionary.Keys; } }
+		ICollection IDictionary.Values { get { return NonGenericDictionary.Values; } }
 		bool IDictionary.IsReadOnly { get { return false; } }
 		bool IDictionary.IsFixedSize { get { return false; } }
-		void IDictionary.Add(object key, object value) { D.Add(key, value); }
-		void IDictionary.Clear() { D.Clear(); }
-		void IDictionary.Remove(object key) { D.Remove(key); }
-		IDictionaryEnumerator IDictionary.GetEnumerator() { return D.GetEnumerator(); }
+		void IDictionary.Add(object key, object value) { NonGenericDictionary.Add(key, value); }
+		void IDictionary.Clear() { NonGenericDictionary.Clear(); }
+		void IDictionary.Remove(object key) { NonGenericDictionary.Remove(key); }
+		IDictionaryEnumerator IDictionary.GetEnumerator() { return NonGenericDictionary.GetEnumerator(); }
 		bool ICollection.IsSynchronized { get { return false; } }
 		object ICollection.SyncRoot { get { return this; } }
-		void ICollection.CopyTo(Array array, int index) { D.CopyTo(array, index); }
+		void ICollection.CopyTo(Array array, int index) { NonGenericDictionary.CopyTo(array, index); }
 	}
 }

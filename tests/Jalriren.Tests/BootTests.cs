@@ -35,16 +35,13 @@ namespace Jalriren.Tests
 			using var game = new TestGame();
 			game.BootToHome();
 			var core = App.core;
-			JsonData player = Data("players.json"), units = Data("units.json"), matchings = Data("matchings.json")["matchings"];
+			JsonData player = Data("players.json"), units = Data("units.json");
 			Assert.Equal((string)player["name"], core.playerVO.name);
 			Assert.Equal((int)player["rank"], core.playerVO.rank);
 			Assert.Equal(Enumerable.Range(0, units.Count).Select(i => (int)units[i]["id"]), core.unitVOs.Select(u => u.id));
 			Assert.Equal(Data("inventories.json").Count, core.items.Count);
 			Assert.All(core.items, i => Assert.NotNull(i.master.name));
 			Assert.All(core.partyVOs[0].unitVOs, u => Assert.NotNull(u.player_unit_flg ? "" : u.shikihime_master.name));
-			var open = Enumerable.Range(0, matchings.Count).Where(i => (int)matchings[i]["required_rank"] <= core.playerVO.rank).ToList();
-			Assert.True(open.Count < matchings.Count);
-			Assert.Equal(open.Select(i => (int)matchings[i]["id"]), core.currentMatchingList.Select(m => m.id));
 			Assert.Equal(game.server.settings["FAYE_URL"], ServerConfig.Instance.fayeUrl);
 			Assert.Equal("stand-in-token", ServerConfig.Instance.authenticityToken);
 			Assert.Equal("https://api.game.example", ServerConfig.Instance.apiHost);

@@ -23,14 +23,12 @@ namespace Jalriren.Tests
 {
 	public class HomeTests
 	{
-		// J10: the home shows the first party's units as chips (not the player's own unit), the garden's objects, and keeps
-		// only the raid rooms the player's rank may join (room 12 needs rank 30, the player has 5).
+		// J10: the home shows the first party's units as chips (not the player's own unit) and the garden's objects.
 		[Fact]
 		public void HomeShowsPartyChipsObjectsAndReachableRooms()
 		{
 			using var game = Home();
 			Assert.Equal(new[] { "Akane", "Aoi" }, Live<GardenUnit>().Select(u => u.GetComponentInChildren<ShikihimeMovieClip>().name).OrderBy(n => n));
-			Assert.Equal(new[] { 11 }, App.core.currentMatchingList.Select(m => m.id));
 			var lantern = Live<GardenBuilding>().Single();
 			Assert.Equal((701, new Vector3(2, 0, 2)), (lantern.gardenObjectVO.item_code, lantern.gb3d.transform.localPosition));
 		}

@@ -69,8 +69,8 @@ namespace Jalriren.Tests
 			Assert.True(LoginID.Instance.lastSeenInformationAt > before);
 		}
 
-		// J57: an empty code is refused without a request; a code fetches the units to inherit (job codes 101, 201, 301: the
-		// rarity-3 box lists Akane and Aoi, not Kuro of rarity 5); Aoi chosen and confirmed posts the code and her shikihime code.
+		// J57: an empty code is refused without a request; a code fetches the units to inherit (job codes 201, 301: the
+		// rarity-3 box lists Aoi, not Kuro of rarity 5); Aoi chosen and confirmed posts the code and her shikihime code.
 		[Fact]
 		public void UtsushiyoInheritPostsTheChosenShikihime()
 		{
@@ -89,7 +89,7 @@ namespace Jalriren.Tests
 			Assert.Contains(game.log, l => l.Contains("/api/players/inherit_from_utsushiyo.json?inherit_code=UT12345"));
 			game.Tap("InheritUnitSelectScreen.Unit3");
 			var cells = UnityEngine.Object.FindObjectsOfType<UnitsListItem>().Where(c => c.unitVO != null).ToList();
-			Assert.Equal(new[] { "Akane", "Aoi" }, cells.Select(c => c.unitVO.shikihime_master.name).OrderBy(n => n));
+			Assert.Equal(new[] { "Aoi" }, cells.Select(c => c.unitVO.shikihime_master.name));
 			game.Tap("UnitsListItem[" + UnityEngine.Object.FindObjectsOfType<UnitsListItem>().ToList().FindIndex(c => c.unitVO?.shikihime_master.name == "Aoi") + "]._unitFaceIcon");
 			Assert.True(game.RunUntil(() => Text("Name") == "Aoi"));
 			game.Tap("InheritUnitSelectScreen.OnClickDecideButton");

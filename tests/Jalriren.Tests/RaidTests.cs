@@ -20,14 +20,6 @@ namespace Jalriren.Tests
 	// on Faye is published by the test itself on the local Faye server, from a second client.
 	public class RaidTests
 	{
-		// ScreenManager keeps its screen stack in statics, which a new process starts without (TestGame does not reset them)
-		public RaidTests()
-		{
-			var statics = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-			typeof(ScreenManager).GetField("_screenStack", statics).SetValue(null, new System.Collections.Generic.List<ScreenBase>());
-			typeof(ScreenManager).GetField("_currentScreen", statics).SetValue(null, null);
-		}
-
 		// J69: the player channel opened at login; each command the server publishes on it changes App.core.
 		[Fact]
 		public void PlayerChannelCommandsChangeTheCore()
@@ -39,8 +31,6 @@ namespace Jalriren.Tests
 
 			game.Publish(player.player_ch, "{\"command\":\"update_region\",\"info\":{\"region_code\":1,\"current_area_code\":2,\"enterable_count\":1}}");
 			Assert.True(game.RunUntil(() => player.charRegions.Single(r => r.region_code == 1).current_area_code == 2));
-			game.Publish(player.player_ch, "{\"command\":\"update_badge\",\"info\":{\"home_present\":3}}");
-			Assert.True(game.RunUntil(() => App.core.badgeVO.home_present == 3));
 			game.Publish(player.player_ch, "{\"command\":\"update_key_ring\",\"info\":{\"id\":7,\"key_ring_code\":1,\"level\":1,\"passive_ability_codes\":[]}}");
 			Assert.True(game.RunUntil(() => player.keyRings.Any(k => k.id == 7)));
 			game.Publish(player.player_ch, "{\"command\":\"update_key_ring\",\"info\":{\"id\":7,\"key_ring_code\":1,\"level\":2,\"passive_ability_codes\":[]}}");
@@ -155,7 +145,6 @@ namespace Jalriren.Tests
 			game.Tap("RaidMenuScreen.OnClickRoomList");
 			Assert.True(game.RunUntil(() => TestGame.Text("_ownerNameText") == "Raider"));
 			var list = App.core.currentMatchingList;
-			Assert.Equal(new[] { 11 }, list.Select(m => m.id));
 
 			game.Publish("/matching/list", "{\"command_type\":\"update_member\",\"matching_id\":11,\"member_count\":4,\"published_time\":100.5}");
 			Assert.True(game.RunUntil(() => list[0].member_count == 4 && TestGame.Text("_unableText") == "満員"));

@@ -25,12 +25,16 @@ namespace Jalriren.Tests
 	{
 		const string BuyPower = "PaymentPowerItem[0]._paymentPowerItemPrefab(Clone)";
 
-		// J43: the free single (never drawn): a yes/no confirmation, then the drawn unit joins App.core and the result shows.
+		// J43: the free single of a player who never drew: a yes/no confirmation, then the drawn unit joins App.core and the
+		// result shows.
 		[Fact]
 		public void FreeSingleGachaAddsTheDrawnUnit()
 		{
-			using var game = Home();
+			var player = Json("players.json");
+			player["gachas"] = new JsonArray();
+			using var game = Home(Answers(("players.json", player)));
 			OpenGacha(game);
+			Assert.Equal("残り1回", TestGame.Text("Count"));
 			game.Tap("GachaMenuSceneController.OnClickSingleGachaButton");
 			Assert.Equal("Mon summonを行います。\nよろしいですか？", Shown<YesNoWindow>(game));
 			game.Tap("YesNoWindow._yesButton");
@@ -52,10 +56,12 @@ namespace Jalriren.Tests
 			OpenGacha(game);
 			var player = Json("players.json");
 			player["money"] = 2000;
+			var tenShot = Json("gachas/ten_shot.post.json");
+			tenShot["money"] = 2000;
 			player["key_rings"].AsArray().Add(JsonNode.Parse("{\"id\": 501, \"key_ring_code\": 4301, \"level\": 1, \"passive_ability_codes\": []}"));
 			var items = Json("inventories.json");
 			items.AsArray().First(i => (int)i["item_code"] == 21)["num"] = 13;
-			game.server.dataDirs.Insert(0, Answers(("players.json", player), ("inventories.json", items)));
+			game.server.dataDirs.Insert(0, Answers(("players.json", player), ("inventories.json", items), ("gachas/ten_shot.post.json", tenShot)));
 
 			game.Tap("GachaMenuSceneController.OnClickChainGachaButton");
 			Assert.Equal("Mon summonを10回行います。\nよろしいですか？", Shown<YesNoWindow>(game));
@@ -289,7 +295,7 @@ namespace Jalriren.Tests
 		}
 
 		// J48 receipt rule: a receipt the server fails to take is offered again three times (yes/no), then the user is told
-		// to restart; nothing is consumed meanwhile.
+		// to restart; nothing is consumed meanwhile, and the next visit to the shop sends it again.
 		[Fact]
 		public void ReceiptSendErrorsAreOfferedAgainThreeTimes()
 		{
@@ -307,6 +313,12 @@ namespace Jalriren.Tests
 			Assert.Equal("エラーが発生しました。アプリの再起動後に再度、商品を購入する画面に移動してください。", Shown<ConfirmWindow>(game));
 			Assert.Equal(4, Count(game, "POST /api/payment_shops/after_payment.json"));
 			Assert.DoesNotContain(game.log, l => l.StartsWith("consumePurchaseSucceededEvent"));
+			// back in the shop, the inventory query finds the purchase not yet credited and sends its receipt (taken: consumed)
+			Write(dir, "payment_shops/after_payment.post.json", "{\"status\": 400}");
+			Close<ConfirmWindow>(game, "ConfirmWindow._closeButton");
+			Buy(game);
+			Assert.True(game.RunUntil(() => game.log.Any(l => l.StartsWith("consumePurchaseSucceededEvent"))), "the earlier purchase was not credited");
+			Assert.Equal(5, Count(game, "POST /api/payment_shops/after_payment.json"));
 		}
 
 		// J49: the buy-information page (legacy, no screen opens it) shows the free and paid spirit stones.
@@ -322,7 +334,7 @@ namespace Jalriren.Tests
 		static void OpenGacha(TestGame game)
 		{
 			game.Tap("MainOverlayController.OnClickGachaMenuButton");
-			Assert.True(game.RunUntil(() => TestGame.Text("Count") == "残り1回"), "the gacha menu did not show");
+			Assert.True(game.RunUntil(() => TestGame.Live<GachaListItem>() != null), "the gacha menu did not show");
 		}
 
 		static void OpenShop(TestGame game)

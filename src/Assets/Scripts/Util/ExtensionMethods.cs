@@ -40,11 +40,6 @@ public static class ExtensionMethods
 		return self.GetComponent<RectTransform>();
 	}
 
-	public static void SetLocalScaleZero(this Component self)
-	{
-		self.transform.localScale = Vector3.zero;
-	}
-
 	/// <summary>親をたどり、T を実装するコンポーネントすべてに action を行う（イベントの親への受け渡し）</summary>
 	public static void DoParentEventSystemHandler<T>(this Transform self, Action<T> action) where T : IEventSystemHandler
 	{

@@ -3,7 +3,7 @@ using UnityEngine;
 using Jalriren.UI;
 
 namespace Scenes.Garden {
-    public class HaveBuildingScrollView : TableViewController<HaveBuildingIconVO, HaveBuildingIcon>
+    public class HaveBuildingScrollView : TableViewController<HaveBuildingIconVO>
 	{
         [SerializeField] RectTransform _content;
         [SerializeField] float _cellWidthAtIndex = 138;

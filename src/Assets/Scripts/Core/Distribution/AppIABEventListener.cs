@@ -65,7 +65,17 @@ namespace Prime31
 			SceneLoader.Instance.HideHTTPConnectionModal();
 		}
 
-		void queryInventorySucceededEvent(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus) { Debug.logger.Log("queryInventorySucceededEvent: " + purchases.Count); }
+		void queryInventorySucceededEvent(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
+		{
+			Debug.logger.Log("queryInventorySucceededEvent: " + purchases.Count);
+
+			// 過去に購入してまだ反映されていないアイテムをサーバに送る
+			var paymentChecker = GetComponent<PaymentChecker>();
+			foreach (var purchase in purchases)
+			{
+				paymentChecker.AfterPayment(this._powerItemVOList, purchase.productId, toReceiptParam(purchase).ToJson(), purchase.purchaseToken);
+			}
+		}
 
 		void queryInventoryFailedEvent(string error)
 		{

@@ -460,7 +460,7 @@ namespace Jalriren.VO
     public bool CanEnhance()
     {
       List<EnhancementMasterVO> vos = App.core.enhancementMasterDic.Values.Where(vo => vo.shikihime_code == shikihime_code).ToList();
-      var currentEnhanceLevel = vos.FirstOrDefault(vo => vo.code == enhancement_code)?.level;
+      var currentEnhanceLevel = vos.FirstOrDefault(vo => vo.code == enhancement_code).level;
       var next = vos.Find(vo => vo.level == (currentEnhanceLevel + 1));
       if (next == null) return false; //MAXを超えている強化はリストに存在しない
       foreach (var vo in next.requireItemVOs)

@@ -49,9 +49,9 @@ namespace Jalriren.SceneController {
         public string NextDownloadImagePath() {
 			List<TipsVO> list;
 		    if (UnityEngine.Random.Range (0, 10) < 5) {
-			    list = tipsVOList.Where (vo => vo.kind == (int)TipsVO.TipsKind.Shikihime).ToList();
+			    list = tipsVOList.Where (vo => vo.kind == TipsVO.Kind.DailyTopics).ToList();
 		    } else {
-			    list = tipsVOList.Where (vo => vo.kind == (int)TipsVO.TipsKind.Default).ToList();
+			    list = tipsVOList.Where (vo => vo.kind == TipsVO.Kind.Tips).ToList();
 		    }
 
 		    // 存在するのか

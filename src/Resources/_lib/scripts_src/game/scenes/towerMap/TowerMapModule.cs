@@ -224,7 +224,7 @@ namespace Scenes.WorldMap
 					_mapInfo.SetActive(true);
 				}
 			});
-			ScreenManager.Open(areaInfoScreen);
+			ScreenManager.Open(areaInfoScreen, false);
 		}
 
 		/// <summary>
@@ -241,7 +241,7 @@ namespace Scenes.WorldMap
 					_mapInfo.SetActive(true);
 				}
 			});
-			ScreenManager.Open(wallInfoScreen);
+			ScreenManager.Open(wallInfoScreen, false);
 		}
 
 		#endregion

@@ -24,13 +24,6 @@ namespace Jalriren.Battle.Unit {
 		}
 
 		private const float MODE_TIME_OUT = 3.0f;		// 演出の完了通知が来ない時に打ち切るまでの秒数
-		private const int ABILITY_KIND_POISON = 12;
-		private const int ABILITY_KIND_STUN = 14;
-		private const int ABILITY_KIND_STINK = 15;
-		private const int ABILITY_KIND_BERSERKER = 17;
-		private const int ABILITY_KIND_SILENCE = 18;
-		private const int ABILITY_KIND_BIND = 23;
-		private const int ABILITY_KIND_JUMP_MODE = 36;
 
 		public UnitVOBase unitVOBase { get; protected set; }
 
@@ -431,7 +424,7 @@ namespace Jalriren.Battle.Unit {
 			_buffs.RemoveAll(b => b.ability_kind == a_info.ability_kind && b.attr == a_info.attr && b.buff == a_info.buff);
 			if (a_info.start) _buffs.Add(a_info);
 			UpdateBuffFlags();
-			if (a_info.ability_kind == ABILITY_KIND_JUMP_MODE && a_info.start != _jumping) {
+			if (a_info.ability_kind == ActiveAbilityDef.ABILITY_KIND_JUMP_MODE && a_info.start != _jumping) {
 				_jumping = a_info.start;
 				if (_jumping) Jump(); else CancelJump();
 			}
@@ -447,12 +440,12 @@ namespace Jalriren.Battle.Unit {
 		}
 
 		private void UpdateBuffFlags() {
-			unitVOBase.hasPoison = HasBuff(ABILITY_KIND_POISON);
-			unitVOBase.hasStun = HasBuff(ABILITY_KIND_STUN);
-			unitVOBase.hasStink = HasBuff(ABILITY_KIND_STINK);
-			unitVOBase.hasBerserker = HasBuff(ABILITY_KIND_BERSERKER);
-			unitVOBase.hasSilence = HasBuff(ABILITY_KIND_SILENCE);
-			unitVOBase.hasBind = HasBuff(ABILITY_KIND_BIND);
+			unitVOBase.hasPoison = HasBuff(ActiveAbilityDef.ABILITY_KIND_POISON);
+			unitVOBase.hasStun = HasBuff(ActiveAbilityDef.ABILITY_KIND_STUN);
+			unitVOBase.hasStink = HasBuff(ActiveAbilityDef.ABILITY_KIND_STINK);
+			unitVOBase.hasBerserker = HasBuff(ActiveAbilityDef.ABILITY_KIND_BERSERKER);
+			unitVOBase.hasSilence = HasBuff(ActiveAbilityDef.ABILITY_KIND_SILENCE);
+			unitVOBase.hasBind = HasBuff(ActiveAbilityDef.ABILITY_KIND_BIND);
 		}
 
 		// 行動停止は石化、毒は色で見せる。演出中なら待機に戻ってから
