@@ -136,11 +136,21 @@ namespace Faye
 		{
 			var ws = new WebSocket (_url);
 			ws.Log.Output = (data, file) => { };
-			ws.OnOpen += (s, e) => Handshake (ws);
 			ws.OnMessage += (s, e) => Receive (ws, e.Data);
 			ws.OnClose += (s, e) => Closed (ws);
 			_ws = ws;
-			Detached (ws.Connect);
+			// the handshake goes out once Connect has returned: an answer that comes while OnOpen runs makes the socket call
+			// Action.BeginInvoke, which .NET does not support, and that socket delivers nothing more
+			Detached (() => {
+				try {
+					ws.Connect ();
+				} catch (Exception e) {
+					Closed (ws, e.Message);
+					ws.Close ();
+					return;
+				}
+				Handshake (ws);
+			});
 		}
 
 		void Handshake (WebSocket ws)
@@ -237,9 +247,9 @@ namespace Faye
 			}
 		}
 
-		// The socket closed without Disconnect (or could not open): what was waiting for a reply fails,
+		// The socket closed without Disconnect (or could not open, or its Connect threw): what was waiting for a reply fails,
 		// the subscriptions are kept and the client tries again.
-		void Closed (WebSocket ws)
+		void Closed (WebSocket ws, string error = "connection lost")
 		{
 			List<Action<JsonData>> failed;
 			bool wasUp;
@@ -256,7 +266,7 @@ namespace Faye
 			}
 			if (wasUp)
 				Post (() => Trigger ("transport:down"));
-			var lost = new JsonData { ["successful"] = false, ["error"] = "connection lost" };
+			var lost = new JsonData { ["successful"] = false, ["error"] = error };
 			foreach (var reply in failed)
 				Post (() => reply (lost));
 			Later (_retryMs, () => {
