@@ -311,6 +311,17 @@ namespace Jalriren.Tests
 			Assert.Null(App.core.currentRaidBattle);
 		}
 
+		// J69: every new connection of the realtime client completes: 200 new clients in a row each deliver their message.
+		[Fact]
+		public void EveryNewClientConnectsAndDelivers()
+		{
+			using var game = new TestGame();
+			using var server = new ServerSide(game, "/loop");
+			for (int i = 0; i < 200; i++)
+				game.Publish("/loop", "{\"command_type\":\"" + i + "\"}");
+			Assert.True(server.Until(() => server.commands.Count == 200));
+		}
+
 		// J50: the chat window loads the messages, sends with messages.json and shows one received through the Faye proxy;
 		// the overlay's chat button still says chat is unavailable.
 		[Fact]

@@ -84,21 +84,17 @@ namespace Jalriren.Tests
 
 		public void Tap(string classDotMember) { GameStart.Tap(classDotMember); }
 
-		// A message the game's server would publish, sent from a second client on the local Faye server (once more if the
-		// connection of that client fails on a busy machine).
+		// A message the game's server would publish, sent from a second client on the local Faye server.
 		public void Publish(string channel, string json)
 		{
 			var data = LitJson.JsonMapper.ToObject(json);
 			var message = new Faye.Message();
 			foreach (string key in data.Keys) message[key] = data[key];
-			bool done = false;
-			for (int attempt = 0; attempt < 3 && !done; attempt++) {
-				var other = new Faye.Client(server.settings["FAYE_URL"], null);
-				bool failed = false;
-				other.Publish(channel, message).Done(_ => done = true).Catch(_ => failed = true);
-				RunUntil(() => { other.HandleMessage(); return done || failed; }, 10);
-				other.Disconnect();
-			}
+			var other = new Faye.Client(server.settings["FAYE_URL"], null);
+			bool done = false, failed = false;
+			other.Publish(channel, message).Done(_ => done = true).Catch(_ => failed = true);
+			RunUntil(() => { other.HandleMessage(); return done || failed; }, 10);
+			other.Disconnect();
 			Assert.True(done, "publish on " + channel);
 		}
 
