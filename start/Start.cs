@@ -192,10 +192,14 @@ namespace Jalriren.Start
 		public static Process StartFayeServer(string repoRoot, int port = 0)
 		{
 			string dir = Path.Combine(repoRoot, "stubs", "faye");
-			var info = new ProcessStartInfo("node", "server.js") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true };
+			var info = new ProcessStartInfo("node", "server.js") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
 			if (port > 0) info.Environment["FAYE_PORT"] = port.ToString();
 			var process = Process.Start(info);
-			process.StandardOutput.ReadLine();
+			// node ended before it listened (no `npm ci` in stubs/faye yet, a port in use): its reason, at once
+			if (process.StandardOutput.ReadLine() == null)
+				throw new InvalidOperationException("the Faye server did not start (node server.js in " + dir + "): " + process.StandardError.ReadToEnd().Trim());
+			process.ErrorDataReceived += (sender, e) => { if (e.Data != null) Console.Error.WriteLine(e.Data); };
+			process.BeginErrorReadLine();
 			return process;
 		}
 
@@ -209,6 +213,8 @@ namespace Jalriren.Start
 			throw new DirectoryNotFoundException("run from within the repository");
 		}
 
+		static int unpublished;   // --publish messages that the Faye server did not acknowledge: the run exits non-zero
+
 		// --publish /channel={json}: a message the game's server would publish, sent on the local Faye server by a second client.
 		static int Publish(string channelAndJson)
 		{
@@ -218,11 +224,13 @@ namespace Jalriren.Start
 			foreach (string key in data.Keys) message[key] = data[key];
 			var client = new Faye.Client("http://127.0.0.1:" + (Environment.GetEnvironmentVariable("FAYE_PORT") ?? "8301") + "/faye", null);
 			bool done = false;
-			client.Publish(channelAndJson.Substring(0, eq), message).Done(_ => done = true);
+			string refused = null;
+			client.Publish(channelAndJson.Substring(0, eq), message).Done(_ => done = true).Catch(e => refused = e.Message);
 			int n = 0;
-			for (; !done && n < 600; n++) { client.HandleMessage(); EngineHost.Step(); }
+			for (; !done && refused == null && n < 600; n++) { client.HandleMessage(); EngineHost.Step(); }
 			client.Disconnect();
-			Console.WriteLine("[start] published " + channelAndJson);
+			if (done) Console.WriteLine("[start] published " + channelAndJson);
+			else { unpublished++; Console.WriteLine("[start] NOT published (" + (refused ?? "no answer in " + n + " frames") + "): " + channelAndJson); }
 			return n;
 		}
 
@@ -259,7 +267,8 @@ namespace Jalriren.Start
 			} finally {
 				faye.Kill();
 			}
-			return 0;
+			if (unpublished > 0) Console.WriteLine("[start] " + unpublished + " --publish message(s) not published");
+			return unpublished > 0 ? 1 : 0;
 		}
 
 		// What a user would see: the active scene's controller and the texts of the labels shown (the start's "screenshot").
