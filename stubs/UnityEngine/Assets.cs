@@ -1,8 +1,11 @@
 // Stand-in for the Unity engine: assets (Resources, ScriptableObject, TextAsset, AssetBundleManifest, Caching, JsonUtility).
 // Assets the machine does not have come back as blank placeholders of the asked type.
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
 
@@ -62,20 +65,30 @@ namespace UnityEngine
 
 	public struct Hash128
 	{
-		public override string ToString() { return "00000000000000000000000000000000"; }
+		readonly string hex;
+		internal Hash128(string hex) { this.hex = hex; }
+		public override string ToString() { return hex ?? "00000000000000000000000000000000"; }
 	}
 
+	// The asset host's blank bundles differ by their names only: a bundle's hash is made from its name.
 	public class AssetBundleManifest : Object
 	{
-		public Hash128 GetAssetBundleHash(string assetBundleName) { return new Hash128(); }
+		public Hash128 GetAssetBundleHash(string assetBundleName) { return new Hash128(Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(assetBundleName))).ToLowerInvariant()); }
 	}
 
-	// Nothing is cached on this machine.
+	// The engine's cache of downloaded bundles (WWW.LoadFromCacheOrDownload): a file per bundle name (the URL's file name)
+	// and hash, in UnityCache under Application.persistentDataPath.
 	public static class Caching
 	{
 		public static long maximumAvailableDiskSpace { get; set; } = long.MaxValue;
-		public static bool IsVersionCached(string url, Hash128 hash) { return false; }
-		public static bool CleanCache() { return true; }
+		static string folder { get { return Path.Combine(Application.persistentDataPath, "UnityCache"); } }
+		internal static string PathOf(string url, Hash128 hash) { return Path.Combine(folder, Path.GetFileName(url.Split('?')[0]), hash.ToString()); }
+		public static bool IsVersionCached(string url, Hash128 hash) { return File.Exists(PathOf(url, hash)); }
+		public static bool CleanCache()
+		{
+			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+			return true;
+		}
 	}
 
 	// Public fields only, as Unity's JsonUtility; it leaves no [Serializable] class, array, list or string null.

@@ -1,7 +1,9 @@
-// Stand-in for the Unity engine: WWW, real HTTP requests (HttpClient); the host map sends example hosts to local servers.
+// Stand-in for the Unity engine: WWW, real HTTP requests (HttpClient); the host map sends example hosts to local servers;
+// LoadFromCacheOrDownload keeps bundles in Caching.
 using System;
 using System.Threading;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -25,7 +27,17 @@ namespace UnityEngine
 		public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
 
 		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, null) { }
+		WWW() { }
+
+		// A bundle kept in Caching under that name and hash loads without a request; else it is downloaded and kept.
+		public static WWW LoadFromCacheOrDownload(string url, Hash128 hash, uint crc = 0)
+		{
+			string cachePath = Caching.PathOf(url, hash);
+			return File.Exists(cachePath) ? new WWW { url = url, data = File.ReadAllBytes(cachePath), done = true } : new WWW(url, null, null, cachePath);
+		}
+
+		WWW(string url, byte[] postData, Dictionary<string, string> headers, string cachePath)
 		{
 			this.url = url;
 			var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, Map(url));
@@ -45,6 +57,7 @@ namespace UnityEngine
 						foreach (var h in response.Headers.Concat(response.Content.Headers)) hs[h.Key.ToUpperInvariant()] = h.Value.Last();
 						responseHeaders = hs;
 						if (!response.IsSuccessStatusCode) err = (int)response.StatusCode + " " + response.ReasonPhrase;
+						else if (cachePath != null) { Directory.CreateDirectory(Path.GetDirectoryName(cachePath)); File.WriteAllBytes(cachePath, data); }
 					}
 				}
 				catch (Exception e) { err = e.InnerException?.Message ?? e.Message; }

@@ -108,7 +108,10 @@ namespace Jalriren.Core.AssetBundle
 		static AssetBundleLoadAssetOperation Load(string assetBundleName, string assetName)
 		{
 			if (!_loadedAssetBundles.ContainsKey(assetBundleName) && !_downloadingWWWs.ContainsKey(assetBundleName)) {
-				_downloadingWWWs.Add(assetBundleName, new WWW(ServerConfig.Instance.assetBundleServer + "/" + assetBundleName));
+				var url = ServerConfig.Instance.assetBundleServer + "/" + assetBundleName;
+				// マニフェスト（とマニフェストを読む前のバンドル）はそのままダウンロード、ほかはハッシュでキャッシュから読むかダウンロードして保存する
+				_downloadingWWWs.Add(assetBundleName, assetBundleName == MANIFEST_BUNDLE_NAME || AssetBundleManifest == null ? new WWW(url)
+					: WWW.LoadFromCacheOrDownload(url, AssetBundleManifest.GetAssetBundleHash(assetBundleName)));
 			}
 			var operation = new AssetBundleLoadAssetOperationFull(assetBundleName, assetName);
 			_ = Instance; // 毎フレーム処理を進めるコンポーネントを用意する
