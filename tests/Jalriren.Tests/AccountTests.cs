@@ -206,6 +206,34 @@ namespace Jalriren.Tests
 			Assert.All(BGMName.names, name => Assert.True(game.Requested("GET /bgm/" + name), name));
 		}
 
+		// J08, J58: the bundles downloaded at the first login are kept on the device: the next login goes from the title to the
+		// Garden without the download step and without asking for them; after the title's cache clear it downloads again.
+		[Fact]
+		public void DownloadedBundlesAreKeptUntilTheCacheClear()
+		{
+			string device;
+			using (var first = new TestGame()) {
+				first.BootToHome();
+				device = Application.persistentDataPath;
+			}
+			using (var second = new TestGame(device: device)) {
+				second.BootToTitle();
+				second.Tap("TapStartSceneController.OnClick");
+				bool downloadShown = false;
+				Assert.True(second.RunUntil(() => (downloadShown |= TestGame.Live<AssetBundleDownloadSceneController>() != null) | SceneLoader.Instance.currentSceneName == "Garden"));
+				Assert.False(downloadShown);
+				Assert.DoesNotContain(second.requests, r => r.StartsWith("GET /bgm/") || r.StartsWith("GET /system_voice/v_download_1"));
+			}
+			using var third = new TestGame(device: device);
+			third.BootToTitle();
+			third.Tap("TapStartSceneController.OnClickCacheClearButton");
+			Assert.True(third.RunUntil(() => TestGame.Live<CacheClearWindow>()?.mode == WindowBase.Mode.Opened));
+			third.Tap("CacheClearWindow.OnClickYesButton");
+			CloseConfirmWindow(third);
+			third.Tap("TapStartSceneController.OnClick");
+			Assert.True(third.RunUntil(() => TestGame.Live<AssetBundleDownloadSceneController>() != null && third.Requested("GET /bgm/home")));
+		}
+
 		// J72: an asset host that does not answer: the prologue's bundles are tried three times, then the download error.
 		[Fact]
 		public void AnUnreachableAssetHostEndsInTheDownloadError()

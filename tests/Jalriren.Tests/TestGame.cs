@@ -11,6 +11,7 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using System.Runtime.CompilerServices;
 using Jalriren.Core;
+using Jalriren.Core.AssetBundle;
 using Jalriren.GameServer;
 using Jalriren.SceneController;
 using Jalriren.Start;
@@ -30,9 +31,10 @@ namespace Jalriren.Tests
 		public readonly List<string> log = new List<string>();
 		readonly Process faye;
 
-		public TestGame(string dataDir = null)
+		// 'device': the data folder of an earlier game (the same device started again), else a fresh one
+		public TestGame(string dataDir = null, string device = null)
 		{
-			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "jalriren-test-" + Guid.NewGuid()));
+			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", device ?? Path.Combine(Path.GetTempPath(), "jalriren-test-" + Guid.NewGuid()));
 			EngineHost.Reset();
 			EngineHost.FrameSeconds = 1.0 / 240;
 			FreshProcess();
@@ -186,12 +188,15 @@ namespace Jalriren.Tests
 
 		void OnLog(string message, string stackTrace, LogType type) { lock (log) log.Add(message); }
 
-		// The statics a new process would start without: the game's state, the server settings, the loaded battle assets, the
-		// screen stack, the saved singletons.
+		// The statics a new process would start without: the game's state, the server settings, the loaded battle assets and
+		// asset bundles, the screen stack, the saved singletons.
 		static void FreshProcess()
 		{
 			App.core = new AppCore();
 			MasterVO.Instance = null;
+			AssetBundleManager.ResetAssetBundleLoader();
+			((System.Collections.IDictionary)typeof(AssetBundleManager).GetField("_loadedAssetBundles", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+			typeof(AssetBundleManager).GetProperty("AssetBundleManifest").SetValue(null, null);
 			foreach (var type in new[] { typeof(ServerConfig), typeof(AppLoader), typeof(AppProxy), typeof(Jalriren.Battle.BattleAssets) })
 				type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(ScreenManager).GetField("_screenStack", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new List<ScreenBase>());
