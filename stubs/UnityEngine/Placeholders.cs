@@ -11,7 +11,7 @@ namespace UnityEngine
 	internal static class Placeholders
 	{
 		const int MaxDepth = 5;
-		const int Table = 8;
+		const int Table = 10;
 		internal static readonly Assembly engine = typeof(Object).Assembly;
 		static readonly Type[] core = { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(RectTransform), typeof(GameObject) };
 		static readonly object Keep = new object();
@@ -100,7 +100,7 @@ namespace UnityEngine
 			if (t.IsArray)
 			{
 				// an array of objects (GameObjects, components, art) is a table the code indexes by small numbers (slots, days,
-				// ranks): Table blanks (objects that carry components while the depth allows)
+				// ranks, digits): Table blanks (objects that carry components while the depth allows)
 				var e = t.GetElementType();
 				var scene = e == typeof(GameObject) || typeof(Component).IsAssignableFrom(e);
 				var table = host != null && typeof(Object).IsAssignableFrom(e) && !e.IsAbstract && (!scene || depth < MaxDepth);
