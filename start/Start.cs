@@ -184,6 +184,8 @@ namespace Jalriren.Start
 		// Starts the game: the first scene is built and its InitializeSceneController takes over.
 		public static void Boot()
 		{
+			// the end event that the game's effect and motion clips carry (EventRegister.OnMotionFinish, with the state's name)
+			EngineHost.ClipEndEvent = nameof(EventRegister.OnMotionFinish);
 			BuildFirstScene();
 			BuildScene("Initialize");
 		}

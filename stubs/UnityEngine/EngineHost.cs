@@ -14,8 +14,9 @@ namespace UnityEngine
 	{
 		public static double FrameSeconds = 1.0 / 60;                 // Step sleeps so a frame lasts at least this (0 = no sleep)
 		public static Func<string, GameObject> SceneBuilder;          // what scene N holds: returns its root (or null = empty scene)
+		public static string ClipEndEvent;                            // the function that the game's clips call at their end (an animation event), if any
 
-		// One frame: pending Start(), FixedUpdate() (once a frame), Update(), Invoke timers, coroutines, LateUpdate, scene loads, destroys.
+		// One frame: pending Start(), FixedUpdate() (once a frame), Update(), Invoke timers, coroutines, animation events, LateUpdate, scene loads, destroys.
 		public static void Step()
 		{
 			var begin = Time.realtimeSinceStartup;
@@ -28,6 +29,7 @@ namespace UnityEngine
 				if (Frame.invokes.Remove(i) && i.Item1 != null) Frame.Call(i.Item1, i.Item2);
 			foreach (var co in Frame.coroutines.ToArray()) if (co.CanResume()) co.Resume();
 			Frame.coroutines.RemoveAll(c => c.done);
+			Animator.EndStates();
 			foreach (var b in list) if (b.started && Frame.Runs(b)) Frame.Call(b, "LateUpdate");
 			SceneManager.LoadPending();
 			foreach (var d in Frame.destroyQueue.Where(d => d.Item2 <= Time.time).ToList()) { Frame.destroyQueue.Remove(d); Frame.DestroyNow(d.Item1); }
