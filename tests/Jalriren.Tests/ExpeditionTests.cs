@@ -258,7 +258,7 @@ namespace Jalriren.Tests
 			Assert.True(App.core.playerVO.areas.Single(a => a.area_code == 2).first_mission_finished_now);
 		}
 
-		// J29, J33: buff icons show three to a page, turning each second; a battle_result lost turns the battle to its lost modes.
+		// J29, J33, J23: buff icons show three to a page, turning each second; a battle_result lost ends the battle in its result and the map.
 		[Fact]
 		public void BuffIconsTurnPagesAndALostResultEndsTheBattle()
 		{
@@ -274,10 +274,15 @@ namespace Jalriren.Tests
 			Assert.True(server.Until(() => icons[3].gameObject.activeSelf));
 			Assert.Equal(new[] { false, false, false, true, true }, icons.Select(i => i.gameObject.activeSelf));
 
-			// a lost battle: the units' last moves, then the lost effect (whose end, an animation event, returns to the map)
+			// a lost battle: the units' last moves, then the lost effect, whose end (an animation event) fetches the result and
+			// returns to the map
 			game.Publish("/battle/5001/info", "{\"info_type\":\"battle_result\",\"info\":{\"won\":false}}");
 			Assert.True(server.Until(() => Mode() == "LOST_LOOP"), "mode " + Mode());
 			Assert.False(App.core.currentBattle.won);
+			Assert.StartsWith("02:", TestGame.Text("_timerText"));   // the battle's 180 s count down: the lost effect, not the time-up one
+			Assert.NotNull(GameObject.Find("lostEffectPrefab(Clone)"));
+			Assert.True(server.Until(() => game.Requested("POST /api/battles/finish.json")), "mode " + Mode());
+			Assert.True(server.Until(() => SceneLoader.Instance.currentSceneName == "WorldMap"), "the map did not open");
 		}
 
 		// J23: surrender from the suspend menu is sent to the server and goes back to the map.
