@@ -20,6 +20,8 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		public float normalizedTime { get; internal set; }
+		internal string name;
+		public bool IsName(string name) { return this.name == name; }
 	}
 
 	public class Animator : Experimental.Director.DirectorPlayer
@@ -67,7 +69,7 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			Advance();
-			return new AnimatorStateInfo { normalizedTime = stateTime };
+			return new AnimatorStateInfo { normalizedTime = stateTime, name = state };
 		}
 	}
 

@@ -232,7 +232,7 @@ namespace Jalriren.Tests
 			game.RunUntil(() => false, 0.5);
 
 			game.Publish("/matching/11", "{\"command_type\":\"scene_load_info\",\"info\":{\"mode\":0,\"raid_flag\":true,\"other_parties\":[],"
-				+ "\"battle\":{\"id\":6002,\"owner_id\":2,\"mode\":0,\"status\":0,\"kind\":1,\"solo\":false,\"image_name\":\"field_1\",\"limit_time\":600,\"enemy_group_codes\":[1001]}}}");
+				+ "\"battle\":{\"id\":6002,\"owner_id\":2,\"mode\":0,\"status\":0,\"kind\":1,\"solo\":false,\"image_name\":\"field_1\",\"limit_time\":600000,\"enemy_group_codes\":[1001]}}}");
 			Assert.True(game.RunUntil(() => TestGame.Live<RaidBattleSceneController>() != null));
 			var battle = App.core.currentBattleVO;
 			Assert.Equal(2, battle.owner_id);

@@ -187,7 +187,7 @@ namespace Jalriren.Tests
 			Assert.Single(EffectManager.instance.transform.Cast<Transform>());
 		}
 
-		// J62: the enemy test lists the enemies it holds; a tap shows one; stay and attack restart a motion on its "Base".
+		// J62: the enemy test lists the enemies it holds; a tap shows one; stay and attack play their motions on its "Base".
 		[Fact]
 		public void TheEnemyTestShowsAnEnemyAndPlaysItsMotions()
 		{
@@ -207,10 +207,9 @@ namespace Jalriren.Tests
 			Assert.True(enemy.activeSelf);
 			Assert.Equal("enemy_a", TestGame.Field<Text>(test, "currentEnemyName").text);
 			game.Tap("EnemyTest.OnClickStayButton");
-			game.RunUntil(() => false, 0.3);
-			Assert.True(animator.GetCurrentAnimatorStateInfo(0).normalizedTime > 0.2f);
+			Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("astay_f"));
 			game.Tap("EnemyTest.OnClickAttackButton");
-			Assert.True(animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 0.1f);
+			Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("attack_f"));
 		}
 
 		// J63: the log viewer shows each message numbered, warnings yellow, errors red, exceptions with their stack, JSON formatted.
