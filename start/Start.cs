@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -118,20 +119,21 @@ namespace Jalriren.Start
 		// true when the component a tap needs ("Class[i].Member") is live
 		static bool IsLive(string tap)
 		{
-			string[] cls = tap.Split('=')[0].Substring(0, tap.Split('=')[0].LastIndexOf('.')).TrimEnd(']').Split('[');
+			string[] cls = tap.Split('=')[0].Substring(0, MemberDot(tap.Split('=')[0])).TrimEnd(']').Split('[');
 			var live = (object[])typeof(UnityEngine.Object).GetMethod("FindObjectsOfType").MakeGenericMethod(GameType(cls[0])).Invoke(null, null);
 			return live.Length > (cls.Length > 1 ? int.Parse(cls[1]) : 0);
 		}
 
 		// What a tap on a button wired in a scene's prefab does: calls that public method on the live component
 		// (or, for a Button field whose listener the code adds, clicks that button).
-		// "Class.field=text" types text into an InputField field and ends the edit, as the user's keyboard does.
+		// "Class.field=text" types text into an InputField field and ends the edit, as the user's keyboard does; "=0.5" moves
+		// a Slider field, "=false" switches a Toggle field. A button that is not interactable does nothing.
 		public static void Tap(string classDotMethod)
 		{
 			int eq = classDotMethod.IndexOf('=');
 			string typed = eq < 0 ? null : classDotMethod.Substring(eq + 1);
 			if (eq >= 0) classDotMethod = classDotMethod.Substring(0, eq);
-			int dot = classDotMethod.LastIndexOf('.');
+			int dot = MemberDot(classDotMethod);
 			string[] cls = classDotMethod.Substring(0, dot).TrimEnd(']').Split('[');   // "Class[i].Method": the i-th live one (list items)
 			Type type = GameType(cls[0]);
 			// the newest live one: a window opened from a prefab is newer than the blank prefab reference
@@ -143,6 +145,10 @@ namespace Jalriren.Start
 			string member = classDotMethod.Substring(dot + 1);
 			string[] callArgs = null;   // "Method(a,b)": a button's persistent call with arguments set in the prefab
 			if (member.EndsWith(")") && type.GetMethods().Any(m => m.Name == member.Substring(0, member.IndexOf('(')))) { callArgs = member.Substring(member.IndexOf('(') + 1).TrimEnd(')').Split(','); member = member.Substring(0, member.IndexOf('(')); }
+			// the user's finger on the component itself: a pointer handler (OnPointerDown/Up/Click, OnBeginDrag, OnDrag(x,y) ...)
+			var pointerHandler = type.GetMethod(member, new[] { typeof(PointerEventData) });
+			var button = ButtonWiredTo(target, member);
+			if (button != null && !button.IsInteractable()) { Console.WriteLine("[start] " + classDotMethod + ": its button is disabled"); return; }
 			int index = member.EndsWith("]") ? int.Parse(member.Substring(member.IndexOf('[') + 1).TrimEnd(']')) : -1;   // "_list[i]": element i
 			if (index >= 0) member = member.Substring(0, member.IndexOf('['));
 			try {
@@ -152,25 +158,69 @@ namespace Jalriren.Start
 				FieldInfo field = null;
 				for (var t = type; field == null && t != null; t = t.BaseType) field = t.GetField(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 				var method = type.GetMethod(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null);
-				if (callArgs != null) {
+				if (pointerHandler != null) pointerHandler.Invoke(target, new object[] { Pointer(callArgs) });
+				else if (callArgs != null) {
 					var call = type.GetMethods(BindingFlags.Public | BindingFlags.Instance).First(m => m.Name == member && m.GetParameters().Length == callArgs.Length);
-					call.Invoke(target, call.GetParameters().Select((p, i) => Convert.ChangeType(callArgs[i], p.ParameterType)).ToArray());
+					call.Invoke(target, call.GetParameters().Select((p, i) => Convert.ChangeType(callArgs[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray());
 				}
 				else if (typed != null) {
-					var input = (UnityEngine.UI.InputField)field.GetValue(target);
-					input.text = typed;
-					input.onEndEdit.Invoke(typed);
+					// a slider moved, a toggle switched (their listeners run), or text typed into an InputField
+					object control = field.GetValue(target);
+					if (control is UnityEngine.UI.Slider slider) slider.value = float.Parse(typed, CultureInfo.InvariantCulture);
+					else if (control is UnityEngine.UI.Toggle toggle) toggle.isOn = bool.Parse(typed);
+					else {
+						var input = (UnityEngine.UI.InputField)control;
+						input.text = typed;
+						input.onEndEdit.Invoke(typed);
+					}
 				}
 				else if (field != null) {
 					object v = index < 0 ? field.GetValue(target) : ((System.Collections.IList)field.GetValue(target))[index];
-					((v as UnityEngine.UI.Button) ?? (v as GameObject ?? ((Component)v).gameObject).GetComponent<UnityEngine.UI.Button>()).onClick.Invoke();   // an object, a cell: its Button
+					Click((v as UnityEngine.UI.Button) ?? (v as GameObject ?? ((Component)v).gameObject).GetComponent<UnityEngine.UI.Button>(), classDotMethod);   // an object, a cell: its Button
 				}
 				else if (method != null) method.Invoke(target, null);
-				else if (target is IPointerClickHandler handler && member == "OnPointerClick") handler.OnPointerClick(new PointerEventData());
-				else ((Component)target).GetComponentsInChildren<Transform>(true).First(t => t.name == member).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+				else Click(((Component)target).GetComponentsInChildren<Transform>(true).First(t => t.name == member).GetComponent<UnityEngine.UI.Button>(), classDotMethod);
 			} catch (TargetInvocationException e) {
 				UnityEngine.Debug.LogException(e.InnerException);
 			}
+		}
+
+		// "Class.Method(args)": the dot before the member (an argument may hold one: "0.5")
+		static int MemberDot(string tap)
+		{
+			int paren = tap.IndexOf('(');
+			return tap.LastIndexOf('.', paren < 0 ? tap.Length - 1 : paren);
+		}
+
+		// A user cannot press a button that is not interactable: the tap does nothing.
+		static void Click(UnityEngine.UI.Button button, string tap)
+		{
+			if (button.IsInteractable()) button.onClick.Invoke();
+			else Console.WriteLine("[start] " + tap + ": its button is disabled");
+		}
+
+		// The Button field that the prefab wires to "OnClickX": "_x" or "_xButton" (the project's naming), else null.
+		static UnityEngine.UI.Button ButtonWiredTo(object target, string method)
+		{
+			if (!method.StartsWith("OnClick")) return null;
+			string name = method.Substring("OnClick".Length).ToLowerInvariant();
+			for (var t = target.GetType(); t != null; t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly)) {
+					string field = f.Name.TrimStart('_').ToLowerInvariant();
+					if (typeof(UnityEngine.UI.Button).IsAssignableFrom(f.FieldType) && (field == name || field == name + "button" || field + "button" == name))
+						return f.GetValue(target) as UnityEngine.UI.Button;
+				}
+			return null;
+		}
+
+		// Where the user's finger is: a pointer event at (x,y) on the screen, or where the finger was; delta is the move since the last one.
+		static Vector2 finger;
+		static PointerEventData Pointer(string[] at)
+		{
+			var to = at == null ? finger : new Vector2(float.Parse(at[0], CultureInfo.InvariantCulture), float.Parse(at[1], CultureInfo.InvariantCulture));
+			var data = new PointerEventData { position = to, delta = to - finger };
+			finger = to;
+			return data;
 		}
 
 		// Points the client at this machine: the example hosts go to the game-server stand-in.
