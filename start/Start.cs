@@ -341,7 +341,7 @@ namespace Jalriren.Start
 			while (n < limit && quiet < 90) {
 				EngineHost.Step();
 				n++;
-				quiet = EngineHost.Busy ? 0 : quiet + 1;
+				quiet = EngineHost.Busy || Go.tweening ? 0 : quiet + 1;
 			}
 			return n;
 		}

@@ -42,6 +42,9 @@ public class Go : MonoBehaviour
 			tween.update(0f);
 	}
 
+	// true while a tween that ends runs (a window opening or closing): the host waits for it before the next tap
+	public static bool tweening { get { return _instance != null && _tweens.Exists(t => t.state == GoTweenState.Running && t.iterations >= 0); } }
+
 	public static bool removeTween(AbstractGoTween tween)
 	{
 		return _tweens.Remove(tween);
