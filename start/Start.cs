@@ -223,11 +223,11 @@ namespace Jalriren.Start
 			return data;
 		}
 
-		// Points the client at this machine: the example hosts go to the game-server stand-in.
+		// Points the client at this machine: the example hosts and the debug tools' LAN servers go to the game-server stand-in.
 		public static void PointAtLocalServers(int gameServerPort)
 		{
-			EngineHost.MapHost("*.game.example", "http://127.0.0.1:" + gameServerPort);
-			EngineHost.MapHost("cdn.example", "http://127.0.0.1:" + gameServerPort);
+			foreach (string host in new[] { "*.game.example", "cdn.example", "192.168.13.19", "192.168.15.33" })
+				EngineHost.MapHost(host, "http://127.0.0.1:" + gameServerPort);
 			EngineHost.SceneBuilder = BuildScene;
 		}
 

@@ -55,6 +55,7 @@ namespace UnityEngine
 
 		static string Map(string url)
 		{
+			if (!url.Contains("://")) url = "http://" + url;   // the engine's rule: a URL without a scheme is http
 			var uri = new Uri(url);
 			foreach (var m in hostMap)
 			{
