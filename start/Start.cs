@@ -101,8 +101,22 @@ namespace Jalriren.Start
 			root.SetActive(false);
 			EngineHost.MarkPlaceholder(root);
 			root.AddComponent(controller);
+			foreach (var garden in root.GetComponentsInChildren<Scenes.Garden.GardenManager>(true)) AddBuildingParts(garden);
 			root.SetActive(true);
 			return root;
+		}
+
+		// What the garden's missing 3D building prefab held that the code reads and never sets (as the first scene's camera
+		// tag): a trigger box on a kinematic body, tagged "GardenBuilding", whose overlaps GardenBuilding3d hears; the box is
+		// tall, so the drop animation's lift (2) keeps a building over the one it stands on.
+		static void AddBuildingParts(Scenes.Garden.GardenManager garden)
+		{
+			var building = (GameObject)typeof(Scenes.Garden.GardenManager).GetField("_building3dPrefab", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(garden);
+			building.tag = "GardenBuilding";
+			var box = building.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.size = new Vector3(1, 10, 1);
+			building.AddComponent<Rigidbody>().isKinematic = true;
 		}
 
 		static IEnumerable<Type> SceneControllers()

@@ -15,7 +15,7 @@ namespace UnityEngine
 		public static double FrameSeconds = 1.0 / 60;                 // Step sleeps so a frame lasts at least this (0 = no sleep)
 		public static Func<string, GameObject> SceneBuilder;          // what scene N holds: returns its root (or null = empty scene)
 
-		// One frame: pending Start(), FixedUpdate() (once a frame), Update(), Invoke timers, coroutines, LateUpdate, scene loads, destroys.
+		// One frame: pending Start(), FixedUpdate() (once a frame), trigger messages, Update(), Invoke timers, coroutines, LateUpdate, scene loads, destroys.
 		public static void Step()
 		{
 			var begin = Time.realtimeSinceStartup;
@@ -23,6 +23,7 @@ namespace UnityEngine
 			var list = Frame.behaviours.ToArray();
 			foreach (var b in list) if (!b.started && Frame.Runs(b)) { b.started = true; Frame.Call(b, "Start"); }
 			foreach (var b in list) if (b.started && Frame.Runs(b)) Frame.Call(b, "FixedUpdate");
+			Physics.Step();
 			foreach (var b in list) if (b.started && Frame.Runs(b)) Frame.Call(b, "Update");
 			foreach (var i in Frame.invokes.Where(i => i.Item3 <= Time.time).ToList())
 				if (Frame.invokes.Remove(i) && i.Item1 != null) Frame.Call(i.Item1, i.Item2);
@@ -54,6 +55,7 @@ namespace UnityEngine
 			foreach (var g in GameObject.all.Where(g => g.transform.parent == null).ToList()) Frame.DestroyNow(g);
 			GameObject.all.Clear();
 			Frame.behaviours.Clear(); Frame.coroutines.Clear(); Frame.invokes.Clear(); Frame.destroyQueue.Clear(); Frame.repeats.Clear(); Placeholders.fieldBlanks.Clear();
+			Physics.boxes.Clear(); Physics.touching.Clear();
 			SceneManager.Reset();
 			PlayerPrefs.cache = null;
 			Application.dataPath = null;

@@ -218,6 +218,23 @@ namespace Jalriren.Tests
 			Assert.Equal(701, (int)saved[0]["item_code"]);
 		}
 
+		// J11: a second long bench dropped on the first one overlaps it (the engine's trigger messages), so it is moved to a
+		// free spot beside it and saved there.
+		[Fact]
+		public void GardenEditMovesABuildingDroppedOnAnotherToAFreeSpot()
+		{
+			using var game = Home();
+			game.Tap("GardenSceneController.OnClickStartGardenEditButton");
+			game.Tap("HaveBuildingIcon[2].OnPointerClick(102,203.6)");
+			Assert.True(game.RunUntil(() => Placed(Live<GardenBuilding>().Last()) == new Vector3(2.5f, 0, 8)));
+			game.Tap("HaveBuildingIcon[2].OnPointerClick(102,203.6)");
+			Assert.True(game.RunUntil(() => Placed(Live<GardenBuilding>().Last()) == new Vector3(1.5f, 0, 9), 20), "left on the first bench");
+			game.Tap("GardenSceneController.OnClickEndGardenEditButton");
+			Assert.True(game.RunUntil(() => game.Requested("POST /api/gardens.json ")));
+			Assert.Equal("{\"item_code\":703,\"inversed\":false,\"position_x\":15,\"position_y\":0,\"position_z\":90}",
+				Body(game, "POST /api/gardens.json")["garden_objects"][2].ToJsonString());
+		}
+
 		// J11 rules: the 4 allowed areas (3 rectangles and a diagonal strip); a footprint must lie inside them and off the
 		// cells of objects of its own type (a flipped object swaps its sides); the free spot nearest a blocked one.
 		[Fact]
