@@ -213,18 +213,18 @@ namespace Jalriren.Start
 			else Console.WriteLine("[start] " + tap + ": its button is disabled");
 		}
 
-		// The Button field that the prefab wires to "OnClickX": "_x" or "_xButton" (the project's naming), else null.
+		// The Button field that the prefab wires to "OnClickX": "_x" or "_xButton" (the project's naming), else null; null too
+		// when another Button field holds the same blank (two buttons of the missing prefab: its state tells neither).
 		static UnityEngine.UI.Button ButtonWiredTo(object target, string method)
 		{
 			if (!method.StartsWith("OnClick")) return null;
 			string name = method.Substring("OnClick".Length).ToLowerInvariant();
+			var buttons = new List<(string, UnityEngine.UI.Button)>();
 			for (var t = target.GetType(); t != null; t = t.BaseType)
-				foreach (var f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly)) {
-					string field = f.Name.TrimStart('_').ToLowerInvariant();
-					if (typeof(UnityEngine.UI.Button).IsAssignableFrom(f.FieldType) && (field == name || field == name + "button" || field + "button" == name))
-						return f.GetValue(target) as UnityEngine.UI.Button;
-				}
-			return null;
+				foreach (var f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+					if (typeof(UnityEngine.UI.Button).IsAssignableFrom(f.FieldType)) buttons.Add((f.Name.TrimStart('_').ToLowerInvariant(), (UnityEngine.UI.Button)f.GetValue(target)));
+			var wired = buttons.FirstOrDefault(b => b.Item1 == name || b.Item1 == name + "button" || b.Item1 + "button" == name).Item2;
+			return buttons.Count(b => b.Item2 == wired) == 1 ? wired : null;
 		}
 
 		// Where the user's finger is: a pointer event at (x,y) on the screen, or where the finger was; delta is the move since the last one.

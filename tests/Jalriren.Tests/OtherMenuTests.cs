@@ -79,10 +79,8 @@ namespace Jalriren.Tests
 			OpenOther(game);
 			game.Tap("OtherWindow.OnClickUtsushiyoInherit");
 			Assert.True(game.RunUntil(() => Live<InheritWindow>()?.mode == WindowBase.Mode.Opened));
-			game.Tap("InheritWindow.OnClickExecutionButton");
-			Assert.True(game.RunUntil(() => Live<ConfirmWindow>()?.mode == WindowBase.Mode.Opened && Text("MainText") == "入力が不正です"));
+			game.Tap("InheritWindow.OnClickExecutionButton");   // disabled until a code is typed
 			Assert.False(game.Requested("GET /api/players/inherit_from_utsushiyo"));
-			game.Tap("ConfirmWindow._closeButton");
 			game.Tap("InheritWindow._inputField=UT12345");
 			game.Tap("InheritWindow.OnClickExecutionButton");
 			Assert.True(game.RunUntil(() => Live<InheritUnitSelectScreen>() != null));

@@ -155,7 +155,7 @@ namespace Jalriren.Tests
 
 			int gacha = Array.FindIndex(items, i => i.soundName == BGMName.gacha);
 			game.Tap("SoundListItem[" + gacha + "].OnClickLoad");
-			Assert.True(game.RunUntil(() => Sound.bgmPlayer.IsLoaded(BGMName.gacha)));
+			Assert.True(game.RunUntil(() => TestGame.Field<Button>(items[gacha], "_playButton").interactable));   // loaded: play enabled
 			game.Tap("SoundListItem[" + gacha + "].OnClickPlay");
 			var playing = TestGame.Live<TestPlayingSoundListItem>();
 			Assert.True(playing.sound.Infading);

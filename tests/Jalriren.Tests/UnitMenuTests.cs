@@ -283,8 +283,6 @@ namespace Jalriren.Tests
 			game.Tap("KeyRingsListScrollView._keyRingsItemList[2]");
 			game.Tap("ProduceSelectKeyRingScreen.OnClickDecideButton");
 			Assert.False(Field<Button>(TestGame.Live<ProduceMaterialScreen>(), "_decideButton").interactable);
-			game.Tap("ProduceMaterialScreen.OnClickDecideButton");
-			Assert.Equal("合成素材を選択してください", Shown<ConfirmWindow>(game));
 			game.Tap("ProduceMaterialScreen.OnClickMaterialIcon");
 			Assert.Equal(new[] { 104, 101 }, ListedKeyRings());
 			game.Tap("KeyRingsListScrollView._keyRingsItemList[0]");
