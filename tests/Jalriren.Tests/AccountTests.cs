@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Jalriren.Core;
-using Jalriren.Core.AssetBundle;
 using Jalriren.SceneController;
 using Jalriren.Sound;
 using Jalriren.VO;
@@ -243,7 +242,6 @@ namespace Jalriren.Tests
 			StartAsNewPlayer(game);
 			Assert.True(game.RunUntil(() => TestGame.Text("MainText")?.StartsWith("規定回数以上のダウンロードエラー") == true));
 			Assert.Null(TestGame.Text("_serifText"));
-			AssetBundleManager.ResetAssetBundleLoader(); // the retries still under way (a new process starts without them)
 		}
 
 		// J54: a player who has not seen the gacha tutorial opens the gacha menu: the tutorial's story step plays with the

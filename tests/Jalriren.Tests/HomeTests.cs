@@ -25,7 +25,7 @@ namespace Jalriren.Tests
 	{
 		// J10: the home shows the first party's units as chips (not the player's own unit) and the garden's objects.
 		[Fact]
-		public void HomeShowsPartyChipsObjectsAndReachableRooms()
+		public void HomeShowsPartyChipsAndObjects()
 		{
 			using var game = Home();
 			Assert.Equal(new[] { "Akane", "Aoi" }, Live<GardenUnit>().Select(u => u.GetComponentInChildren<ShikihimeMovieClip>().name).OrderBy(n => n));
