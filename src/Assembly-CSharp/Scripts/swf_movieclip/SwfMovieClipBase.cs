@@ -204,10 +204,11 @@ namespace Jalriren.SwfMovieClip
 
             foreach (var ev in events)
             {
-                if (ev.frame == (int)_currentFrameCount)
+                if (ev.frame <= (int)_currentFrameCount)
                 {
                     _onEvent();
                     _isCalledEvent = true;
+                    break;
                 }
             }
         }
