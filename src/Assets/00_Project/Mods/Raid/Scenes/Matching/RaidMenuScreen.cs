@@ -120,7 +120,9 @@ namespace Scenes.Matching
             App.proxy.matchingProxy.LoadOpenPossibleEnemyList(
                 enemyPopVOList =>
                 {
-                    Initialize(enemyPopVOList, _currentMenu);
+                    var menu = _currentMenu;
+                    _currentMenu = 0;
+                    Initialize(enemyPopVOList, menu);
                     WindowManager.OpenWithModal(
                             ConfirmWindow.Build("確認", "本日のレイドバトルが更新されました"), true);
                 },
