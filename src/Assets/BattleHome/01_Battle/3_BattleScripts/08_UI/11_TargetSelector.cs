@@ -121,6 +121,8 @@ namespace Jalriren.Battle.UI
 					if( targetLow == null )
 					{
 						targetLow = _battleTarget.GetTargetList()[0];
+
+						targetLow.SendSkillCommand( _invokeUnitVO );
 					}
 					else
 					{
