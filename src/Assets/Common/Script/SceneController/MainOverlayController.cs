@@ -737,7 +737,7 @@ namespace Jalriren.SceneController
         public void InKeyRingScreen(bool isActive)
         {
             _homeGO.SetActive(isActive);
-            _footerGO.SetActive(isActive);
+            footerGO.SetActive(isActive);
         }
 
         #endregion
