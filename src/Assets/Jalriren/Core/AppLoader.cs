@@ -217,7 +217,9 @@ namespace Jalriren.Core
 				WindowManager.OpenWithModal(ConfirmWindow.Build("エラー", "通信エラーが発生しました。\n通信状況の良い所でお試し下さい。", () => {
 						if (errorCallback != null)
 							errorCallback(www);
+						www.Dispose();
 				}), true);
+				return;
 			} else {
 				Utils.Log(www.text, Utils.LogLevel.INFO, true);
 
@@ -247,10 +249,7 @@ namespace Jalriren.Core
 					{
 						try
 						{
-							byte[] buf = new byte[datalen];
-							int readCount = decomp.Read(buf, 0, datalen);
-							ms.Write(buf, 0, readCount);
-							ms.Flush ();
+							CopyStream(decomp, ms);
 						}
 						catch (CryptographicException)
 						{
