@@ -108,6 +108,7 @@ namespace Jalriren.Core.AssetBundle
 		static AssetBundleLoadAssetOperation Load(string assetBundleName, string assetName)
 		{
 			if (!_loadedAssetBundles.ContainsKey(assetBundleName) && !_downloadingWWWs.ContainsKey(assetBundleName)) {
+				DownloadingErrors.Remove(assetBundleName);
 				var url = ServerConfig.Instance.assetBundleServer + "/" + assetBundleName;
 				// マニフェスト（とマニフェストを読む前のバンドル）はそのままダウンロード、ほかはハッシュでキャッシュから読むかダウンロードして保存する
 				_downloadingWWWs.Add(assetBundleName, assetBundleName == MANIFEST_BUNDLE_NAME || AssetBundleManifest == null ? new WWW(url)
