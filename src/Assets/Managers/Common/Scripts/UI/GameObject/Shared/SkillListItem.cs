@@ -57,6 +57,8 @@ namespace Scenes.Shared {
                     continue;
                 }
 
+                attrIconImage.gameObject.SetActive(true);
+
                 switch (attrs[count]) {
                     case 1:
                         attrIconImage.texture = SceneLoader.Instance.uiAssets.iconAttrCrash;
