@@ -30,6 +30,12 @@ namespace Scenes.Shared {
             _doubleRatioText = FindTextComponent("DoubleRatio");
         }
 
+		private class TextValueList : List<KeyValuePair<Text, int>> {
+			public void Add(Text text, int value) {
+				Add(new KeyValuePair<Text, int>(text, value));
+			}
+		}
+
 		private Text FindTextComponent(string goName) {
 			var go = transform.FindDeep(goName);
 			if (go == null)
@@ -55,7 +61,7 @@ namespace Scenes.Shared {
 		public void SetData(StatusVO statusVO, bool isPlusSign = true) {
 			string plus = isPlusSign ? "+" : string.Empty;
 
-			var texts = new Dictionary<Text, int>() {
+			var texts = new TextValueList() {
 				{ _hpText, statusVO.hp },
 				{ _mpText, statusVO.mp },
 				{ _atkText, statusVO.physical_offence },
@@ -75,7 +81,10 @@ namespace Scenes.Shared {
 				var parent = text.transform.parent.gameObject;
 
 				if (isPlusSign && keyValue.Value <= 0) {
-					parent.GetComponent<Image>().enabled = false;
+					var hiddenImage = parent.GetComponent<Image>();
+					if (hiddenImage != null) {
+						hiddenImage.enabled = false;
+					}
 					text.enabled = false;
 					continue;
 				} else {
