@@ -325,7 +325,7 @@ namespace Jalriren.Proxy
 				vo.reward = BuildBattleRewardVO (json ["reward"]);
 			}
             
-			if (json ["achievement"] != null) {
+			if (json.Keys.Contains ("achievement") && json ["achievement"] != null) {
 				vo.achievementVO = BuildAchievementVO (json ["achievement"]);
 			}
 
