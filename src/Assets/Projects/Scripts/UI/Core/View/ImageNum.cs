@@ -25,6 +25,10 @@ namespace Scenes.Shared
 				numbers.Add(temp);
 				num /= 10;
 			}
+			if(a_num == 0)
+			{
+				numbers.Add(0);
+			}
 
 			// 数字の数
 			int number_count = numbers.Count;
