@@ -101,6 +101,7 @@ namespace Jalriren.SceneController
 		public void OnClickUnitsListItem (UnitVO unit)
 		{
 			InitializeUnit (unit);
+			_beforPowerText.text = unit.power.ToString ();
 			if (_onChangeLevel != null) {
 				_onChangeLevel (_level.Value);
 			}
