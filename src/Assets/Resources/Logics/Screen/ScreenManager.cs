@@ -60,6 +60,9 @@ namespace Jalriren.SceneController
 			Type screenType = screen.GetType ();
 			if (_screenStack.Exists (sc => sc.GetType () == screenType)) {
 				int rebirthIndex = _screenStack.IndexOf (_screenStack.FirstOrDefault (sc => sc.GetType () == screenType));
+				if (_screenStack [rebirthIndex] != screen) {
+					screen.Close ();
+				}
 				for (int i = rebirthIndex + 1; i < _screenStack.Count; i++) {
 					_screenStack [i].Close ();
 				}
