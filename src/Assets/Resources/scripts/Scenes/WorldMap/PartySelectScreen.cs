@@ -137,7 +137,7 @@ namespace Scenes.WorldMap
 		public void SetSelectedFrame()
 		{
 			int index = 0;
-			foreach (KeyValuePair<int, GameObject> kvp in _createdPartyIconList)
+			foreach (KeyValuePair<int, GameObject> kvp in _createdPartyIconList.OrderBy(pair => pair.Value.transform.GetSiblingIndex()))
 			{
 				PartySelectedFrame partySelectedFrame = (GameObject.Instantiate(_partySelectedFramePrefab) as GameObject).GetComponent<PartySelectedFrame>();
 				partySelectedFrame.selectedIndex = index + 1;
