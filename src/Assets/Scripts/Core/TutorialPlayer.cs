@@ -146,6 +146,7 @@ namespace Jalriren.Core
 					StartCoroutine (this.PlayNextStep ());
 					return;
 				}
+				timeout_count = 0;
 				_target.GetComponent<Button> ().onClick.AddListener(_playNextStepAction);
 				StartCoroutine (SetCanvasGroupAlpha());
 
