@@ -92,6 +92,7 @@ namespace Jalriren.Tests
 			game.Publish("/matching/21", Join(2, "Raider"));
 			Assert.True(game.RunUntil(() => TestGame.Text("_playerNameText") == "Raider"));
 			Assert.Equal(2, matching.member_count);
+			Assert.Equal(123456789, PlayerID.Instance.playerID);   // the title's ID stays the player's own
 			game.Publish("/matching/21", Join(3, "Veteran"));
 			Assert.True(game.RunUntil(() => matching.raidPlayers.Count == 3));
 

@@ -375,8 +375,10 @@ namespace Jalriren.Proxy
 				}
 			}
 			//変数名が大文字になってるけど、文字列の扱いが怖くて変更してない。
-			SavableSingleton< PlayerID >.Instance.playerID = vo.display_id;
-			SavableSingleton< PlayerID >.Instance.Save();
+			if ( vo == Core.App.core.playerVO ) {
+				SavableSingleton< PlayerID >.Instance.playerID = vo.display_id;
+				SavableSingleton< PlayerID >.Instance.Save();
+			}
 
 			return vo;
 		}
