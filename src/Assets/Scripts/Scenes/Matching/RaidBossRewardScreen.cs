@@ -57,10 +57,11 @@ public class RaidBossRewardScreen : ScreenBase {
         foreach (DropItem dropItem in rewardData.drop_item_array) {
             if (dropItem.drop_type == 0) {
                 bool isSame = true;
-                foreach (var organizerItem in organizerDropList) {
+                for (int i = 0; i < organizerDropList.Count; i++) {
+                    var organizerItem = organizerDropList[i];
                     if (organizerItem.item_code == dropItem.item_code) {
                         if (organizerItem.drop_ratio < dropItem.drop_ratio) {
-                            organizerItem.drop_ratio = dropItem.drop_ratio;
+                            organizerDropList[i] = dropItem;
                         }
                         isSame = false;
                     }
@@ -70,10 +71,11 @@ public class RaidBossRewardScreen : ScreenBase {
                 }
             } else {
                 bool isSame = true;
-                foreach (var participantItem in participantDropList) {
+                for (int i = 0; i < participantDropList.Count; i++) {
+                    var participantItem = participantDropList[i];
                     if (participantItem.item_code == dropItem.item_code) {
                         if (participantItem.drop_ratio < dropItem.drop_ratio) {
-                            participantItem.drop_ratio = dropItem.drop_ratio;
+                            participantDropList[i] = dropItem;
                         }
                         isSame = false;
                     }
