@@ -60,6 +60,11 @@ namespace Scenes.WorldMap {
 
             RegionSortWindow.SetSortText(_sortText, _ascendingText);
 
+            if (_unitFilter == null) {
+                _charMapsListScrollView.Init (true);
+                return;
+            }
+
             List<RegionVO> filterList = _unitFilter.GetFilteredList(App.core.playerVO.charRegions);   
 
             _charMapsListScrollView.Init (true, filterList);
