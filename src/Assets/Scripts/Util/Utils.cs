@@ -283,7 +283,7 @@ namespace Jalriren.Util
 			var ymd = ymd_arr.Select(value => int.Parse(value)).ToArray();
 
 			var time_arr = strs[1].Split(':');
-			var time = time_arr.Select(value => int.Parse(value)).ToArray();
+			var time = time_arr.Take(2).Select(value => int.Parse(value)).ToArray();
 
 			var parseDate = new System.DateTime(ymd[0], ymd[1], ymd[2], time[0], time[1], 0);
 
@@ -311,7 +311,7 @@ namespace Jalriren.Util
 			var ymd = ymd_arr.Select(value => int.Parse(value)).ToArray();
 
 			var time_arr = strs[1].Split(':');
-			var time = time_arr.Select(value => int.Parse(value)).ToArray();
+			var time = time_arr.Take(2).Select(value => int.Parse(value)).ToArray();
 
 			var parseDate = new System.DateTime(ymd[0], ymd[1], ymd[2], time[0], time[1], 0);
 
