@@ -37,10 +37,17 @@ namespace Jalriren.Proxy {
                 }
             }, (www) => {
                 WindowManager.CloseAllWindow ();
-                LitJson.JsonData response = LitJson.JsonMapper.ToObject (www.text);
-                LitJson.JsonData head = response ["response"] ["head"];
-                if (head.Keys.Contains ("message")) {
-                    string errorMessage = (string)head ["message"];
+                string errorMessage = null;
+                try {
+                    LitJson.JsonData response = LitJson.JsonMapper.ToObject (www.text);
+                    LitJson.JsonData head = response ["response"] ["head"];
+                    if (head.Keys.Contains ("message")) {
+                        errorMessage = (string)head ["message"];
+                    }
+                } catch (Exception) {
+                    errorMessage = null;
+                }
+                if (errorMessage != null) {
                     WindowManager.OpenWithModal (ConfirmWindow.Build ("確認", errorMessage, TapStartSceneController.Load), true);
                 } else {
                     WindowManager.OpenWithModal (ConfirmWindow.Build ("ログイン失敗", "ログインできませんでした。\nタイトル画面に戻ります。", TapStartSceneController.Load), true);
