@@ -614,6 +614,10 @@ namespace Jalriren.Battle.Unit
             if (actor.unit_type == 1)
             {
                 battleUnitPlayer = this.GetUnitPlayer(actor.battle_index);
+                if (battleUnitPlayer == null)
+                {
+                    return;
+                }
                 battleUnitPlayer.SyncUnit(actor);
                 battleUnitPlayer.SetRecoveryHpNum(a_info.value, null, battleUnitPlayer.unitVO.name, 7, true);
                 battleUnitPlayer.BuffCheck();
@@ -621,6 +625,10 @@ namespace Jalriren.Battle.Unit
             else if (actor.unit_type == 2)
             {
                 battleUnitEnemy = this.GetUnitEnemy(actor.battle_index);
+                if (battleUnitEnemy == null)
+                {
+                    return;
+                }
                 battleUnitEnemy.SyncUnit(actor);
                 battleUnitEnemy.SetRecoveryHpNum(a_info.value, null, battleUnitEnemy.enemyUnitVO.name, 7, false);
             }
@@ -709,7 +717,7 @@ namespace Jalriren.Battle.Unit
                     battleUnitEnemy.SetDamageNum(a_info.value, string.Empty, battleUnitEnemy.enemyUnitVO.name, 12, false, 1, 0, false, false, false, false, true);
                 }
             }
-            var name = actor.unit_type == 1 ? battleUnitPlayer.unitVO.name : battleUnitEnemy.enemyUnitVO.name;
+            var name = actor.unit_type == 1 ? (battleUnitPlayer != null ? battleUnitPlayer.unitVO.name : string.Empty) : (battleUnitEnemy != null ? battleUnitEnemy.enemyUnitVO.name : string.Empty);
             Debug.logger.Log("DOT: " + name + "が" + a_info.value + "ダメージ\n");
         }
 
