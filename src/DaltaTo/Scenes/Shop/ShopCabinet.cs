@@ -47,6 +47,10 @@ namespace Scenes.Shop
             }
             else
             {
+                if (_isNoneShopItemText != null)
+                {
+                    _isNoneShopItemText.SetActive(false);
+                }
                 foreach (var itemVO in shopItemVOs)
                 {
                     var shopitem = Instantiate(_shopitemPrefab).GetComponent<ShopItem>();
