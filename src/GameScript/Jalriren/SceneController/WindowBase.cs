@@ -207,6 +207,8 @@ namespace Jalriren.SceneController
             }
 
             gameObject.SetActive (true);
+            canvasGroup.alpha = 1f;
+            transform.localScale = new Vector3(1f, 1f, 1f);
             mode = Mode.Opened;
         }
         
