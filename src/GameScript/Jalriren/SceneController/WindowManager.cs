@@ -255,7 +255,14 @@ namespace Jalriren.SceneController
 		/// <returns><c>true</c> if this instance is open any window; otherwise, <c>false</c>.</returns>
 		public static bool IsOpenAnyWindow()
 		{
-			return instance.transform.childCount > 0;
+			foreach (Transform t in instance.transform)
+			{
+				if (t.gameObject.activeSelf && t.GetComponent<WindowBase>() != null)
+				{
+					return true;
+				}
+			}
+			return false;
 		}
         #endregion
     }
