@@ -320,7 +320,7 @@ namespace Scenes.WorldMap
 				int index = _areaMasterVOList.FindLastIndex(areaVO => areaVO.code == App.core.playerVO.current_area_code);
 				if (index != -1)
 				{
-					if (_areaMasterVOList[index].kind == AreaMasterVO.SCENE)
+					if (_areaMasterVOList[index].kind == AreaMasterVO.SCENE && index > 0)
 					{
 						index--;
 					}
