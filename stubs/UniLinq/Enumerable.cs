@@ -6,6 +6,7 @@ namespace UniLinq
 {
 	public static class Enumerable
 	{
+		public static bool Any<T>(this IEnumerable<T> source) { return System.Linq.Enumerable.Any(source); }
 		public static bool Any<T>(this IEnumerable<T> source, Func<T, bool> predicate) { return System.Linq.Enumerable.Any(source, predicate); }
 		public static bool Contains<T>(this IEnumerable<T> source, T value) { return System.Linq.Enumerable.Contains(source, value); }
 		public static int Count<T>(this IEnumerable<T> source, Func<T, bool> predicate) { return System.Linq.Enumerable.Count(source, predicate); }

@@ -30,9 +30,12 @@ namespace Jalriren.VO{
 
     public RegionMasterVO LatestRegionMaster(){
       var currentAreaMaster = Core.App.core.areaMasterDic.Values.Where(vo=>vo.region_kind == 3 && vo.code <= current_area_code);
-      var lastRegionCode = currentAreaMaster.Max(vo=>vo.region_code);
+      RegionMasterVO lastRegionMaster = null;
+      if( currentAreaMaster.Any() ){
+        var lastRegionCode = currentAreaMaster.Max(vo=>vo.region_code);
 
-      var lastRegionMaster = Core.App.core.regionMasterDic[lastRegionCode];
+        lastRegionMaster = Core.App.core.regionMasterDic[lastRegionCode];
+      }
       if( lastRegionMaster == null ){
         lastRegionMaster = Core.App.core.regionMasterDic.Values.Where(vo => vo.kind == 3).LastOrDefault();
       }
