@@ -44,6 +44,11 @@ namespace Jalriren.UI
 
         public void SetTexture(string url)
 		{
+            foreach (var pendingGetter in wwwGetters)
+            {
+                pendingGetter.Dispose();
+            }
+            wwwGetters.Clear();
             ScheduledNotifier<float> notifier = new ScheduledNotifier<float>();
             image.color = Color.clear;
 			if (cachedSpriteDic.Keys.Contains<string>(url))
@@ -57,7 +62,7 @@ namespace Jalriren.UI
                 {
                     image.color = Color.white;
 					image.sprite = Sprite.Create(www.texture, new Rect(0,0,www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f) );
-					cachedSpriteDic.Add(url,image.sprite);
+					cachedSpriteDic[url] = image.sprite;
                 },
                 WWWErrorException =>
                 {
