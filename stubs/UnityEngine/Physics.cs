@@ -27,6 +27,7 @@ namespace UnityEngine
 
 	public sealed class SphereCollider : Collider { }
 	public sealed class MeshCollider : Collider { }
+	public sealed class CapsuleCollider : Collider { }
 
 	public sealed class Rigidbody2D : Component
 	{

@@ -17,7 +17,7 @@ namespace Jalriren.Battle.Unit
 			go.transform.SetParent (this.transform, false);
 			go.GetComponent<MeshRenderer> ().sortingLayerName = "Character";
 			go.GetComponent<MeshRenderer> ().sortingOrder = 0;
-			go.GetComponent<MeshCollider> ().enabled = false;
+			go.GetComponent<CapsuleCollider> ().enabled = false;
 			Shader shader = Shader.Find("Sprites/ZTestOff/Additive");
 			if (!shader) {
 				throw new Exception("[OwnPartyEffect] shader == null");
