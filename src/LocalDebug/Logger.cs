@@ -155,9 +155,11 @@ namespace Jalriren.LocalDebug
                 buf.Append("--\n");
             };
             Log tmpLog = null;
-            while (_logQueue.Count > 0) {
-                tmpLog = _logQueue.Dequeue() as Log;
-                prepend(tmpLog);
+            lock (_logQueue) {
+                while (_logQueue.Count > 0) {
+                    tmpLog = _logQueue.Dequeue() as Log;
+                    prepend(tmpLog);
+                }
             }
 
             var omit = "...(省略されました)...\n\n";
@@ -175,9 +177,11 @@ namespace Jalriren.LocalDebug
         /// <summary>デバッグにはやや多いので、最大 Log 数を超えていたら古いものを削除する</summary>
         private bool OmitLog() {
             var omitted = false;
-            while (_logQueue.Count > 100) {
-                _logQueue.Dequeue();
-                omitted = true;
+            lock (_logQueue) {
+                while (_logQueue.Count > 100) {
+                    _logQueue.Dequeue();
+                    omitted = true;
+                }
             }
             return omitted;
         }
