@@ -201,7 +201,7 @@ namespace Jalriren.Sound {
                 if(_fadeOutTween != null) {
                     _fadeOutTween.playForward();
                 }
-                FindSourceAndPlay((float)_pausedSamplePoint / (float)AudioSettings.outputSampleRate);
+                FindSourceAndPlay((float)_pausedSamplePoint / (float)data.audioClip.frequency);
                 state = State.Playing;
                 break;
             }
