@@ -54,7 +54,7 @@ namespace Jalriren.Sound {
                     return;
                 }
                 //優先度を比べる
-                var impotanceLowerSE = playingSoundList.Cast<Voice>().FirstOrDefault (se => se.data.priority <= data.priority);
+                var impotanceLowerSE = playingSoundList.Cast<Voice>().FirstOrDefault (se => se.data.priority >= data.priority);
                 if(impotanceLowerSE != null) {
                     var oldSource = impotanceLowerSE.source;
                     impotanceLowerSE.Stop ();
