@@ -95,9 +95,10 @@ namespace Scenes.UnitMenu
 					isLevelUp = true;
 				}
 
-				if (App.core.playerVO.money - (_totalUseMoney.Value + usePlusMoney) <= 0)
+				if (App.core.playerVO.money - (_totalUseMoney.Value + usePlusMoney) < 0)
 				{
 					usePlusMoney = App.core.playerVO.money - _totalUseMoney.Value;
+					isLevelUp = false;
 				}
 
 				if (isLevelUp)
