@@ -34,7 +34,7 @@ namespace Scenes.UnitMenu
 					SetSkillListItem(_skillGOs[i], vo);
 					i++;
 			}
-			SetDesctiption (0);
+			if (i > 0) SetDesctiption (0);
 		}
 
 		private void SetSkillListItem(GameObject go, ActiveAbilityVO vo)
