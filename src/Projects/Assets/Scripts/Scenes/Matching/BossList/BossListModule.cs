@@ -64,11 +64,21 @@ namespace Scenes.Matching {
 		private Vector2 _hardButtonEventPos;
 
 		private bool _isEvent = false;
+		private Sprite _easyButtonDefaultSprite;
+		private Sprite _normalButtonDefaultSprite;
+		private Sprite _hardButtonDefaultSprite;
+		private Sprite _veryHardButtonDefaultSprite;
+		private Sprite _superHardButtonDefaultSprite;
 
 		private void Awake(){
 			_easyButtonNeutralPos = _easyButton.GetRectTransform().anchoredPosition;
 			_normalButtonNeutralPos = _normalButton.GetRectTransform().anchoredPosition;
 			_hardButtonNeutralPos = _hardButton.GetRectTransform().anchoredPosition;
+			_easyButtonDefaultSprite = _easyButtonImage.sprite;
+			_normalButtonDefaultSprite = _normalButtonImage.sprite;
+			_hardButtonDefaultSprite = _hardButtonImage.sprite;
+			_veryHardButtonDefaultSprite = _veryHardButtonImage.sprite;
+			_superHardButtonDefaultSprite = _superHardButtonImage.sprite;
 
 
 		}
@@ -143,8 +153,9 @@ namespace Scenes.Matching {
             }
             else {
                 _easyButton.enabled = true;
+                _easyButtonImage.sprite = _easyButtonDefaultSprite;
             }
-			if(_selectDifficulty == 0 && _easyButton.interactable){_selectDifficulty = 1;}
+			if(_selectDifficulty == 0 && _easyButton.enabled && _easyButton.interactable){_selectDifficulty = 1;}
 
 			//NORMAL
 			_normalButtonImage.color = enemyPopVO.normal_enemy_group_code> 0 ? Color.white : new Color(0.5f, 0.5f, 0.5f, 1f);
@@ -156,8 +167,9 @@ namespace Scenes.Matching {
             else
             {
                 _normalButton.enabled = true;
+                _normalButtonImage.sprite = _normalButtonDefaultSprite;
             }
-            if (_selectDifficulty == 0 && _normalButton.interactable){_selectDifficulty = 2;}
+            if (_selectDifficulty == 0 && _normalButton.enabled && _normalButton.interactable){_selectDifficulty = 2;}
 
 			//HARD
 			_hardButtonImage.color = enemyPopVO.hard_enemy_group_code > 0 ? Color.white : new Color(0.5f, 0.5f, 0.5f, 1f);
@@ -169,8 +181,9 @@ namespace Scenes.Matching {
             else
             {
                 _hardButton.enabled = true;
+                _hardButtonImage.sprite = _hardButtonDefaultSprite;
             }
-			if(_selectDifficulty == 0 && _hardButton.interactable){_selectDifficulty = 3;}
+			if(_selectDifficulty == 0 && _hardButton.enabled && _hardButton.interactable){_selectDifficulty = 3;}
 
 			//VERY_HARD
 			_veryHardButtonImage.color = enemyPopVO.very_hard_enemy_group_code > 0 ? Color.white : new Color(0.5f, 0.5f, 0.5f, 1f);
@@ -182,8 +195,9 @@ namespace Scenes.Matching {
 			else
 			{
 				_veryHardButton.enabled = true;
+				_veryHardButtonImage.sprite = _veryHardButtonDefaultSprite;
 			}
-			if(_selectDifficulty == 0 && _veryHardButton.interactable){_selectDifficulty = 4;}
+			if(_selectDifficulty == 0 && _veryHardButton.enabled && _veryHardButton.interactable){_selectDifficulty = 4;}
 
 			//SUPER_HARD
 			_superHardButtonImage.color = enemyPopVO.super_hard_enemy_group_code > 0 ? Color.white : new Color(0.5f, 0.5f, 0.5f, 1f);
@@ -195,8 +209,9 @@ namespace Scenes.Matching {
 			else
 			{
 				_superHardButton.enabled = true;
+				_superHardButtonImage.sprite = _superHardButtonDefaultSprite;
 			}
-			if(_selectDifficulty == 0 && _superHardButton.interactable){_selectDifficulty = 5;}
+			if(_selectDifficulty == 0 && _superHardButton.enabled && _superHardButton.interactable){_selectDifficulty = 5;}
 
 			_frameGO.SetActive(true);
 			_decideButton.interactable = true;
@@ -210,6 +225,7 @@ namespace Scenes.Matching {
 				_decideButton.interactable = false;
 			}
 			else{
+				_easyButton.interactable = true;
 				_easyButtonText.transform.parent.gameObject.SetActive(false);
 			}
 
@@ -220,6 +236,7 @@ namespace Scenes.Matching {
 				_normalButtonText.transform.parent.gameObject.SetActive(true);
 			}
 			else{
+				_normalButton.interactable = true;
 				_normalButtonText.transform.parent.gameObject.SetActive(false);
 			}
 
@@ -230,6 +247,7 @@ namespace Scenes.Matching {
 				_hardButtonText.transform.parent.gameObject.SetActive(true);
 			}
 			else{
+				_hardButton.interactable = true;
 				_hardButtonText.transform.parent.gameObject.SetActive(false);
 			}
 
@@ -240,6 +258,7 @@ namespace Scenes.Matching {
 				_veryHardButtonText.transform.parent.gameObject.SetActive(true);
 			}
 			else{
+				_veryHardButton.interactable = true;
 				_veryHardButtonText.transform.parent.gameObject.SetActive(false);
 			}
 
@@ -250,6 +269,7 @@ namespace Scenes.Matching {
 				_superHardButtonText.transform.parent.gameObject.SetActive(true);
 			}
 			else{
+				_superHardButton.interactable = true;
 				_superHardButtonText.transform.parent.gameObject.SetActive(false);
 			}
 
