@@ -89,12 +89,12 @@ namespace Jalriren.SceneController
 
         private void RemoveOnClick(GameObject go)
         {
-            go.GetComponent<Button>().onClick.RemoveListener(() => OnClickMaterialIcon());
+            go.GetComponent<Button>().onClick.RemoveListener(OnClickMaterialIcon);
         }
 
         private void AddOnClick(GameObject go)
         {
-            go.GetComponent<Button>().onClick.AddListener(() => OnClickMaterialIcon());
+            go.GetComponent<Button>().onClick.AddListener(OnClickMaterialIcon);
         }
 
         public void OnClickMaterialIcon()
