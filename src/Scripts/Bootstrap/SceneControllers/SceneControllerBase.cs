@@ -486,10 +486,11 @@ namespace Jalriren.SceneController
 
 		public const string bgmNone = "bgm_none";
 		public const string bgmContinued = "bgm_continued";
+		private string _bgmName = "home";
 		public virtual string bgmName
 		{
-			get { return "home"; }
-			protected set { bgmName = value; }
+			get { return _bgmName; }
+			protected set { _bgmName = value; }
 		}
 
 		private static string _loadingBGM;
@@ -618,9 +619,9 @@ namespace Jalriren.SceneController
 						SoundManager.Instance.StopBGM();
 
 						soundPlayer.Play(bgm);
-					}
 
-					_loadingBGM = null;
+						_loadingBGM = null;
+					}
 				});
 			}
 			else
