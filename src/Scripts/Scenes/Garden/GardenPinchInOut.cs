@@ -31,6 +31,7 @@ namespace Scenes.Garden
 				else if(touch0.phase == TouchPhase.Moved && touch1.phase == TouchPhase.Moved) {
 					float diff				= Vector2.Distance(touch0.position, touch1.position);
 					_zoom	= Mathf.Clamp(_zoom + (diff - _baseDist) / 1000.0f, 1.0f, 2.0f);
+					_baseDist = diff;
 					_gardenManager.SetZoomValue(_zoom);
 				}
 			}
