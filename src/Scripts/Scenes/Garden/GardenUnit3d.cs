@@ -242,7 +242,7 @@ namespace Scenes.Garden {
 				case AIState.Banzaing:
 					LookAtCC3d();
 					if (DistanceSqr() > 3f*3f) {
-						_agent.updatePosition = true;
+						EnableUpdatePosition(true);
 						_aiState = AIState.Walk;
 					} else {
 						_delay -= Time.deltaTime;
