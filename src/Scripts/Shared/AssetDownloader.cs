@@ -129,7 +129,9 @@ namespace Jalriren.SceneController
                             var retryOpList = AssetBundleManager.ErrorLoadRetry();
                             foreach( var retryOp in retryOpList )
                             {
-                                assetBundleNameToOperationFull[(retryOp as AssetBundleLoadAssetOperationFull).assetBundleName] = retryOp as AssetBundleLoadAssetOperationFull;
+                                var retryOpFull = retryOp as AssetBundleLoadAssetOperationFull;
+                                assetBundleNameToOperationFull[retryOpFull.assetBundleName] = retryOpFull;
+                                assetBundleNameToOperation[retryOpFull.assetBundleName] = retryOpFull;
                             }
 
                             retryCnt++;
