@@ -128,7 +128,7 @@ namespace Jalriren.VO {
 		}
 
 		public void ExtractCommand(){
-			if(message != null && message[0] == '/'){
+			if(!string.IsNullOrEmpty(message) && message[0] == '/'){
                 var message_1 = message.Split('\n')[0];
                 var param = message_1.Split(' ').ToList();
                 command = param[0].Replace(@"/", string.Empty);
