@@ -20,7 +20,7 @@ namespace Jalriren.VO {
         {
             get
             {
-                return AssetBundlePaths.face_scene_path + UnitVO.GetImageNameFromAppearanceCode(code);
+                return AssetBundlePaths.face_scene_path + UnitVO.GetImageNameFromAppearanceCode(appearance_code);
             }
         }
 
@@ -28,7 +28,7 @@ namespace Jalriren.VO {
         {
             get
             {
-                return AssetBundlePaths.face_scene_2d_path + UnitVO.GetImageNameFromAppearanceCode(code);
+                return AssetBundlePaths.face_scene_2d_path + UnitVO.GetImageNameFromAppearanceCode(appearance_code);
             }
         }
 
