@@ -19,7 +19,7 @@ namespace Jalriren.SceneController {
                 int speaker_kind = sceneVO.speaker_kind;
 
                 if (speaker_kind == -1) {
-                    speaker_kind = speaker_kind_dic[sceneVO.position_kind];
+                    if (!speaker_kind_dic.TryGetValue (sceneVO.position_kind, out speaker_kind)) continue;
                 } else {
                     speaker_kind_dic[sceneVO.position_kind] = speaker_kind;
                 }
