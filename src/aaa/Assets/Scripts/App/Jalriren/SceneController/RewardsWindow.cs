@@ -38,16 +38,20 @@ namespace Jalriren.SceneController {
                 var tmp = bundledRewards.Find ((a) => a.reward_item_code == vo.reward_item_code);
                 if (tmp == null) {
                     bundledRewards.Add (vo);
-                } else {
-                    tmp.reward_item_amount += vo.reward_item_amount;
                 }
             }
 
             foreach (var vo in bundledRewards) {
+                var amount = 0;
+                foreach (var other in questMasterVOList) {
+                    if (other.reward_item_code == vo.reward_item_code) {
+                        amount += other.reward_item_amount;
+                    }
+                }
                 GameObject rewardsImage = Instantiate (_rewardImagePrefab);
                 rewardsImage.SetActive (true);
                 rewardsImage.GetComponent<ItemIcon> ().Initialize (App.core.itemMasters[vo.reward_item_code]);
-                rewardsImage.transform.FindDeep ("NumText", false).GetComponent<Text> ().text = vo.reward_item_amount.ToString ();
+                rewardsImage.transform.FindDeep ("NumText", false).GetComponent<Text> ().text = amount.ToString ();
                 rewardsImage.transform.SetParent (_content, false);
             }
         }
