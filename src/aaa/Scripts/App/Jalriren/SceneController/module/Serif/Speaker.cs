@@ -154,7 +154,7 @@ namespace Jalriren.SceneController {
                     mode = Mode.FadeInFinish;
                 })
             );
-            tween.autoRemoveOnComplete = true;
+            tween.autoRemoveOnComplete = false;
             tween.goTo (0.0f, true);
             tween.pause ();
             return tween;
@@ -245,11 +245,13 @@ namespace Jalriren.SceneController {
 
         public void NewLineTween () {
             FinishCurrentAnimation ();
+            _newLineTween = CreateNewLineTween ();
             _newLineTween.goToAndPlay (0.0f, true);
         }
 
         public void NewLineHighSpeedTween () {
             FinishCurrentAnimation ();
+            _newLineHighSpeedTween = CreateNewLineTween (true);
             _newLineHighSpeedTween.goToAndPlay (0.0f, true);
         }
 
