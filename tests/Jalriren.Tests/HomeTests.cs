@@ -233,6 +233,29 @@ namespace Jalriren.Tests
 				Body(game, "POST /api/gardens.json")["garden_objects"][2].ToJsonString());
 		}
 
+		// J11: the lantern put away frees its index; a bench placed after it gets an index of its own, so putting that bench
+		// away takes only itself away and the first bench is saved.
+		[Fact]
+		public void GardenEditPutsAwayOnlyTheChosenBuilding()
+		{
+			using var game = Home();
+			game.Tap("GardenSceneController.OnClickStartGardenEditButton");
+			game.Tap("HaveBuildingIcon[2].OnPointerClick(102,203.6)");
+			var first = Live<GardenBuilding>().Last();
+			Assert.True(game.RunUntil(() => Placed(first) == new Vector3(2.5f, 0, 8)));
+			Live<GardenBuilding>().Single(b => b.gardenObjectVO.item_code == 701).OnClick();
+			game.Tap("GardenManager.PutAway");
+			var bench = Live<HaveBuildingIcon>().Single(i => TestGame.Field<HaveBuildingIconVO>(i, "_haveBuildingIconVO")?.haveObjectCode == 703);
+			bench.OnPointerClick(new PointerEventData { position = new Vector2(102, 203.6f) });
+			Assert.True(game.RunUntil(() => Placed(Live<GardenBuilding>().Last()) == new Vector3(1.5f, 0, 9), 20));
+			game.Tap("GardenManager.PutAway");
+			game.Tap("GardenSceneController.OnClickEndGardenEditButton");
+			Assert.True(game.RunUntil(() => game.Requested("POST /api/gardens.json ")));
+			Assert.Equal("[{\"item_code\":703,\"inversed\":false,\"position_x\":25,\"position_y\":0,\"position_z\":80}]",
+				Body(game, "POST /api/gardens.json")["garden_objects"].ToJsonString());
+			Assert.Same(first, Live<GardenBuilding>().Single());
+		}
+
 		// J11 rules: the 4 allowed areas (3 rectangles and a diagonal strip); a footprint must lie inside them and off the
 		// cells of objects of its own type (a flipped object swaps its sides); the free spot nearest a blocked one.
 		[Fact]

@@ -355,7 +355,7 @@ namespace Scenes.Garden
             SetAllBuildingUnSelected();
 
             GardenObjectVO vo = new GardenObjectVO(itemVO.master);
-            vo.index = App.core.gardenObjectVOs.Count + 1;
+            vo.index = (App.core.gardenObjectVOs.Count == 0) ? 1 : App.core.gardenObjectVOs.Max(a => a.index) + 1;
             App.core.gardenObjectVOs.Add(vo);
 
             _haveBuildingWindow.UpdateScrollView(-1);
@@ -542,8 +542,10 @@ namespace Scenes.Garden
         {
             List<Vector3> usePoses = CurrentUsePoses(vo.type, vo);
             int i = 1;
+            int maxRange = Mathf.CeilToInt(Mathf.Max(Mathf.Abs(basePos.x + 30f), Mathf.Abs(basePos.x - 24.5f),
+                Mathf.Abs(basePos.z + 29f), Mathf.Abs(basePos.z - 12.5f))) + 1;
 
-            while (true)
+            while (i <= maxRange)
             {
                 for (int x = (-1)*(i) + 1; x < i; x = x + 1)
                 {
@@ -561,6 +563,7 @@ namespace Scenes.Garden
                 }
                 i = i + 1;
             }
+            return basePos;
         }
 
         bool AbleToSet(GardenObjectVO vo, List<Vector3> alreadyUsePoses, Vector3 targetPos)
