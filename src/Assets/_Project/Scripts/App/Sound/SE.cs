@@ -57,7 +57,7 @@ namespace Jalriren.Sound {
             if (audioSource != null) {
                 PlayOnAudioSource (audioSource, fromSec);
             } else {
-                var se = this.playingSoundList.Cast<SE> ().FirstOrDefault (se2 => se2.data.priority <= data.priority);
+                var se = this.playingSoundList.Cast<SE> ().FirstOrDefault (se2 => se2.data.priority >= data.priority);
                 if (se != null) {
                     var source = se.source;
                     se.Stop ();
