@@ -42,11 +42,11 @@ namespace Jalriren.Proxy
 			jsonData["num"] = useNum;
 			base.loader.PostJSON("/api/battles/use_speed_ticket.json", jsonData, delegate(JsonData json)
 			{
-				int num = (int)json["ap"];
-				JsonData jsonData2 = json["battle_reward"];
-				App.core.playerVO.ap -= num;
+				int ap = (int)json["ap"];
+				JsonData battleRewardJson = json["battle_reward"];
+				App.core.playerVO.ap -= ap;
 				List<BattleRewardVO> list = new List<BattleRewardVO>();
-				BattleRewardVO battleRewardVO = this.BuildBattleRewardVO(jsonData2);
+				BattleRewardVO battleRewardVO = this.BuildBattleRewardVO(battleRewardJson);
 				App.proxy.inventoryProxy.AddItemVOs(battleRewardVO.itemVOs);
 				list.Add(battleRewardVO);
 				callback(list);
@@ -98,12 +98,12 @@ namespace Jalriren.Proxy
 
 		public void UpdateOtherUnits(Action<Jalriren.Battle.BattleInfo.PlayerDetail> callback, Jalriren.Battle.BattleInfo.PlayerDetail a_info)
 		{
+			JsonData playerIds = new JsonData();
+			playerIds.Add(a_info.player_id);
 			JsonData jsonData = new JsonData();
-			jsonData.Add(a_info.player_id);
-			JsonData jsonData2 = new JsonData();
-			jsonData2["player_ids"] = jsonData;
+			jsonData["player_ids"] = playerIds;
 			bool owner = App.core.currentBattleVO.owner_id == App.core.playerVO.id;
-			base.loader.PostJSON("/api/battles/others.json", jsonData2, delegate(JsonData json)
+			base.loader.PostJSON("/api/battles/others.json", jsonData, delegate(JsonData json)
 			{
 				this.AddOtherBattleParties(App.core.currentBattleVO, json, owner, true);
 				callback(a_info);
@@ -120,19 +120,19 @@ namespace Jalriren.Proxy
 				}
 				return;
 			}
-			int num = (int)json["mode"];
-			if (num == 0 || num == 1)
+			int mode = (int)json["mode"];
+			if (mode == 0 || mode == 1)
 			{
 				BattleVO battleVO = this.BuildBattleVO(json["battle"]);
-				battleVO.mode = num;
+				battleVO.mode = mode;
 				battleVO.enemy_unitVOs = new List<EnemyUnitVO>();
 				battleVO.iEnemyGroupCodes.Clear();
 				for (int i = 0; i < json["battle"]["enemy_group_codes"].Count; i++)
 				{
-					int num2 = (int)json["battle"]["enemy_group_codes"][i];
-					List<EnemyUnitVO> collection = this.BuildEnemyUnitVOsForBattle(num2, i);
+					int enemyGroupCode = (int)json["battle"]["enemy_group_codes"][i];
+					List<EnemyUnitVO> collection = this.BuildEnemyUnitVOsForBattle(enemyGroupCode, i);
 					battleVO.enemy_unitVOs.AddRange(collection);
-					battleVO.iEnemyGroupCodes.Add(num2);
+					battleVO.iEnemyGroupCodes.Add(enemyGroupCode);
 				}
 				bool isOwner = battleVO.owner_id == App.core.playerVO.id;
 				if (isRaid)
@@ -154,11 +154,11 @@ namespace Jalriren.Proxy
 			}
 			else
 			{
-				if (num != 3)
+				if (mode != 3)
 				{
-					if (num != 10)
+					if (mode != 10)
 					{
-						Debug.logger.LogError("BattleProxy", "ParseBattleStart: unknown mode:" + num);
+						Debug.logger.LogError("BattleProxy", "ParseBattleStart: unknown mode:" + mode);
 						if (callback != null)
 						{
 							callback(-1);
@@ -176,7 +176,7 @@ namespace Jalriren.Proxy
 			}
 			if (callback != null)
 			{
-				callback(num);
+				callback(mode);
 			}
 		}
 
@@ -237,8 +237,8 @@ namespace Jalriren.Proxy
 				JsonData jsonData = partyJsons[i];
 				for (int j = 0; j < vo.battle_partyVOs.Count; j++)
 				{
-					int num = (int)jsonData["player_id"];
-					BattlePartyVO battlePartyVO = vo.GetBattlePartyVO(num);
+					int playerId = (int)jsonData["player_id"];
+					BattlePartyVO battlePartyVO = vo.GetBattlePartyVO(playerId);
 					if (battlePartyVO != null)
 					{
 						if (owner && battlePartyVO.player_id != App.core.playerVO.id)
@@ -249,14 +249,14 @@ namespace Jalriren.Proxy
 					else
 					{
 						battlePartyVO = new BattlePartyVO();
-						battlePartyVO.player_id = num;
+						battlePartyVO.player_id = playerId;
 						battlePartyVO.in_out_status = 0;
 						battlePartyVO.bBattleJoinParty = (owner ? battleJoin : battlePartyVO.bBattleJoinParty);
 						BaseProxy.json2vo(battlePartyVO, jsonData);
-						JsonData jsonData2 = jsonData["units"];
-						for (int k = 0; k < jsonData2.Count; k++)
+						JsonData unitsJson = jsonData["units"];
+						for (int k = 0; k < unitsJson.Count; k++)
 						{
-							JsonData json = jsonData2[k];
+							JsonData json = unitsJson[k];
 							UnitVO uvo = App.proxy.unitProxy.BuildOrUpdateUnitVO(json, null);
 							battlePartyVO.unitVOs.Add(uvo);
 						}
@@ -271,8 +271,8 @@ namespace Jalriren.Proxy
 		{
 			base.loader.GetJSON("/api/battles/battle_mode", null, delegate(JsonData json)
 			{
-				int obj = (int)json["mode"];
-				callback(obj);
+				int mode = (int)json["mode"];
+				callback(mode);
 			}, null, null, true, true, false);
 		}
 
@@ -290,18 +290,18 @@ namespace Jalriren.Proxy
 				}
 				if (battleResultVO.areaVO != null)
 				{
-					bool flag = false;
+					bool found = false;
 					for (int i = 0; i < App.core.playerVO.areas.Count; i++)
 					{
 						if (App.core.playerVO.areas[i].area_code == battleResultVO.areaVO.area_code)
 						{
 							App.core.currentBattleVO.battleResultVO.areaVO.SetMissionFinishedNow(battleResultVO.areaVO, App.core.playerVO.areas[i]);
 							App.core.playerVO.areas[i] = battleResultVO.areaVO;
-							flag = true;
+							found = true;
 							break;
 						}
 					}
-					if (!flag)
+					if (!found)
 					{
 						App.core.playerVO.areas.Add(battleResultVO.areaVO);
 						App.core.currentBattleVO.battleResultVO.areaVO.SetMissionFinishedNow(battleResultVO.areaVO, null);
