@@ -113,72 +113,72 @@ namespace Jalriren.SceneController
 
 				public void SetMaterialGroup ()
 				{
-						List<EnhancementMasterVO> list = (from vo in this._enhancementMasterList
+						List<EnhancementMasterVO> nextEnhancementMasters = (from vo in this._enhancementMasterList
 						where vo.level > this._currentEnhanceLevel && vo.level <= this._currentEnhanceLevel + this._enhanceCount
 						select vo).ToList<EnhancementMasterVO> ();
-						Dictionary<int, EnhanceItemVO> dictionary = new Dictionary<int, EnhanceItemVO> ();
-						foreach (EnhancementMasterVO current in list) {
-								foreach (EnhanceItemVO current2 in current.requireItemVOs) {
-										ItemVO itemVO = current2.itemVO;
-										if (!dictionary.Keys.Contains (itemVO.item_code)) {
+						Dictionary<int, EnhanceItemVO> requireItemDic = new Dictionary<int, EnhanceItemVO> ();
+						foreach (EnhancementMasterVO enhancementMaster in nextEnhancementMasters) {
+								foreach (EnhanceItemVO requireItem in enhancementMaster.requireItemVOs) {
+										ItemVO itemVO = requireItem.itemVO;
+										if (!requireItemDic.Keys.Contains (itemVO.item_code)) {
 												EnhanceItemVO enhanceItemVO = new EnhanceItemVO ();
-												enhanceItemVO.copyFrom (current2);
-												dictionary [itemVO.item_code] = enhanceItemVO;
+												enhanceItemVO.copyFrom (requireItem);
+												requireItemDic [itemVO.item_code] = enhanceItemVO;
 										} else { 
-												dictionary [itemVO.item_code].itemVO.num += itemVO.num;
+												requireItemDic [itemVO.item_code].itemVO.num += itemVO.num;
 										}
 								}
 						}
-						List<EnhanceItemVO> list3 = dictionary.Values.ToList<EnhanceItemVO> ();
+						List<EnhanceItemVO> requireItemVOs = requireItemDic.Values.ToList<EnhanceItemVO> ();
 						for (int i = 1; i <= 5; i++) {
-								if (i > list3.Count) {
+								if (i > requireItemVOs.Count) {
 										break;
 								}
-								this.SetMaterial (this._materialGroupGO.FindDeep ("Material" + i), list3 [i - 1]);
+								this.SetMaterial (this._materialGroupGO.FindDeep ("Material" + i), requireItemVOs [i - 1]);
 						}
-						bool flag = this.CanEnhance (list3);
-						this._enhanceButton.interactable = flag;
-						if (!flag) {
+						bool canEnhance = this.CanEnhance (requireItemVOs);
+						this._enhanceButton.interactable = canEnhance;
+						if (!canEnhance) {
 								this._enhanceButton.gameObject.GetComponent<RawImage> ().texture = this._enhanceButtonOff;
 						} else {
 								this._enhanceButton.gameObject.GetComponent<RawImage> ().texture = this._enhanceButtonOn;
 						}
-						this._enhanceEffect.SetActive (flag);
+						this._enhanceEffect.SetActive (canEnhance);
 						this._materialGroupGO.FindDeep ("Material1").FindDeep ("SelectMark", true).SetActive (true);
-						this.SetItemInfoWindow (list3 [0]);
+						this.SetItemInfoWindow (requireItemVOs [0]);
 				}
 
 				public void SetMaterial (GameObject go, EnhanceItemVO requireItemVO)
 				{
 						ItemVO itemVO = App.core.items.FirstOrDefault((ItemVO a) => a.item_code == requireItemVO.itemVO.item_code);
-						int num = (itemVO == null) ? 0 : itemVO.num;
+						int haveNum = (itemVO == null) ? 0 : itemVO.num;
 						RawImage im = go.FindDeep ("Icon").GetComponent<RawImage> ();
 						go.FindDeep ("SelectMark", true).SetActive (false);
 						im.texture = null;
-						ItemIcon component = go.GetComponent<ItemIcon>();
-						component.Initialize (requireItemVO.itemVO.master, null);
-						bool flag = num >= requireItemVO.itemVO.num;
-						if (!flag) {
+						ItemIcon itemIcon = go.GetComponent<ItemIcon>();
+						itemIcon.Initialize (requireItemVO.itemVO.master, null);
+						bool isEnough = haveNum >= requireItemVO.itemVO.num;
+						if (!isEnough) {
 								im.material = this._grayScale;
 						} else {
 								im.material = null;
 						}
 						string value;
-						if (num >= requireItemVO.itemVO.num) {
-								value = string.Concat (string.Empty, num);
+						if (haveNum >= requireItemVO.itemVO.num) {
+								value = string.Concat (string.Empty, haveNum);
 						} else {
-								value = string.Concat (new object[]{ "<color=red>", num, "</color>" });
+								value = string.Concat (new object[]{ "<color=red>", haveNum, "</color>" });
 						}
 						go.FindDeep ("HaveNum").GetComponent<Text> ().text = value.ToString ();
 						go.FindDeep ("NeedNum").GetComponent<Text> ().text = requireItemVO.itemVO.num.ToString ();
-						Button component2 = go.GetComponent<Button> ();
-						component2.onClick.RemoveAllListeners ();
-						component2.onClick.AddListener (delegate {
+						Button button = go.GetComponent<Button> ();
+						button.onClick.RemoveAllListeners ();
+						button.onClick.AddListener (delegate {
 								this.SetItemInfoWindow (requireItemVO);
-								foreach (Transform transform in this._materialGroupGO.transform) {
-										GameObject gameObject = transform.FindDeep ("SelectMark", false);
-										if (gameObject) {
-												gameObject.SetActive (false);
+								foreach (Transform material in this._materialGroupGO.transform) {
+										GameObject selectMark = material.FindDeep ("SelectMark", false);
+										if (selectMark) {
+												selectMark.SetActive (false);
 												break;
 										}
 								}
@@ -195,8 +195,8 @@ namespace Jalriren.SceneController
 								while (enumerator.MoveNext ()) {
 										EnhanceItemVO requireItemVO = enumerator.Current;
 										ItemVO itemVO = App.core.items.FirstOrDefault ((ItemVO a) => a.item_code == requireItemVO.itemVO.item_code);
-										int num = (itemVO == null) ? 0 : itemVO.num;
-										if (num < requireItemVO.itemVO.num) {
+										int haveNum = (itemVO == null) ? 0 : itemVO.num;
+										if (haveNum < requireItemVO.itemVO.num) {
 												return false;
 										}
 								}
@@ -207,20 +207,20 @@ namespace Jalriren.SceneController
 				public void SetItemInfoWindow (EnhanceItemVO vo)
 				{
 						GameObject go = this._itemBaseInfoGO.FindDeep ("Name");
-						Text component = go.GetComponent<Text> ();
-						component.text = vo.itemVO.master.name;
-						RawImage component2 = this._itemBaseInfoGO.FindDeep ("Icon").GetComponent<RawImage> ();
-						component2.texture = null;
-						ItemIcon component3 = this._itemBaseInfoGO.FindDeep("ItemIcon").GetComponent<ItemIcon>();
-						component3.Initialize (vo.itemVO.master, null);
-						Transform transform = this._itemInfoWindowGO.FindDeep ("AreaList").transform;
-						foreach (Transform transform2 in transform) {
-								UnityEngine.Object.Destroy (transform2.gameObject);
+						Text nameText = go.GetComponent<Text> ();
+						nameText.text = vo.itemVO.master.name;
+						RawImage iconImage = this._itemBaseInfoGO.FindDeep ("Icon").GetComponent<RawImage> ();
+						iconImage.texture = null;
+						ItemIcon itemIcon = this._itemBaseInfoGO.FindDeep("ItemIcon").GetComponent<ItemIcon>();
+						itemIcon.Initialize (vo.itemVO.master, null);
+						Transform areaList = this._itemInfoWindowGO.FindDeep ("AreaList").transform;
+						foreach (Transform child in areaList) {
+								UnityEngine.Object.Destroy (child.gameObject);
 						}
-						foreach (int current in vo.area_codes) {
-								EnhanceMaterialAreaListItem component4 = UnityEngine.Object.Instantiate<GameObject> (this._enhanceMaterialAreaListItemPrefab).GetComponent<EnhanceMaterialAreaListItem> ();
-								component4.Initialize (current, this._grayScale, this._warpToMap);
-								component4.transform.SetParent (transform, false);
+						foreach (int areaCode in vo.area_codes) {
+								EnhanceMaterialAreaListItem areaListItem = UnityEngine.Object.Instantiate<GameObject> (this._enhanceMaterialAreaListItemPrefab).GetComponent<EnhanceMaterialAreaListItem> ();
+								areaListItem.Initialize (areaCode, this._grayScale, this._warpToMap);
+								areaListItem.transform.SetParent (areaList, false);
 						}
 						if (vo.area_codes.Count == 0) {
 								this._noDropAreaText.gameObject.SetActive (true);
@@ -291,18 +291,18 @@ namespace Jalriren.SceneController
 
 				private void SetEnhancementLevel ()
 				{
-						int num = App.core.enhancemetnGradeMasterDic [this._currentEnhanceLevel].grade;
-						int num2 = App.core.enhancemetnGradeMasterDic [this._currentEnhanceLevel + this._enhanceCount].grade;
-						this._nowEnhancementLevelImage.texture = SceneLoader.Instance.uiAssets.iconSoul [num];
-						this._nextEnhancementLevelImage.texture = SceneLoader.Instance.uiAssets.iconSoul [num2];
+						int nowGrade = App.core.enhancemetnGradeMasterDic [this._currentEnhanceLevel].grade;
+						int nextGrade = App.core.enhancemetnGradeMasterDic [this._currentEnhanceLevel + this._enhanceCount].grade;
+						this._nowEnhancementLevelImage.texture = SceneLoader.Instance.uiAssets.iconSoul [nowGrade];
+						this._nextEnhancementLevelImage.texture = SceneLoader.Instance.uiAssets.iconSoul [nextGrade];
 						int level = (from vo in App.core.enhancemetnGradeMasterDic
-						where vo.Value.grade == num
+						where vo.Value.grade == nowGrade
 						select vo).FirstOrDefault().Value.level;
-						int level2 = (from vo in App.core.enhancemetnGradeMasterDic
-						where vo.Value.grade == num2
+						int nextLevel = (from vo in App.core.enhancemetnGradeMasterDic
+						where vo.Value.grade == nextGrade
 						select vo).FirstOrDefault().Value.level;
 						this._nowEnhancementLevelText.text = (this._currentEnhanceLevel + 1 - level).ToString ();
-						this._nextEnhancementLevelText.text = (this._currentEnhanceLevel + this._enhanceCount + 1 - level2).ToString ();
+						this._nextEnhancementLevelText.text = (this._currentEnhanceLevel + this._enhanceCount + 1 - nextLevel).ToString ();
 				}
 
 				protected override void Dispose ()
