@@ -25,66 +25,66 @@ namespace Scenes.WorldMap
         {
             this._areaName.text = areaName;
             this._useSpeedTicketNum.text = useSpeedTicketNum.ToString();
-            int num1 = 0;
-            int num2 = 0;
-            Dictionary<int, ItemVO> dictionary = new Dictionary<int, ItemVO>();
+            int totalMoney = 0;
+            int totalExp = 0;
+            Dictionary<int, ItemVO> itemVODic = new Dictionary<int, ItemVO>();
             using (List<BattleRewardVO>.Enumerator enumerator = battleRewardVOs.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
-                    BattleRewardVO current = enumerator.Current;
-                    num1 += current.money;
-                    num2 += current.exp;
-                    using (List<ItemVO>.Enumerator enumerator2 = current.itemVOs.GetEnumerator())
+                    BattleRewardVO battleReward = enumerator.Current;
+                    totalMoney += battleReward.money;
+                    totalExp += battleReward.exp;
+                    using (List<ItemVO>.Enumerator enumerator2 = battleReward.itemVOs.GetEnumerator())
                     {
                         while (enumerator2.MoveNext())
                         {
-                            ItemVO current2 = enumerator2.Current;
-                            if (dictionary.ContainsKey(current2.item_code))
-                                dictionary[current2.item_code].num += current2.num;
+                            ItemVO itemVO = enumerator2.Current;
+                            if (itemVODic.ContainsKey(itemVO.item_code))
+                                itemVODic[itemVO.item_code].num += itemVO.num;
                             else
-                                dictionary.Add(current2.item_code, current2);
+                                itemVODic.Add(itemVO.item_code, itemVO);
                         }
                     }
                 }
             }
             BattleRewardVO battleRewardVO = new BattleRewardVO();
-            battleRewardVO.money = num1;
-            battleRewardVO.exp = num2;
-            battleRewardVO.itemVOs = Enumerable.ToList<ItemVO>( dictionary.Values);
+            battleRewardVO.money = totalMoney;
+            battleRewardVO.exp = totalExp;
+            battleRewardVO.itemVOs = Enumerable.ToList<ItemVO>( itemVODic.Values);
             RewardResult rewardResult = this._rewardResultGO.GetComponent<RewardResult>();
             List<UnitVO> unitVOs = new List<UnitVO>();
             using (List<PartyVO>.Enumerator enumerator = battlePartyVOs.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
-                    PartyVO current = enumerator.Current;
-                    using (List<UnitVO>.Enumerator enumerator2 = current.unitVOs.GetEnumerator())
+                    PartyVO partyVO = enumerator.Current;
+                    using (List<UnitVO>.Enumerator enumerator2 = partyVO.unitVOs.GetEnumerator())
                     {
                         while (enumerator2.MoveNext())
                         {
-                            UnitVO current2 = enumerator2.Current;
-                            unitVOs.Add(current2);
+                            UnitVO unitVO = enumerator2.Current;
+                            unitVOs.Add(unitVO);
                         }
                     }
                 }
             }
-            rewardResult.Initialize((BattleResultVO)null, battleRewardVO, unitVOs, (System.Action)(() => { }), false);
-            this.onAfterOpen = (System.Action)(() => this.StartCoroutine(rewardResult.StartAnimation()));
+            rewardResult.Initialize(null, battleRewardVO, unitVOs, () => { }, false);
+            this.onAfterOpen = () => this.StartCoroutine(rewardResult.StartAnimation());
             this._callBack = callBack;
         }
 
         protected override void Dispose()
         {
             base.Dispose();
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.gameObject);
+            UnityEngine.Object.Destroy(this.gameObject);
         }
 
         public void OnClickCloseButton()
         {
-            App.proxy.unitProxy.LoadSelfUnits((System.Action)(() => { this._callBack();}));
-            RewardResult component = this._rewardResultGO.GetComponent<RewardResult>();
-            component.Reset();
+            App.proxy.unitProxy.LoadSelfUnits(() => { this._callBack();});
+            RewardResult rewardResult = this._rewardResultGO.GetComponent<RewardResult>();
+            rewardResult.Reset();
             this.AnimationClose();
         }
     }
