@@ -43,7 +43,7 @@ namespace Scenes.WorldMap {
             this._areaMasterVO = areaMasterVO;
             this._regionMasterVO = regionMasterVO;
             this._isActive = true;
-            KeyValuePair<int, ItemMasterVO> keyValuePair = Enumerable.FirstOrDefault<KeyValuePair<int, ItemMasterVO>>((IEnumerable<KeyValuePair<int, ItemMasterVO>>)App.core.itemMasters, (Func<KeyValuePair<int, ItemMasterVO>, bool>)(vo => (int)vo.Value.kind == 2));
+            KeyValuePair<int, ItemMasterVO> keyValuePair = Enumerable.FirstOrDefault<KeyValuePair<int, ItemMasterVO>>(App.core.itemMasters, (vo => vo.Value.kind == 2));
             this._haveTicketNum = keyValuePair.Value.have_num;
             this._speedTicketNum.text = this._haveTicketNum.ToString();
             this._useTicketNum = this.SpeedTicketCanUseMaxNum();
@@ -64,9 +64,9 @@ namespace Scenes.WorldMap {
         }
 
         private bool HasSufficientCharQuestNum(int times = 1) {
-            if (Enumerable.FirstOrDefault<RegionVO>((IEnumerable<RegionVO>)Enumerable.Where<RegionVO>((IEnumerable<RegionVO>)App.core.playerVO.charRegions, (Func<RegionVO, bool>)(vo => vo.region_code == this._areaMasterVO.region_code))) != null) {
-                int num1 = Enumerable.FirstOrDefault<RegionVO>((IEnumerable<RegionVO>)Enumerable.Where<RegionVO>((IEnumerable<RegionVO>)App.core.playerVO.charRegions, (Func<RegionVO, bool>)(vo => vo.region_code == this._areaMasterVO.region_code))).enterable_count;
-                if (num1 >= times)
+            if (Enumerable.FirstOrDefault<RegionVO>(Enumerable.Where<RegionVO>(App.core.playerVO.charRegions, (vo => vo.region_code == this._areaMasterVO.region_code))) != null) {
+                int enterableCount = Enumerable.FirstOrDefault<RegionVO>(Enumerable.Where<RegionVO>(App.core.playerVO.charRegions, (vo => vo.region_code == this._areaMasterVO.region_code))).enterable_count;
+                if (enterableCount >= times)
                     return true;
             }
             else
@@ -79,12 +79,12 @@ namespace Scenes.WorldMap {
         }
 
         private void CheckUseSpeedTicketNum() {
-            int num1 = this._haveTicketNum;
-            if (num1 > this._canUseMaxSpeedTicketNum)
-                num1 = this._canUseMaxSpeedTicketNum;
+            int maxNum = this._haveTicketNum;
+            if (maxNum > this._canUseMaxSpeedTicketNum)
+                maxNum = this._canUseMaxSpeedTicketNum;
             if (this._useTicketNum < 1)
-                this._useTicketNum = num1;
-            else if (this._useTicketNum > num1)
+                this._useTicketNum = maxNum;
+            else if (this._useTicketNum > maxNum)
                 this._useTicketNum = 1;
             this._useSpeedTicketNum.text = this._useTicketNum.ToString();
         }
@@ -112,7 +112,7 @@ namespace Scenes.WorldMap {
                 () => {
                     this.UseSpeedTicket(this._useTicketNum);
                 });
-            WindowManager.OpenWithModal((WindowBase)ticketUseInfoWindow, true);
+            WindowManager.OpenWithModal(ticketUseInfoWindow, true);
         }
 
         private void CreateRewardWindow(List<int> partyIndexes, int speedTicketNum, List<BattleRewardVO> battleRewardVOs) {
@@ -120,24 +120,24 @@ namespace Scenes.WorldMap {
             using (List<int>.Enumerator enumerator = partyIndexes.GetEnumerator()) {
                 while (enumerator.MoveNext()) {
                     int index = enumerator.Current;
-                    PartyVO partyVo = Enumerable.First<PartyVO>(Enumerable.Where<PartyVO>((IEnumerable<PartyVO>)App.core.partyVOs, (Func<PartyVO, bool>)(a => a.kind == 0 && a.index == index)));
+                    PartyVO partyVo = Enumerable.First<PartyVO>(Enumerable.Where<PartyVO>(App.core.partyVOs, (a => a.kind == 0 && a.index == index)));
                     partyVOList.Add(partyVo);
                 }
             }
-            TicketRewardWindow component = Instantiate<GameObject>(this._ticketRewardWindowPrefab).GetComponent<TicketRewardWindow>();
+            TicketRewardWindow ticketRewardWindow = Instantiate<GameObject>(this._ticketRewardWindowPrefab).GetComponent<TicketRewardWindow>();
             string addString = string.Empty + Enumerable.Last(this._areaMasterVO.name);
             string areaName = this._regionMasterVO.name + " " + addString;
             System.Action callBack = () => { this.RefreshUseButton(this._currentPartyIndexes); };
-            component.Initialize(areaName, speedTicketNum, partyVOList, battleRewardVOs, callBack);
-            WindowManager.OpenWithModal((WindowBase)component, true);
+            ticketRewardWindow.Initialize(areaName, speedTicketNum, partyVOList, battleRewardVOs, callBack);
+            WindowManager.OpenWithModal(ticketRewardWindow, true);
         }
 
-        private void UseSpeedTicket(int num) {
-            App.proxy.battleProxy.UseSpeedTicket(this._currentPartyIndexes, this._areaMasterVO.code, num, (battleRewardVOs =>
+        private void UseSpeedTicket(int useNum) {
+            App.proxy.battleProxy.UseSpeedTicket(this._currentPartyIndexes, this._areaMasterVO.code, useNum, (battleRewardVOs =>
             {
-                this.CreateRewardWindow(this._currentPartyIndexes, num, battleRewardVOs);
-                ItemMasterVO speedTicketMaster = Enumerable.FirstOrDefault<KeyValuePair<int, ItemMasterVO>>((IEnumerable<KeyValuePair<int, ItemMasterVO>>)App.core.itemMasters, (Func<KeyValuePair<int, ItemMasterVO>, bool>)(vo => vo.Value.kind == 2)).Value;
-                Enumerable.FirstOrDefault<ItemVO>((IEnumerable<ItemVO>)App.core.items, (Func<ItemVO, bool>)(vo => vo.item_code == speedTicketMaster.code)).num -= num;
+                this.CreateRewardWindow(this._currentPartyIndexes, useNum, battleRewardVOs);
+                ItemMasterVO speedTicketMaster = Enumerable.FirstOrDefault<KeyValuePair<int, ItemMasterVO>>(App.core.itemMasters, (vo => vo.Value.kind == 2)).Value;
+                Enumerable.FirstOrDefault<ItemVO>(App.core.items, (vo => vo.item_code == speedTicketMaster.code)).num -= useNum;
                 this._haveTicketNum = speedTicketMaster.have_num;
                 this._speedTicketNum.text = this._haveTicketNum.ToString();
                 this._useTicketNum = this.SpeedTicketCanUseMaxNum();
@@ -153,7 +153,7 @@ namespace Scenes.WorldMap {
 
         public void OnClickCantUseSpeedTicket() {
             string str = string.Empty;
-            bool flag = false;
+            bool isBuyApOpened = false;
             if (!this.HasSufficentPartyNum())
                 str = "討伐隊を1つ以上選択してください\n";
             else if (!this.HasSufficientCharQuestNum(this._useTicketNum))
@@ -161,32 +161,32 @@ namespace Scenes.WorldMap {
             else if (this._useTicketNum > this._haveTicketNum)
                 str = "退魔の塩が不足しています\n";
             else if (!this.HasSufficientAP(this._useTicketNum)) {
-                flag = true;
-                BuyApWindow com = Instantiate<GameObject>(this._buyApWindowPrefab).GetComponent<BuyApWindow>();
-                com.Initialze(() => { this.RefreshUseButton(this._currentPartyIndexes); });
-                WindowManager.OpenWithModal((WindowBase)com, true);
+                isBuyApOpened = true;
+                BuyApWindow buyApWindow = Instantiate<GameObject>(this._buyApWindowPrefab).GetComponent<BuyApWindow>();
+                buyApWindow.Initialze(() => { this.RefreshUseButton(this._currentPartyIndexes); });
+                WindowManager.OpenWithModal(buyApWindow, true);
             }
-            if (!flag) {
-                ConfirmWindow window = ConfirmWindow.Build("確認", str, (System.Action)null);
-                WindowManager.OpenWithModal((WindowBase)window, true);
+            if (!isBuyApOpened) {
+                ConfirmWindow window = ConfirmWindow.Build("確認", str, null);
+                WindowManager.OpenWithModal(window, true);
             }
         }
         
         private int SpeedTicketCanUseMaxNum() {
-            int num1 = this._haveTicketNum;
-            int num2 = App.core.playerVO.ap / this._areaMasterVO.required_ap;
-            if (num1 > num2)
-                num1 = num2;
-            int num3 = num1;
-            if (Enumerable.FirstOrDefault<RegionVO>((IEnumerable<RegionVO>)Enumerable.Where<RegionVO>((IEnumerable<RegionVO>)App.core.playerVO.charRegions, (Func<RegionVO, bool>)(vo => vo.region_code == this._areaMasterVO.region_code))) != null)
-                num3 = Enumerable.FirstOrDefault<RegionVO>((IEnumerable<RegionVO>)Enumerable.Where<RegionVO>((IEnumerable<RegionVO>)App.core.playerVO.charRegions, (Func<RegionVO, bool>)(vo => vo.region_code == this._areaMasterVO.region_code))).enterable_count;
-            if (num1 > num3)
-                num1 = num3;
-            if (num1 > this._canUseMaxSpeedTicketNum)
-                num1 = this._canUseMaxSpeedTicketNum;
-            if (num1 == 0)
-                num1 = 1;
-            return num1;
+            int maxNum = this._haveTicketNum;
+            int apTimes = App.core.playerVO.ap / this._areaMasterVO.required_ap;
+            if (maxNum > apTimes)
+                maxNum = apTimes;
+            int enterableCount = maxNum;
+            if (Enumerable.FirstOrDefault<RegionVO>(Enumerable.Where<RegionVO>(App.core.playerVO.charRegions, (vo => vo.region_code == this._areaMasterVO.region_code))) != null)
+                enterableCount = Enumerable.FirstOrDefault<RegionVO>(Enumerable.Where<RegionVO>(App.core.playerVO.charRegions, (vo => vo.region_code == this._areaMasterVO.region_code))).enterable_count;
+            if (maxNum > enterableCount)
+                maxNum = enterableCount;
+            if (maxNum > this._canUseMaxSpeedTicketNum)
+                maxNum = this._canUseMaxSpeedTicketNum;
+            if (maxNum == 0)
+                maxNum = 1;
+            return maxNum;
         }
 
         public void RefreshUseButton(List<int> partyIndexes) {
