@@ -25,15 +25,15 @@ namespace Scenes.ExpeditionMenu.Result
             float y = this._mainWindowRT.sizeDelta.y;
             if (!isRaid)
                 y = this._mainWindowRT.sizeDelta.y - 70f;
-            this._mainWindowRT.sizeDelta = new Vector2((float)(battlePartyVOs.Count * 300 + 200), y);
+            this._mainWindowRT.sizeDelta = new Vector2(battlePartyVOs.Count * 300 + 200, y);
             foreach (List<ReportUnitListItem.ReportUnitListItemVO> itemVos in reportUnitListItemVoLists)
             {
-                ReportPartyListItem component = UnityEngine.Object.Instantiate<GameObject>(this._reportPartyListItemPrefab).GetComponent<ReportPartyListItem>();
-                component.transform.SetParent(this._partyListParent, false);
+                ReportPartyListItem partyListItem = UnityEngine.Object.Instantiate<GameObject>(this._reportPartyListItemPrefab).GetComponent<ReportPartyListItem>();
+                partyListItem.transform.SetParent(this._partyListParent, false);
                 if (!isRaid)
-                    component.Initialize(itemVos, Jalriren.Core.App.core.selectedPartyVOs[index].index, battlePartyVOs[index], isRaid);
+                    partyListItem.Initialize(itemVos, Jalriren.Core.App.core.selectedPartyVOs[index].index, battlePartyVOs[index], isRaid);
                 else
-                    component.Initialize(itemVos, index, battlePartyVOs[index], isRaid);
+                    partyListItem.Initialize(itemVos, index, battlePartyVOs[index], isRaid);
                 ++index;
             }
         }
@@ -45,14 +45,14 @@ namespace Scenes.ExpeditionMenu.Result
             {
                 while (enumerator.MoveNext())
                 {
-                    BattlePartyVO current = enumerator.Current;
+                    BattlePartyVO battlePartyVO = enumerator.Current;
                     List<ReportUnitListItem.ReportUnitListItemVO> reportUnitListItemVoList = new List<ReportUnitListItem.ReportUnitListItemVO>();
-                    using (List<UnitVO>.Enumerator enumerator2 = current.unitVOs.GetEnumerator())
+                    using (List<UnitVO>.Enumerator enumerator2 = battlePartyVO.unitVOs.GetEnumerator())
                     {
                         while (enumerator2.MoveNext())
                         {
-                            UnitVO current2 = enumerator2.Current;
-                            ReportUnitListItem.ReportUnitListItemVO itemVo = this.BuildReportUnitListItemVO(achievementVO, current2);
+                            UnitVO unitVO = enumerator2.Current;
+                            ReportUnitListItem.ReportUnitListItemVO itemVo = this.BuildReportUnitListItemVO(achievementVO, unitVO);
                             reportUnitListItemVoList.Add(itemVo);
                         }
                     }
@@ -66,17 +66,17 @@ namespace Scenes.ExpeditionMenu.Result
         {
             ReportUnitListItem.ReportUnitListItemVO itemVo = new ReportUnitListItem.ReportUnitListItemVO();
             itemVo.unitVO = unitVO;
-            if (achievementVO.giveDamages != null && Enumerable.Contains<int>((IEnumerable<int>)achievementVO.giveDamages.Keys, unitVO.id))
+            if (achievementVO.giveDamages != null && Enumerable.Contains<int>(achievementVO.giveDamages.Keys, unitVO.id))
             {
                 itemVo.giveDamage = achievementVO.giveDamages[unitVO.id];
                 itemVo.averageGiveDamage = achievementVO.giveDamages[unitVO.id] / achievementVO.giveDamagesCount[unitVO.id];
             }
-            if (achievementVO.takeDamages != null && Enumerable.Contains<int>((IEnumerable<int>)achievementVO.takeDamages.Keys, unitVO.id))
+            if (achievementVO.takeDamages != null && Enumerable.Contains<int>(achievementVO.takeDamages.Keys, unitVO.id))
             {
                 itemVo.takeDamage = achievementVO.takeDamages[unitVO.id];
                 itemVo.averageTakeDamage = achievementVO.takeDamages[unitVO.id] / achievementVO.takeDamagesCount[unitVO.id];
             }
-            if (achievementVO.heal != null && Enumerable.Contains<int>((IEnumerable<int>)achievementVO.heal.Keys, unitVO.id))
+            if (achievementVO.heal != null && Enumerable.Contains<int>(achievementVO.heal.Keys, unitVO.id))
             {
                 itemVo.heal = achievementVO.heal[unitVO.id];
                 itemVo.averageHeal = achievementVO.heal[unitVO.id] / achievementVO.healCount[unitVO.id];
