@@ -20,17 +20,17 @@ namespace Jalriren.Proxy
 			base.loader.PostJSON("/api/enhancements/" + unitVO.enhancement_id + ".json", jsonData, delegate(JsonData json)
 			{
 				UnitVO resultUnitVO = this.BuildOrUpdateUnitVO(json, null);
-				foreach (EnhancementMasterVO current in getEnhancementVOs)
+				foreach (EnhancementMasterVO enhancementMaster in getEnhancementVOs)
 				{
-					foreach (EnhanceItemVO current2 in current.requireItemVOs)
+					foreach (EnhanceItemVO requireItem in enhancementMaster.requireItemVOs)
 					{
-						App.core.items.First((ItemVO vo) => vo.item_code == current2.itemVO.item_code).num -= current2.itemVO.num;
+						App.core.items.First((ItemVO vo) => vo.item_code == requireItem.itemVO.item_code).num -= requireItem.itemVO.num;
 					}
 				}
 				for (int i = 0; i < App.core.unitVOs.Count; i++)
 				{
-					UnitVO unitVO2 = App.core.unitVOs[i];
-					if (unitVO2.id == resultUnitVO.id)
+					UnitVO ownUnitVO = App.core.unitVOs[i];
+					if (ownUnitVO.id == resultUnitVO.id)
 					{
 						App.core.unitVOs[i] = resultUnitVO;
 					}
