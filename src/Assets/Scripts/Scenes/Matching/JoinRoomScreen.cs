@@ -107,12 +107,12 @@ public class JoinRoomScreen : ScreenBase {
             this._stateSubscription = (IDisposable)null;
         }
         this._playerLamps.InstantiatePlayerLamps(matchingVO);
-        this._stateSubscription = this._matchingVO.status.Subscribe<int>((Action<int>)(status => {
+        this._stateSubscription = this._matchingVO.status.Subscribe<int>((status => {
             if (status == 5) {
                 WindowManager.CloseAllWindow();
                 if (App.core.currentMatchingVO != null) {
                     App.proxy.fayeProxy.CloseMatchingCh(App.core.currentMatchingVO.id);
-                    App.core.currentMatchingVO = (MatchingVO)null;
+                    App.core.currentMatchingVO = null;
                 }
                 this.Cancel("募集が中断されました", true, false);
             }
@@ -125,10 +125,10 @@ public class JoinRoomScreen : ScreenBase {
             this._joinSubscription = (IDisposable)null;
         }
         this.OnOtherPlayerJoin();
-        this._joinSubscription = this._matchingVO.raidPlayers.ObserveCountChanged(false).Subscribe<int>((Action<int>)(_ => this.OnOtherPlayerJoin()));
+        this._joinSubscription = this._matchingVO.raidPlayers.ObserveCountChanged(false).Subscribe<int>((_ => this.OnOtherPlayerJoin()));
         App.core.currentMatchingVO.isJoinRoomSceneLoaded.Value = true;
         App.proxy.fayeProxy.onStampReceive = new Action<int, string>(ReceivePlayerStamp);
-        this._stampModule.Initialize(((IEnumerable<StampMasterVO>)App.core.stampMasters.Values).ToList<StampMasterVO>(), (Action<StampMasterVO>)(stampMaster => App.proxy.matchingProxy.Stamp(stampMaster.name, null)));
+        this._stampModule.Initialize(App.core.stampMasters.Values.ToList<StampMasterVO>(), (stampMaster => App.proxy.matchingProxy.Stamp(stampMaster.name, null)));
     }
 
     private void OnApplicationPause(bool pauseStatus) {
@@ -148,7 +148,7 @@ public class JoinRoomScreen : ScreenBase {
     }
 
     private void SetPollTimer() {
-        this._pollSubscription = Observable.Interval(TimeSpan.FromSeconds((double)App.core.gameInfoVO.matching_poll_interval)).Subscribe<long>((Action<long>)(n => App.proxy.matchingProxy.poll((Action)null, (AppLoader.ErrorCallback)(www => {})))).AddTo((Component)this);
+        this._pollSubscription = Observable.Interval(TimeSpan.FromSeconds((double)App.core.gameInfoVO.matching_poll_interval)).Subscribe<long>((n => App.proxy.matchingProxy.poll(null, (www => {})))).AddTo((Component)this);
     }
 
     private void OnOtherPlayerJoin() {
@@ -173,7 +173,7 @@ public class JoinRoomScreen : ScreenBase {
     private void ClearScrollView() {
         this._createdListItem.Clear();
         foreach (Transform transform in this._raidPlayerListParent)
-            UnityEngine.Object.Destroy((UnityEngine.Object)((Component)transform).gameObject);
+            UnityEngine.Object.Destroy(transform.gameObject);
     }
     
     private void Cancel(string mes, bool kick_or_quit, bool over_suspend) {
@@ -181,21 +181,21 @@ public class JoinRoomScreen : ScreenBase {
         if (kick_or_quit) {
             this.ReturnPreScreen(mes, "確認");
         } else {
-            Action reutrnWithCloseCh = (Action)(() => {
+            Action reutrnWithCloseCh = (() => {
                 this.ReturnPreScreen(mes, "確認");
                 if (App.core.currentMatchingVO == null)
                     return;
                 App.proxy.fayeProxy.CloseMatchingCh(App.core.currentMatchingVO.id);
-                App.core.currentMatchingVO = (MatchingVO)null;
+                App.core.currentMatchingVO = null;
             });
-            App.proxy.matchingProxy.Cancel(reutrnWithCloseCh, (AppLoader.ErrorCallback)(_ => reutrnWithCloseCh()));
+            App.proxy.matchingProxy.Cancel(reutrnWithCloseCh, (_ => reutrnWithCloseCh()));
         }
     }
 
     private void ReturnPreScreen(string mes, string titleMes = "確認") {
         ScreenBase preScreen = ScreenManager.GetPreScreen(2);
         ScreenManager.Open(preScreen, false, false, true);
-        WindowManager.OpenWithModal((WindowBase)ConfirmWindow.Build(titleMes, mes, (Action)null), true);
+        WindowManager.OpenWithModal(ConfirmWindow.Build(titleMes, mes, null), true);
     }
 
     public void OnClickCancelButton() {
@@ -207,8 +207,8 @@ public class JoinRoomScreen : ScreenBase {
     }
 
     private void ReceivePlayerStamp(int player_id, string stamp_name) {
-        RaidPlayerListItem raidPlayerListItem = this._createdListItem.FirstOrDefault<RaidPlayerListItem>((Func<RaidPlayerListItem, bool>)(item => item.playerVO.id == player_id));
-        if ((UnityEngine.Object)raidPlayerListItem == (UnityEngine.Object)null)
+        RaidPlayerListItem raidPlayerListItem = this._createdListItem.FirstOrDefault<RaidPlayerListItem>((item => item.playerVO.id == player_id));
+        if (raidPlayerListItem == null)
             return;
         this._stampSE.PlaySE();
         this._stampModule.ShowStampBalloon(player_id, stamp_name, raidPlayerListItem.partyOrder);
@@ -228,7 +228,7 @@ public class JoinRoomScreen : ScreenBase {
             this._pollSubscription = (IDisposable)null;
         }
         this._createdListItem.Clear();
-        App.proxy.fayeProxy.onStampReceive = (Action<int, string>)null;
+        App.proxy.fayeProxy.onStampReceive = null;
         SceneLoader.Instance.EnterOverlay(true);
     }
 }

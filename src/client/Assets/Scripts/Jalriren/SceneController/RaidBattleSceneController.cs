@@ -97,7 +97,7 @@ namespace Jalriren.SceneController
 
         protected override void OnApplicationPause(bool pauseStatus)
         {
-            this.OnApplicationPause(pauseStatus, (System.Action)(() =>
+            this.OnApplicationPause(pauseStatus, (() =>
             {
                 if (App.core.currentBattleVO == null)
                     GardenSceneController.Load(false);
@@ -107,7 +107,7 @@ namespace Jalriren.SceneController
             }));
             if (pauseStatus)
                 return;
-            App.proxy.battleProxy.BattleMode((System.Action<int>)(mode_num =>
+            App.proxy.battleProxy.BattleMode((mode_num =>
             {
                 switch (mode_num)
                 {
@@ -147,7 +147,7 @@ namespace Jalriren.SceneController
         private void ReturnGardenScene()
         {
             Debug.Log("ReturnGarden");
-            SceneLoader.Instance.blackOutInLayer.BlackOut((System.Action)null);
+            SceneLoader.Instance.blackOutInLayer.BlackOut(null);
             SceneLoader.Instance.EnterOverlay(false);
             App.core.currentRaidBattle = null;
             GardenSceneController.Load(false);

@@ -35,7 +35,7 @@ namespace Scenes.WorldMap
         protected override void Dispose()
         {
             base.Dispose();
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.gameObject);
+            UnityEngine.Object.Destroy(this.gameObject);
         }
     }
 }
