@@ -181,14 +181,14 @@ public class JoinRoomScreen : ScreenBase {
         if (kick_or_quit) {
             this.ReturnPreScreen(mes, "確認");
         } else {
-            Action reutrnWithCloseCh = (() => {
+            Action returnWithCloseCh = (() => {
                 this.ReturnPreScreen(mes, "確認");
                 if (App.core.currentMatchingVO == null)
                     return;
                 App.proxy.fayeProxy.CloseMatchingCh(App.core.currentMatchingVO.id);
                 App.core.currentMatchingVO = null;
             });
-            App.proxy.matchingProxy.Cancel(reutrnWithCloseCh, (_ => reutrnWithCloseCh()));
+            App.proxy.matchingProxy.Cancel(returnWithCloseCh, (_ => returnWithCloseCh()));
         }
     }
 
