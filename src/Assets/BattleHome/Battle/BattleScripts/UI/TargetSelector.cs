@@ -121,13 +121,8 @@ namespace Jalriren.Battle.UI
 					if( targetLow == null )
 					{
 						targetLow = _battleTarget.GetTargetList()[0];
-
-						targetLow.SendSkillCommand( _invokeUnitVO );
 					}
-					else
-					{
-						targetLow.SendSkillCommand( _invokeUnitVO );
-					}
+					targetLow.SendSkillCommand( _invokeUnitVO );
 
 					battleUIManager.panelManager.CastAction( targetLow , a_unitVO );
 

@@ -45,7 +45,6 @@ namespace Jalriren.Proxy {
                         errorMessage = (string)head ["message"];
                     }
                 } catch (Exception) {
-                    errorMessage = null;
                 }
                 if (errorMessage != null) {
                     WindowManager.OpenWithModal (ConfirmWindow.Build ("確認", errorMessage, TapStartSceneController.Load), true);

@@ -30,12 +30,6 @@ namespace Scenes.Shared {
             _doubleRatioText = FindTextComponent("DoubleRatio");
         }
 
-		private class TextValueList : List<KeyValuePair<Text, int>> {
-			public void Add(Text text, int value) {
-				Add(new KeyValuePair<Text, int>(text, value));
-			}
-		}
-
 		private Text FindTextComponent(string goName) {
 			var go = transform.FindDeep(goName);
 			if (go == null)
@@ -61,16 +55,16 @@ namespace Scenes.Shared {
 		public void SetData(StatusVO statusVO, bool isPlusSign = true) {
 			string plus = isPlusSign ? "+" : string.Empty;
 
-			var texts = new TextValueList() {
-				{ _hpText, statusVO.hp },
-				{ _mpText, statusVO.mp },
-				{ _atkText, statusVO.physical_offence },
-				{ _magicAtkText, statusVO.magical_offence },
-				{ _defText, statusVO.physical_defence },
-				{ _magicDefText, statusVO.magical_defence },
-				{ _mindText, statusVO.mind },
-				{ _agilityText, statusVO.agility },
-				{ _doubleRatioText, statusVO.double_ratio / 10 },
+			var texts = new (Text Key, int Value)[] {
+				(_hpText, statusVO.hp),
+				(_mpText, statusVO.mp),
+				(_atkText, statusVO.physical_offence),
+				(_magicAtkText, statusVO.magical_offence),
+				(_defText, statusVO.physical_defence),
+				(_magicDefText, statusVO.magical_defence),
+				(_mindText, statusVO.mind),
+				(_agilityText, statusVO.agility),
+				(_doubleRatioText, statusVO.double_ratio / 10),
 			};
 
 			foreach (var keyValue in texts) {
