@@ -253,6 +253,7 @@ namespace Jalriren.Tests
 			Assert.True(game.RunUntil(() => game.Requested("POST /api/gardens.json ")));
 			Assert.Equal("[{\"item_code\":703,\"inversed\":false,\"position_x\":25,\"position_y\":0,\"position_z\":80}]",
 				Body(game, "POST /api/gardens.json")["garden_objects"].ToJsonString());
+			Assert.True(game.RunUntil(() => Live<GardenBuilding>().Length == 1));
 			Assert.Same(first, Live<GardenBuilding>().Single());
 		}
 
