@@ -91,14 +91,15 @@ namespace UnityEngine
 		}
 	}
 
-	// Public fields only, as Unity's JsonUtility; it leaves no [Serializable] class, array, list or string null.
+	// Public fields only, as Unity's JsonUtility, and none of type DateTime, which it cannot serialize; it leaves no
+	// [Serializable] class, array, list or string null.
 	public static class JsonUtility
 	{
 		static readonly JsonSerializerOptions options = new JsonSerializerOptions
 		{
 			IncludeFields = true,
 			TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { ti => {
-				foreach (var p in ti.Properties.Where(p => p.AttributeProvider is PropertyInfo).ToList()) ti.Properties.Remove(p);
+				foreach (var p in ti.Properties.Where(p => p.AttributeProvider is PropertyInfo || p.PropertyType == typeof(DateTime)).ToList()) ti.Properties.Remove(p);
 			} } }
 		};
 		public static T FromJson<T>(string json)

@@ -2,6 +2,7 @@
 // windows, the Utsushiyo inherit and the cache clear, driven through the project's classes as the start does.
 using System;
 using System.Linq;
+using System.Reflection;
 using Jalriren.Core;
 using Jalriren.SceneController;
 using Scenes.Shared;
@@ -55,7 +56,11 @@ namespace Jalriren.Tests
 			game.BootToTitle();
 			game.Tap("TapStartSceneController.OnClickInformation");
 			Assert.True(game.RunUntil(() => UniWebView.ShownUrls.Contains(ServerConfig.SITE_URL + "/informations") && Text("HeaderText") == "お知らせ"));
-			Assert.True(LoginID.Instance.lastSeenInformationAt > DateTime.Now.AddMinutes(-1));
+			var seen = LoginID.Instance.lastSeenInformationAt;
+			Assert.True(seen > DateTime.Now.AddMinutes(-1));
+			// loaded again from PlayerPrefs (a new start of the app), it still holds when the notices were seen
+			typeof(SavableSingleton<LoginID>).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			Assert.Equal(seen, LoginID.Instance.lastSeenInformationAt);
 			game.Tap("TapStartSceneController.OnClickContactButton");
 			string contact = ServerConfig.SITE_URL + "/supports?device_os=" + WWW.EscapeURL(SystemInfo.operatingSystem) + "&device_model=" + WWW.EscapeURL(SystemInfo.deviceModel);
 			Assert.True(game.RunUntil(() => UniWebView.ShownUrls.Contains(contact)));

@@ -209,6 +209,13 @@ namespace Jalriren.Tests
 			var gauges = TestGame.Field<GameObject>(TestGame.Live<OtherPartyHpMpManager>(), "_otherParty1GO");
 			Assert.Equal(1 / 3f, gauges.FindDeep("HpGauge").FindDeep("Image").GetComponent<UnityEngine.UI.Image>().fillAmount, 3);
 			Assert.Equal(0.25f, gauges.FindDeep("MpGauge").FindDeep("Image").GetComponent<UnityEngine.UI.Image>().fillAmount, 3);
+			// a mutate_enemy list where the other party's fallen unit follows the boss: the boss takes its own HP and stays shown
+			var boss = UnityEngine.Object.FindObjectsOfType<EnemyBattleUnit>().Single();
+			game.Publish("/battle/6001/info", "{\"info_type\":\"mutate_enemy\",\"info\":[{\"unit_type\":2,\"battle_index\":1,\"pos\":1,"
+				+ "\"real_hp\":5000,\"max_hp\":5000},{\"unit_type\":1,\"battle_index\":93,\"pos\":-1,\"real_hp\":0,\"max_hp\":900}]}");
+			Assert.True(game.RunUntil(() => boss.enemyUnitVO.max_hp != 50000));
+			Assert.Equal(5000, boss.enemyUnitVO.max_hp);
+			Assert.True(boss.shaked.activeSelf);
 
 			game.Tap("RaidBattleSceneController.OnClickRaidRetireMenu");
 			game.Tap("RaidBattleSceneController.Surrender");

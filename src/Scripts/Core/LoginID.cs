@@ -7,7 +7,12 @@ namespace Jalriren.Core
 		public string uuid = string.Empty;
 		public string facebookToken;
 		public string twitterToken;
-		public DateTime lastSeenInformationAt;
+		public long lastSeenInformationTicks;	// JsonUtility は DateTime を保存しないので Ticks で持つ
+
+		public DateTime lastSeenInformationAt {
+			get { return new DateTime(lastSeenInformationTicks); }
+			set { lastSeenInformationTicks = value.Ticks; }
+		}
 
 		public bool CanLogin() {
 			return !string.IsNullOrEmpty(uuid);

@@ -290,9 +290,8 @@ namespace Jalriren.Battle
         }
 
         public void MutateEnemy(List<BattleInfo.Unit> units) {
-            EnemyBattleUnit lo_additionalEnemyUnit = null;
-
             foreach (var unitInfo in units) {
+                EnemyBattleUnit lo_additionalEnemyUnit = null;
                 if (unitInfo.unit_type == UnitVO.UnitType.ENEMY) {
                     lo_additionalEnemyUnit = _battleUnitManager.GetUnitEnemy(unitInfo.battle_index);
                 }

@@ -107,9 +107,9 @@ namespace Jalriren.Proxy
 				PlayerVO playerVO = BuildPlayerVO(json);
 
 				List<UnitVO> unitVOs = new List<UnitVO>();
-				for ( int i = 0; i < json.Count; i++ )
+				for ( int i = 0; i < json["units"].Count; i++ )
 				{
-					JsonData unitJd = json[i];
+					JsonData unitJd = json["units"][i];
 					UnitVO unitVO = Core.App.proxy.unitProxy.BuildOrUpdateUnitVO(unitJd);
 					unitVOs.Add (unitVO);
 				}
